@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Delegate whose return value is ignored. Void methods come back as null.
+/// </summary>
+[Serializable]
+public class Action : BaseDelegate<object>
+{
+    
+}

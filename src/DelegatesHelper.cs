@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class DelegatesHelper
+{
+    public static void SpawnRandomObject(GameObject[] objects)
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FinishLevelTrigger : BaseTrigger {
+	
+	protected override void TriggerEnter2D(Collider2D other)
+	{
+		cachedCollider2D.enabled = false;
+
+		LevelLogic.instance.FinishLevel();
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PlayerDeathTrigger : BaseTrigger {
+	protected override void TriggerEnter2D (Collider2D other)
+	{
+		LevelLogic.instance.player.PlayerDie();
+	}
+}
