@@ -39,7 +39,7 @@ public static class AnimationUtils
 		return animate(obj, duration, tweenParams, updateType, id);
 	}
 	
-	public static void animateAlphaGroup(Transform obj, float duration, float targetAlpha, UpdateType updateType = UpdateType.Update){
+	public static void animateAlphaGroup(this Transform obj, float duration, float targetAlpha, UpdateType updateType = UpdateType.Update){
 		// An inactive object is skipped together with its whole subtree, since the recursion into
 		// children only happens after this check.
 		if (!obj.gameObject.activeInHierarchy) return;
@@ -56,7 +56,7 @@ public static class AnimationUtils
 		}
 	}
 
-	public static Tweener animateAlpha(object obj, float duration, float targetAlpha, UpdateType updateType = UpdateType.Update, String id = null)
+	public static Tweener animateAlpha(this object obj, float duration, float targetAlpha, UpdateType updateType = UpdateType.Update, String id = null)
 	{
 		// The target color is the current color passed through Utils.ChangeTransparent with
 		// targetAlpha, so only transparency is meant to change.

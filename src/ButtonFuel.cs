@@ -155,7 +155,7 @@ public class ButtonFuel : FloorButton, IRevertible
 
         foreach(SimpleSpiderAI spider in _spidersRoot.GetComponentsInChildren<SimpleSpiderAI>())
         {
-            spider.SetTargetList(_finalSpiderTarget);
+            spider.SetTargetList(new[] { _finalSpiderTarget });
             spider.SetTargetIndex(0);
             spider.transform.GetComponent<SpiderControl>().SetDeathTriggerEnable(false);
         }
@@ -249,7 +249,7 @@ public class ButtonFuel : FloorButton, IRevertible
 			    
                 spider.SetDeathTriggerEnable(false);
                 var spiderAI = spider.transform.GetComponent<SimpleSpiderAI>();
-                spiderAI.SetTargetList(_finalSpiderTarget);
+                spiderAI.SetTargetList(new[] { _finalSpiderTarget });
                 spiderAI.SetTargetIndex(0);
             }
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using TouchScript.Gestures;
-using TouchScript.Layers;
 
 public class FloorButton : BaseTrigger
 {

@@ -16,9 +16,9 @@ public class MethodCondition : BaseCondition
             return true;
         }
 
-        // Starting value per join: true for AND and OR, false for XOR. Seeding OR with true makes
-        // it always return true; XOR gives true when an odd number of conditions hold.
-        bool ret = _joinType != ConditionJoinType.XOR;
+        // Starting value per join: true for AND, false for OR and XOR. XOR gives true when an odd
+        // number of conditions hold.
+        bool ret = _joinType == ConditionJoinType.AND;
         foreach (Condition c in _conditions)
         {
             switch(_joinType)

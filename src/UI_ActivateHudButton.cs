@@ -42,14 +42,14 @@ public class UI_ActivateHudButton : MonoBehaviour, IRevertible {
 				UI_Manager.instance.uiHUD.ButtonB.Hide();
 			}
 		break;
-		case HudButtonsTypeEnum.ButtonLeft:
+		case HudButtonsTypeEnum.ButtonRight:
 			if (_activate) {
 				UI_Manager.instance.uiHUD.ButtonRight.Show();
 			} else {
 				UI_Manager.instance.uiHUD.ButtonRight.Hide();
 			}
 		break;
-		case HudButtonsTypeEnum.ButtonRight:
+		case HudButtonsTypeEnum.ButtonLeft:
 			if (_activate) {
 				UI_Manager.instance.uiHUD.ButtonLeft.Show();
 			} else {

@@ -80,7 +80,7 @@ public static class Utils
         return output.ToString();
     }
 
-    public static Color ChangeTransparent(Color c, float transparent)
+    public static Color ChangeTransparent(this Color c, float transparent)
     {
         return new Color(c.r, c.g, c.b, transparent);
     }
