@@ -60,7 +60,7 @@ public class HuntingSpiderAI : MonoBehaviour
 
 		float distLenSq = distance.sqrMagnitude;
 
-		// Arrival means within 1 unit, and it counts only while the spider is in the Moving state.
+		// Arrival means within 1 unit, and it counts only while the spider is in the Run state.
 		if( distLenSq < 1.0f && _controlledSpider.State == SpiderControl.SpiderStateEnum.Run)
 		{
 			StartCoroutine(WaitAndGetTarget());

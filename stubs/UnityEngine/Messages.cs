@@ -49,9 +49,12 @@ namespace UnityEngine
                 if (warnIfMissing) Debug.LogError("Coroutine '" + name + "' couldn't be started: no such method on " + mb.GetType().Name);
                 return null;
             }
+            ParameterInfo[] ps = m.GetParameters();
+            if (ps.Length == 1 && ps[0].ParameterType.IsEnum && arg != null && !ps[0].ParameterType.IsInstanceOfType(arg))
+                arg = Enum.ToObject(ps[0].ParameterType, arg);
             try
             {
-                return m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[] { arg });
+                return m.Invoke(mb, ps.Length == 0 ? null : new object[] { arg });
             }
             catch (TargetInvocationException e)
             {
