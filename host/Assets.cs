@@ -25,7 +25,7 @@ public static class Assets
         "item_jetpack_on", "item_super_jetpack_on"
     };
 
-    public static AudioClip MenuMusic, IntroMusic, EndingMusic, Typing, LogoSound, ShipEngine, EarthRumble, Click;
+    public static AudioClip MenuMusic, IntroMusic, EndingMusic, Typing, LogoSound, ShipEngine, EarthRumble;
     public static AnimationClip IntroShip, ShipFly, Congratulation;
     public static tk2dTextMesh MessagePrefab;
     public static GameObject CreditLinePrefab;
@@ -39,7 +39,6 @@ public static class Assets
         LogoSound = new AudioClip("logo_sound", 3f);
         ShipEngine = new AudioClip("ship_engine", 8f);
         EarthRumble = new AudioClip("earth_rumble", 6f);
-        Click = new AudioClip("click", 0.1f);
 
         IntroShip = new AnimationClip("IntroShip", 3f);
         ShipFly = new AnimationClip("ShipFly", 4f);

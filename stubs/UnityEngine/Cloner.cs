@@ -63,10 +63,10 @@ namespace UnityEngine
         /// game's public or [SerializeField] fields of serializable types.</summary>
         private static bool Kept(FieldInfo f)
         {
-            if (f.IsStatic || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute)) || f.IsDefined(typeof(CompilerGeneratedAttribute))) return false;
+            if (f.IsStatic || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute))) return false;
             if (typeof(Delegate).IsAssignableFrom(f.FieldType) || Foreign(f.FieldType)) return false;
             if (f.DeclaringType.Assembly == stubs) return true;
-            if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) return false;
+            if (f.IsDefined(typeof(CompilerGeneratedAttribute)) || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) return false;
             return Serializable(f.FieldType);
         }
 
