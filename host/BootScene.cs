@@ -206,7 +206,7 @@ public static class BootScene
         DialogButton(Anchor(select.transform, "LC"), "ButtonPlay", "Play", 0f, 2.5f);
         Button<UI_ToggleButton>(Anchor(select.transform, "LL"), "ButtonExit", "icon_exit", 2.5f, 2.5f);
         Transform mc = Anchor(select.transform, "MC");
-        Text(mc, "LevelTitle", "", 0f, 7.5f);
+        Label(mc, "LevelTitle", "", 0f, 7.5f);
         // Icons 33 units apart; the panel slides the strip and puts BlackSprite over the first
         // locked level.
         Transform icons = Child(mc, "LevelIcons");
@@ -222,8 +222,8 @@ public static class BootScene
     {
         Transform mc = Anchor(Panel<UI_EpisodePanel>(panels, "EpisodePanel").transform, "MC");
         Backdrop(Child(mc, "Background"), "Sprite", "level1", 1f);
-        Text(mc, "TitleText", "", 0f, 7f);
-        Text(mc, "CenterText", "Loading", 0f, -7f);
+        Label(mc, "TitleText", "", 0f, 7f);
+        Label(mc, "CenterText", "Loading", 0f, -7f);
     }
 
     private static void BuildCredits(Transform panels)
@@ -284,9 +284,9 @@ public static class BootScene
             Button<UI_HighlightButton>(Anchor(t, "LL"), "ButtonExit", "icon_exit", 2.5f, 2.5f),
             DialogButton(Anchor(t, "LR"), "ButtonExit", "Exit", -5f, 2.5f),
             DialogButton(t.Find("AnchorLL"), "ButtonCancel", "Cancel", 6f, 2.5f),
-            Text(mc, "Text", "Exit to the main menu?", 0f, 0f),
-            Text(Anchor(t, "UC"), "TitleText", "", 0f, -2f),
-            Text(t.Find("AnchorUC"), "PauseText", "Pause", 0f, -4f)
+            Label(mc, "Text", "Exit to the main menu?", 0f, 0f),
+            Label(Anchor(t, "UC"), "TitleText", "", 0f, -2f),
+            Label(t.Find("AnchorUC"), "PauseText", "Pause", 0f, -4f)
         };
         foreach (Component control in controls)
         {
@@ -304,7 +304,7 @@ public static class BootScene
         exit.clip = Assets.MenuMusic;
         Transform mc = Anchor(exit.transform, "MC");
         Backdrop(Child(mc, "Background"), "Background", "menu_background", 1f);
-        Text(mc, "Text", "Quit the game?", 0f, 2f);
+        Label(mc, "Text", "Quit the game?", 0f, 2f);
         DialogButton(Anchor(exit.transform, "LR"), "ButtonExit", "Exit", -5f, 2.5f);
         DialogButton(Anchor(exit.transform, "LL"), "ButtonCancel", "Cancel", 5f, 2.5f);
     }
@@ -361,6 +361,15 @@ public static class BootScene
         return mesh;
     }
 
+    /// <summary>A text in words of the current language: its localizer picks the language's font
+    /// and scale again on each language switch.</summary>
+    private static tk2dTextMesh Label(Transform parent, string name, string text, float x, float y)
+    {
+        tk2dTextMesh mesh = Text(parent, name, text, x, y);
+        mesh.gameObject.AddComponent<LocalizedTk2dTextMeshFontOnly>();
+        return mesh;
+    }
+
     /// <summary>A button: its sprite and a BoxCollider of the sprite's size for UI_Manager's ray test.</summary>
     private static T Button<T>(Transform parent, string name, string spriteName, float x, float y, float w = 3f, float h = 3f) where T : UI_BaseButton
     {
@@ -374,7 +383,7 @@ public static class BootScene
     private static UI_DialogButton DialogButton(Transform parent, string name, string label, float x, float y)
     {
         UI_DialogButton button = Button<UI_DialogButton>(parent, name, "but_off", x, y, 7f, 2.5f);
-        Text(button.transform, "Text", label, 0f, 0f);
+        Label(button.transform, "Text", label, 0f, 0f);
         return button;
     }
 
