@@ -192,7 +192,7 @@ public class UI_DialogPanel : BasePanel
 			        var endstylingsymbol = message[i + 1];
 			        if (stylingCharCounts.ContainsKey(endstylingsymbol))
 			        {
-			            for (int j = 0; j < stylingCharCounts[endstylingsymbol]; j++)
+			            for (int j = 0; j <= stylingCharCounts[endstylingsymbol]; j++)
 			            {
 				            // Assumes the full sequence is present; a shorter tail runs past the
 				            // end of the message.
@@ -254,7 +254,7 @@ public class UI_DialogPanel : BasePanel
 		        var endstylingsymbol = text[i + 1];
 		        if (stylingCharCounts.ContainsKey(endstylingsymbol))
 		        {
-		            for (int j = 0; j < stylingCharCounts[endstylingsymbol]; j++)
+		            for (int j = 0; j <= stylingCharCounts[endstylingsymbol]; j++)
 		            {
 		                _bottomTextMesh.text += text[++i];
 		            }

@@ -43,10 +43,12 @@ namespace UnityEngine
             get { return _playing && clip != null && (loop || time < clip.length); }
         }
 
+        /// <summary>Starts from the time set while stopped (Stop and a clip's end reset it to 0);
+        /// a playing source starts over.</summary>
         public void Play()
         {
+            if (_playing) time = 0;
             _playing = true;
-            time = 0;
         }
 
         public void Stop()
@@ -102,7 +104,11 @@ namespace UnityEngine
                 {
                     s.time += Time.unscaledDeltaTime;
                     if (s.loop && s.clip.length > 0) s.time %= s.clip.length;
-                    else if (s.time >= s.clip.length) s._playing = false;
+                    else if (s.time >= s.clip.length)
+                    {
+                        s._playing = false;
+                        s.time = 0;
+                    }
                 }
                 for (int i = s.oneShotLeft.Count - 1; i >= 0; i--)
                 {
