@@ -148,8 +148,8 @@ namespace UnityEngine
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
-        // C# requires operators to be public; the engine's Transform composes rotations with it.
-        public static Quaternion operator *(Quaternion a, Quaternion b)
+        /// <summary>The rotation b followed by a; the engine's Transform composes rotations with it.</summary>
+        internal static Quaternion Multiply(Quaternion a, Quaternion b)
         {
             return new Quaternion(
                 a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,

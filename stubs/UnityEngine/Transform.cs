@@ -24,8 +24,8 @@ namespace UnityEngine
 
         public Quaternion rotation
         {
-            get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
-            set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+            get { return _parent == null ? _localRotation : Quaternion.Multiply(_parent.rotation, _localRotation); }
+            set { _localRotation = _parent == null ? value : Quaternion.Multiply(Quaternion.Inverse(_parent.rotation), value); }
         }
 
         public Vector3 lossyScale
