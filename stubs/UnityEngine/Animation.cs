@@ -65,16 +65,20 @@ namespace UnityEngine
             return clip != null && Play(clip.name);
         }
 
+        /// <summary>Stops the other clips and plays this one from its state's time, as Unity does: a clip
+        /// already playing goes on without rewinding, a time set before Play is where it starts (Stop and
+        /// a clip's end rewind to 0).</summary>
         public bool Play(string animation)
         {
             AnimationState state = this[animation];
             if (state == null) return false;
-            foreach (AnimationState s in states) s.playing = false;
+            foreach (AnimationState s in states)
+                if (s != state) s.playing = false;
             queued.Clear();
+            if (state.playing) return true;
             state.playing = true;
-            state.time = 0;
-            state.lastTime = 0;
-            Fire(state, -1f, 0f);
+            state.lastTime = state.time;
+            if (state.time <= 0f) Fire(state, -1f, 0f);
             return true;
         }
 
@@ -129,6 +133,8 @@ namespace UnityEngine
                     else if (s.wrapMode != WrapMode.ClampForever)
                     {
                         s.playing = false;
+                        s.time = 0;
+                        s.lastTime = 0;
                         if (a.queued.Count > 0) a.Play(a.queued.Dequeue());
                     }
                 }
@@ -136,6 +142,12 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>The renderer that always comes with a particle system.</summary>
+    internal sealed class ParticleSystemRenderer : Renderer
+    {
+    }
+
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public class ParticleSystem : Component
     {
         public struct Particle

@@ -122,20 +122,31 @@ namespace UnityEngine
             return clone;
         }
 
-        /// <summary>AddComponent leaves no serialized class, array or list field null, as Unity's serializer.</summary>
+        /// <summary>AddComponent leaves no serialized class, array or list field null, as Unity's serializer;
+        /// the fields of a [Serializable] class it makes are filled the same way (Tags.tags is an empty
+        /// list, not null), down to the serializer's depth limit.</summary>
         internal static void FillEmptySerialized(Component c)
         {
-            for (Type t = c.GetType(); t != null && !IsCore(t); t = t.BaseType)
+            FillEmpty(c, c.GetType(), 0);
+        }
+
+        private static void FillEmpty(object o, Type type, int depth)
+        {
+            for (Type t = type; t != null && !IsCore(t); t = t.BaseType)
             {
                 if (t.Assembly == stubs) continue;
                 foreach (FieldInfo f in t.GetFields(Flags))
                 {
-                    if (!Kept(f) || f.GetValue(c) != null) continue;
+                    if (!Kept(f) || f.GetValue(o) != null) continue;
                     Type ft = f.FieldType;
-                    if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                    if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
                     else if (ft.IsClass && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
-                        f.SetValue(c, Activator.CreateInstance(ft));
+                    {
+                        object made = Activator.CreateInstance(ft);
+                        if (depth < 7) FillEmpty(made, ft, depth + 1);
+                        f.SetValue(o, made);
+                    }
                 }
             }
         }
