@@ -391,12 +391,10 @@ public static class BootScene
     /// while the panel holds time at 0.</summary>
     private static void Animated(GameObject go, AnimationClip clip, bool playAutomatically)
     {
-        go.AddComponent<Animation>().AddClip(clip, true);
+        Animation animation = go.AddComponent<Animation>();
+        animation.AddClip(clip, true);
+        animation.playAutomatically = playAutomatically;
         go.AddComponent<UI_Animation>();
-        if (playAutomatically)
-        {
-            go.AddComponent<PlayAnimationOnEnable>();
-        }
     }
 
     /// <summary>Sets an inspector field (public or [SerializeField], on the type or a base type).</summary>
@@ -415,12 +413,3 @@ public static class BootScene
     }
 }
 
-/// <summary>Unity's Animation.playAutomatically: plays the default clip when the object is enabled
-/// (the Animation stand-in has no such flag).</summary>
-public class PlayAnimationOnEnable : MonoBehaviour
-{
-    private void OnEnable()
-    {
-        GetComponent<Animation>().Play();
-    }
-}

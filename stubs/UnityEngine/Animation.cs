@@ -45,6 +45,9 @@ namespace UnityEngine
         internal List<AnimationState> states = new List<AnimationState>();
         private readonly Queue<string> queued = new Queue<string>();
 
+        /// <summary>The inspector's "Play Automatically": the default clip plays when the component is enabled.</summary>
+        internal bool playAutomatically;
+
         public AnimationClip clip { get; set; }
 
         public bool isPlaying { get { return states.Any(s => s.playing); } }

@@ -111,6 +111,7 @@ namespace UnityEngine
             {
                 b.onEnableCalled = true;
                 if (b is MonoBehaviour mb) Messages.Send(mb, "OnEnable", null);
+                else if (b is Animation a && a.playAutomatically) a.Play();
             }
         }
 
