@@ -1,5 +1,5 @@
 // The boot scene (build index 0): UI_Manager with its camera, EasyTouch, HUD, messages, effects and
-// panels, and the SoundManager and FlurryAnalyticsListener objects.
+// panels, and the SoundManager, FlurryAnalyticsListener and InventoryFactory objects.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -61,6 +61,8 @@ public static class BootScene
         sound.AddComponent<AudioSource>().loop = true;
         sound.AddComponent<SoundManager>();
         new GameObject("FlurryAnalyticsListener").AddComponent<FlurryAnalyticsListener>();
+        GameObject factory = new GameObject("InventoryFactory");
+        Set(factory.AddComponent<InventoryFactory>(), "ThingPrefabs", LevelScene.ItemPrefabs);
     }
 
     // ----- UI_Manager's children -----
