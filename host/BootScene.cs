@@ -1,7 +1,5 @@
 // The boot scene (build index 0): UI_Manager with its camera, EasyTouch, HUD, messages, effects and
 // panels, and the SoundManager, FlurryAnalyticsListener and InventoryFactory objects.
-using System;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -24,8 +22,8 @@ public static class BootScene
         root.transform.position = UiOrigin;
         Transform ui = root.transform;
         UI_Manager manager = root.AddComponent<UI_Manager>();
-        Set(manager, "_backgroundMusic", Assets.MenuMusic);
-        Set(manager, "_introMusic", Assets.IntroMusic);
+        LevelScene.Set(manager, "_backgroundMusic", Assets.MenuMusic);
+        LevelScene.Set(manager, "_introMusic", Assets.IntroMusic);
 
         Transform cameraNode = Child(ui, "UI_Camera", 0f, 0f, -10f);
         Camera camera = cameraNode.gameObject.AddComponent<Camera>();
@@ -62,7 +60,7 @@ public static class BootScene
         sound.AddComponent<SoundManager>();
         new GameObject("FlurryAnalyticsListener").AddComponent<FlurryAnalyticsListener>();
         GameObject factory = new GameObject("InventoryFactory");
-        Set(factory.AddComponent<InventoryFactory>(), "ThingPrefabs", LevelScene.ItemPrefabs);
+        LevelScene.Set(factory.AddComponent<InventoryFactory>(), "ThingPrefabs", LevelScene.ItemPrefabs);
     }
 
     // ----- UI_Manager's children -----
@@ -129,7 +127,7 @@ public static class BootScene
     private static void BuildDialog(Transform panels)
     {
         UI_DialogPanel dialog = Panel<UI_DialogPanel>(panels, "DialogPanel");
-        Set(dialog, "_backgroundMusic", Assets.Typing);
+        LevelScene.Set(dialog, "_backgroundMusic", Assets.Typing);
         Text(Anchor(dialog.transform, "LL"), "BottomTextMesh", "", 9f, 1.5f);
         Transform mc = Anchor(dialog.transform, "MC");
         Backdrop(Child(mc, "Background"), "Background", "background_black", 0.75f);
@@ -195,7 +193,7 @@ public static class BootScene
         tk2dSpriteAnimator animator = boxMan.gameObject.AddComponent<tk2dSpriteAnimator>();
         animator.Library.clips.Add(new tk2dSpriteAnimationClip("anon_idle", 8f, tk2dSpriteAnimationClip.WrapMode.Loop, "anon_idle"));
         animator.Library.clips.Add(new tk2dSpriteAnimationClip("anon_run", 8f, tk2dSpriteAnimationClip.WrapMode.Loop, "anon_run"));
-        Set(congratulation, "spriteAnimator", animator);
+        LevelScene.Set(congratulation, "spriteAnimator", animator);
         Text(congratulation.transform, "TextMesh", "", 0f, -4f, 0f);
     }
 
@@ -244,14 +242,14 @@ public static class BootScene
         Transform ll = Anchor(menu.transform, "LL");
         // The settings group slides its buttons out upwards, delta apart; they start on it.
         UI_ToggleButtonGroup settings = Button<UI_ToggleButtonGroup>(ll, "ButtonSettings", "but_settings", 2.5f, 2.5f);
-        Set(settings, "_buttons", new UI_HighlightButton[]
+        LevelScene.Set(settings, "_buttons", new UI_HighlightButton[]
         {
             Button<UI_ToggleButton>(ll, "ButtonLanguage", "but_language_rus", 2.5f, 2.5f),
             Button<UI_ToggleButton>(ll, "ButtonMusic", "but_music", 2.5f, 2.5f),
             Button<UI_ToggleButton>(ll, "ButtonSound", "but_sound", 2.5f, 2.5f),
             Button<UI_ToggleButton>(ll, "ButtonCredits", "but_credits", 2.5f, 2.5f)
         });
-        Set(settings, "delta", new Vector3(0f, 3.5f, 0f));
+        LevelScene.Set(settings, "delta", new Vector3(0f, 3.5f, 0f));
         // Clear of the settings column.
         Button<UI_ToggleButton>(ll, "ButtonDebugDeletePrefs", "but_debug", 6.5f, 17.5f);
         Button<UI_ToggleButton>(ll, "ButtonDebugGetAll", "but_debug", 10f, 17.5f);
@@ -397,21 +395,6 @@ public static class BootScene
         animation.AddClip(clip, true);
         animation.playAutomatically = playAutomatically;
         go.AddComponent<UI_Animation>();
-    }
-
-    /// <summary>Sets an inspector field (public or [SerializeField], on the type or a base type).</summary>
-    internal static void Set(object target, string field, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null)
-            {
-                info.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 }
 
