@@ -84,11 +84,6 @@ namespace UnityEngine
                 && point.z >= lo.z && point.z <= hi.z;
         }
 
-        internal void Encapsulate(Vector3 point)
-        {
-            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-        }
-
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents);
@@ -109,11 +104,6 @@ namespace UnityEngine
         public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
 
         internal Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-
-        internal Vector3 GetPoint(float distance)
-        {
-            return m_Origin + m_Direction * distance;
-        }
 
         public override string ToString()
         {

@@ -213,7 +213,6 @@ namespace UnityEngine
         {
             Time.BeginFrame();
             Input.BeginFrame();
-            if (pendingActivation.Count > 0 && building == 0) Build(() => { });
 
             foreach (MonoBehaviour mb in Running())
                 if (!mb.started && !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy) StartBehaviour(mb);

@@ -31,11 +31,5 @@ namespace UnityEngine
             }
             return System.Array.IndexOf(Names, layerName);
         }
-
-        // Unnamed or out-of-range layers give "".
-        internal static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < Names.Length ? Names[layer] : "";
-        }
     }
 }

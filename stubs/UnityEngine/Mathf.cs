@@ -6,7 +6,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float Rad2Deg = 57.29578f;
-        internal const float Deg2Rad = 0.017453292f;
 
         public static float Abs(float f)
         {

@@ -30,11 +30,6 @@ namespace UnityEngine
             return found;
         }
 
-        internal static bool Has(MonoBehaviour mb, string name)
-        {
-            return Find(mb.GetType(), name) != null;
-        }
-
         internal static void Send(MonoBehaviour mb, string name, object arg)
         {
             Invoke(mb, name, arg, false);
