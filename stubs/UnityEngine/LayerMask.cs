@@ -6,7 +6,7 @@ namespace UnityEngine
         private static readonly string[] Names = new string[]
         {
             "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
-            "Ground", "Player", "IgnorePlayerCollision", "OnlyGround", "2dvls",
+            "Player", "Ground", "IgnorePlayerCollision", "OnlyGround", "2dvls",
         };
 
         internal int value;
