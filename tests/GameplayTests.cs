@@ -4,45 +4,16 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using GameAction = global::Action;
+using static Arrange;
 
 /// <summary>G1, G2, U19's HUD controls and G22 played in the host's scene 2 through the HUD, and the
 /// rules they rest on: BaseTrigger's masks and counting, the player's facing flip.</summary>
 public class GameplayTests
 {
-    private const string Hud = "UI_Manager/HUD/";
-    private const string Left = Hud + "AnchorLL/ButtonLeft", Right = Hud + "AnchorLL/ButtonRight";
-    private const string A = Hud + "AnchorLR/ButtonA", B = Hud + "AnchorLR/ButtonB";
-    private const string Slot = Hud + "AnchorLC/Inventory/InventoryButton";
-    /// <summary>The player's centre standing on the level's ground (top at y 0, player 1.6 high).</summary>
-    private const float StandY = 0.8f;
-
-    /// <summary>A fresh game whose progress says level 2, run through the logo until StartLevel.</summary>
-    private static PlayerControl StartLevel2()
-    {
-        TestGame.Fresh(file => File.WriteAllText(file, "currentLevel\t2\n"));
-        TestGame.Run(14f);
-        return LevelLogic.instance.player;
-    }
-
-    /// <summary>A trigger box of type T for the player, laid out as the host's level lays its own.</summary>
-    private static T Trigger<T>(string name, float x, float width) where T : BaseTrigger
-    {
-        GameObject go = new GameObject(name);
-        go.transform.position = new Vector3(x, 1.5f, 0f);
-        go.layer = LayerMask.NameToLayer("Ignore Raycast");
-        go.AddComponent<tk2dSprite>();
-        T trigger = go.AddComponent<T>();
-        BoxCollider2D box = go.GetComponent<BoxCollider2D>() ?? go.AddComponent<BoxCollider2D>();
-        box.size = new Vector2(width, 3f);
-        box.isTrigger = true;
-        LevelScene.Set(trigger, "_tagMask", new BaseTrigger.Tags { tags = new List<string> { "Player" } });
-        return trigger;
-    }
-
     [Fact]
     public void G1_LevelStartSpawnsThePlayerAtTheSpawnPointWithHudAndInventory()
     {
-        PlayerControl player = StartLevel2();
+        PlayerControl player = StartLevel(2);
 
         Assert.Equal(2, Application.loadedLevel);
         Assert.Equal(LevelLogic.instance.playerSpawnPoint.position.x, player.transform.position.x, 2);
@@ -69,7 +40,7 @@ public class GameplayTests
     [Fact]
     public void G2_RightWalksAlongTheGroundAndBJumpsOffItAndLandsAgain()
     {
-        PlayerControl player = StartLevel2();
+        PlayerControl player = StartLevel(2);
         Transform p = player.transform;
         float x0 = p.position.x;
 
@@ -100,7 +71,7 @@ public class GameplayTests
     [Fact]
     public void U19_HudLeftMovesAPicksUpAndInventorySlotsShowAndSelectItems()
     {
-        PlayerControl player = StartLevel2();
+        PlayerControl player = StartLevel(2);
         float x0 = player.transform.position.x;
         TestGame.Do("hold " + Left + " 0.5");
         Assert.True(player.transform.position.x < x0 - 1.5f);
@@ -125,7 +96,7 @@ public class GameplayTests
     [Fact]
     public void G22_PlayerKilledByADeathTriggerStandsAgainAtTheLastCheckpoint()
     {
-        PlayerControl player = StartLevel2();
+        PlayerControl player = StartLevel(2);
         Engine.Build(() =>
         {
             CheckPoint checkPoint = Trigger<CheckPoint>("CheckPoint", 4f, 1f);
@@ -252,7 +223,7 @@ public class GameplayTests
     [Fact]
     public void PlayerFacesTheWayItRunsAndARevertFlipsBackToTheSavedFacing()
     {
-        PlayerControl player = StartLevel2();
+        PlayerControl player = StartLevel(2);
         Transform p = player.transform;
         Transform jetpack = player.Inventory[0].transform.Find("OnPlayer");
         Assert.False(player.facingRight);
