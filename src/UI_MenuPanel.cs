@@ -178,6 +178,8 @@ public class UI_MenuPanel : BasePanel
 	{
 		// Player data is cleared before GetAll, so the unlock starts from an empty state.
 		PlayerData.instance.ClearData();
+		// GetAll restarts the UI itself, so the new player's start that ClearData began is dropped.
+		UI_Manager.instance.StopAllCoroutines();
 		PlayerData.instance.GetAll();
 	}
 

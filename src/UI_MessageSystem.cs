@@ -63,7 +63,11 @@ public class UI_MessageSystem : MonoBehaviour
 
     private void OnStoneCountChange()
     {
-        ShowStoneCountAtLevel();
+        // Debug get all changes the count on the menu, where no level is loaded to count it at.
+        if (LevelLogic.instance != null)
+        {
+            ShowStoneCountAtLevel();
+        }
     }
     
     private void OnInsertedStoneCountChange()

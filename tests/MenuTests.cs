@@ -213,10 +213,29 @@ public class MenuTests
         TestGame.Do("tap " + Menu + "/AnchorLL/ButtonDebugHUD");
         Assert.False(At(Hud + "/AnchorUR/textMeshFPS").gameObject.activeSelf);
 
-        // Get all clears, then sets the stones; it stops at the stone counter, which needs a level.
-        TestGame.Do("tap " + Menu + "/AnchorLL/ButtonDebugGetAll");
+        // Get all clears, then unlocks all but the last two scenes with all nine stones found.
+        StringWriter log = new StringWriter();
+        TextWriter stdout = System.Console.Out;
+        System.Console.SetOut(log);
+        try
+        {
+            TestGame.Do("tap " + Menu + "/AnchorLL/ButtonDebugGetAll");
+        }
+        finally
+        {
+            System.Console.SetOut(stdout);
+        }
+        Assert.DoesNotContain("Exception", log.ToString());
+        Assert.Contains("LevelCompleted\t7", Prefs());
         Assert.Contains("stoneCount\t9", Prefs());
         Assert.Contains("StoneFound\tTrue|True|True|True|True|True|True|True|True", Prefs());
+
+        // The logo, then the menu again, whose level select now reaches scene 7.
+        TestGame.Do("wait 14");
+        Assert.True(Active(Menu));
+        TestGame.Do("tap " + Menu + "/AnchorLC/ButtonPlay", "wait 2");
+        Assert.Equal(7, LevelSelect.Levels[LevelSelect.SelectedLevel].LevelId);
+        TestGame.Do("tap " + Select + "/AnchorLL/ButtonExit", "wait 2");
 
         TestGame.Do("tap " + Menu + "/AnchorLL/ButtonDebugDeletePrefs");
         Assert.Equal("LevelCompleted\t1", Prefs().Trim());
