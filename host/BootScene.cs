@@ -133,8 +133,8 @@ public static class BootScene
         Backdrop(Child(mc, "Background"), "Background", "background_black", 0.75f);
         Text(mc, "CenterTextMesh", "", 0f, 0f);
         Transform lr = Anchor(dialog.transform, "LR");
-        DialogButton(lr, "ButtonSkip", "Skip", -5f, 5.5f);
-        DialogButton(lr, "ButtonNext", "Next", -5f, 2.5f);
+        DialogButton(lr, "ButtonSkip", "UI_BUTTON_SKIP", -5f, 5.5f);
+        DialogButton(lr, "ButtonNext", "UI_BUTTON_NEXT", -5f, 2.5f);
     }
 
     private static void BuildLogo(Transform panels)
@@ -142,7 +142,7 @@ public static class BootScene
         Transform logo = Panel<UI_LogoPanel>(panels, "LogoPanel").transform;
         Sprite(logo, "Logo", "logo", 0f, 1f, 12f, 6f);
         Sprite(logo, "HeadphonesSprite", "headphones", 0f, 2f, 4f, 4f, 0f);
-        Text(logo, "Text", "Best played with headphones", 0f, -3f, 0f);
+        Caption(logo, "Text", "UI_LOGO_HEADPHONES", 0f, -3f, 0f);
     }
 
     private static void BuildComplete(Transform panels)
@@ -150,11 +150,11 @@ public static class BootScene
         UI_CompletePanel complete = Panel<UI_CompletePanel>(panels, "CompletePanel");
         complete.clip = Assets.EndingMusic;
         Backdrop(complete.transform, "Background", "background_black", 1f);
-        Text(complete.transform, "Text", "The end", 0f, 2f);
+        Caption(complete.transform, "Text", "UI_COMPLETE_PANEL_TEXT", 0f, 2f);
         Transform mr = Anchor(Child(complete.transform, "Statistics"), "MR");
         Text(mr, "TimeValue", "", -5f, 1.5f);
         Text(mr, "DeathValue", "", -5f, -1.5f);
-        DialogButton(complete.transform, "ButtonNext", "Next", 10f, -7.5f);
+        DialogButton(complete.transform, "ButtonNext", "UI_BUTTON_NEXT", 10f, -7.5f);
     }
 
     private static void BuildIntro(Transform panels)
@@ -168,7 +168,7 @@ public static class BootScene
         AudioSource logoSound = Sprite(mc, "Logo", "logo", 0f, 4f, 12f, 6f).gameObject.AddComponent<AudioSource>();
         logoSound.clip = Assets.LogoSound;
         Text(mc, "CenterTextMesh", "", 0f, 0f);
-        DialogButton(mc, "ButtonNext", "Next", 10f, -7.5f);
+        DialogButton(mc, "ButtonNext", "UI_BUTTON_NEXT", 10f, -7.5f);
         Text(Anchor(intro.transform, "LL"), "BottomTextMesh", "", 9f, 1.5f);
     }
 
@@ -203,7 +203,7 @@ public static class BootScene
         select.clip = Assets.MenuMusic;
         Button<UI_HighlightButton>(Anchor(select.transform, "ML"), "ButtonLeft", "arrow_left", 2.5f, 0f);
         Button<UI_HighlightButton>(Anchor(select.transform, "MR"), "ButtonRight", "arrow_right", -2.5f, 0f);
-        DialogButton(Anchor(select.transform, "LC"), "ButtonPlay", "Play", 0f, 2.5f);
+        DialogButton(Anchor(select.transform, "LC"), "ButtonPlay", "UI_BUTTON_PLAY", 0f, 2.5f);
         Button<UI_ToggleButton>(Anchor(select.transform, "LL"), "ButtonExit", "icon_exit", 2.5f, 2.5f);
         Transform mc = Anchor(select.transform, "MC");
         Label(mc, "LevelTitle", "", 0f, 7.5f);
@@ -223,7 +223,7 @@ public static class BootScene
         Transform mc = Anchor(Panel<UI_EpisodePanel>(panels, "EpisodePanel").transform, "MC");
         Backdrop(Child(mc, "Background"), "Sprite", "level1", 1f);
         Label(mc, "TitleText", "", 0f, 7f);
-        Label(mc, "CenterText", "Loading", 0f, -7f);
+        Caption(mc, "CenterText", "UI_EPISODE_PANEL_LOADING", 0f, -7f);
     }
 
     private static void BuildCredits(Transform panels)
@@ -254,7 +254,7 @@ public static class BootScene
         Button<UI_ToggleButton>(ll, "ButtonDebugDeletePrefs", "but_debug", 6.5f, 17.5f);
         Button<UI_ToggleButton>(ll, "ButtonDebugGetAll", "but_debug", 10f, 17.5f);
         Button<UI_ToggleButton>(ll, "ButtonDebugHUD", "but_debug", 13.5f, 17.5f);
-        DialogButton(Anchor(menu.transform, "LC"), "ButtonPlay", "Play", 0f, 2.5f);
+        DialogButton(Anchor(menu.transform, "LC"), "ButtonPlay", "UI_BUTTON_PLAY", 0f, 2.5f);
         Transform background = Child(Anchor(menu.transform, "MC"), "Background");
         Backdrop(background, "Background", "menu_background", 1f);
         Backdrop(background, "BlackSprite", "background_black", 0f).transform.localPosition = new Vector3(0f, 0f, 0.5f);
@@ -265,7 +265,7 @@ public static class BootScene
         Transform mc = Anchor(Panel<UI_EasterEggsPanel>(panels, "EasterEggsPanel").transform, "MC");
         Backdrop(mc, "Background", "background_black", 0.75f);
         Sprite(mc, "Sprite", "easter_egg", 0f, 2f, 6f, 6f);
-        DialogButton(mc, "ButtonNext", "Next", 0f, -7f);
+        DialogButton(mc, "ButtonNext", "UI_BUTTON_NEXT", 0f, -7f);
     }
 
     private static void BuildPause(Transform panels)
@@ -280,13 +280,13 @@ public static class BootScene
         // activates and enables a group when it shows it.
         Component[] controls =
         {
-            DialogButton(Anchor(t, "LC"), "ButtonPlay", "Resume", 0f, 2.5f),
+            DialogButton(Anchor(t, "LC"), "ButtonPlay", "UI_BUTTON_RESUME", 0f, 2.5f),
             Button<UI_HighlightButton>(Anchor(t, "LL"), "ButtonExit", "icon_exit", 2.5f, 2.5f),
-            DialogButton(Anchor(t, "LR"), "ButtonExit", "Exit", -5f, 2.5f),
-            DialogButton(t.Find("AnchorLL"), "ButtonCancel", "Cancel", 6f, 2.5f),
-            Label(mc, "Text", "Exit to the main menu?", 0f, 0f),
+            DialogButton(Anchor(t, "LR"), "ButtonExit", "UI_BUTTON_EXIT", -5f, 2.5f),
+            DialogButton(t.Find("AnchorLL"), "ButtonCancel", "UI_BUTTON_CANCEL", 6f, 2.5f),
+            Caption(mc, "Text", "UI_PAUSE_PANEL_EXIT_QUESTION", 0f, 0f),
             Label(Anchor(t, "UC"), "TitleText", "", 0f, -2f),
-            Label(t.Find("AnchorUC"), "PauseText", "Pause", 0f, -4f)
+            Caption(t.Find("AnchorUC"), "PauseText", "UI_PAUSE_PANEL_TITLE", 0f, -4f)
         };
         foreach (Component control in controls)
         {
@@ -304,9 +304,9 @@ public static class BootScene
         exit.clip = Assets.MenuMusic;
         Transform mc = Anchor(exit.transform, "MC");
         Backdrop(Child(mc, "Background"), "Background", "menu_background", 1f);
-        Label(mc, "Text", "Quit the game?", 0f, 2f);
-        DialogButton(Anchor(exit.transform, "LR"), "ButtonExit", "Exit", -5f, 2.5f);
-        DialogButton(Anchor(exit.transform, "LL"), "ButtonCancel", "Cancel", 5f, 2.5f);
+        Caption(mc, "Text", "UI_EXIT_CONFIRM_QUESTION", 0f, 2f);
+        DialogButton(Anchor(exit.transform, "LR"), "ButtonExit", "UI_BUTTON_EXIT", -5f, 2.5f);
+        DialogButton(Anchor(exit.transform, "LL"), "ButtonCancel", "UI_BUTTON_CANCEL", 5f, 2.5f);
     }
 
     // ----- helpers -----
@@ -361,12 +361,21 @@ public static class BootScene
         return mesh;
     }
 
-    /// <summary>A text in words of the current language: its localizer picks the language's font
-    /// and scale again on each language switch.</summary>
+    /// <summary>A text its panel fills in words of the current language: its localizer picks the
+    /// language's font and scale again on each language switch.</summary>
     private static tk2dTextMesh Label(Transform parent, string name, string text, float x, float y)
     {
         tk2dTextMesh mesh = Text(parent, name, text, x, y);
         mesh.gameObject.AddComponent<LocalizedTk2dTextMeshFontOnly>();
+        return mesh;
+    }
+
+    /// <summary>A fixed text: its localizer also reads its words under key from the language's table,
+    /// when it wakes, on each enable and on each language switch.</summary>
+    private static tk2dTextMesh Caption(Transform parent, string name, string key, float x, float y, float alpha = 1f)
+    {
+        tk2dTextMesh mesh = Text(parent, name, "", x, y, alpha);
+        mesh.gameObject.AddComponent<LocalizedTk2dTextMesh>().keyValue = key;
         return mesh;
     }
 
@@ -380,10 +389,11 @@ public static class BootScene
         return sprite.gameObject.AddComponent<T>();
     }
 
-    private static UI_DialogButton DialogButton(Transform parent, string name, string label, float x, float y)
+    /// <summary>A dialog button whose Text shows the words under key.</summary>
+    private static UI_DialogButton DialogButton(Transform parent, string name, string key, float x, float y)
     {
         UI_DialogButton button = Button<UI_DialogButton>(parent, name, "but_off", x, y, 7f, 2.5f);
-        Label(button.transform, "Text", label, 0f, 0f);
+        Caption(button.transform, "Text", key, 0f, 0f);
         return button;
     }
 

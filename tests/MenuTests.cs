@@ -123,6 +123,7 @@ public class MenuTests
         tk2dTextMesh label = At(Menu + "/AnchorLC/ButtonPlay/Text").GetComponent<tk2dTextMesh>();
         Vector3 scale = label.scale;
         Assert.Equal("visitor data", label.font.name);
+        Assert.Equal("Play", label.text);
 
         OpenSettings();
         TestGame.Do("tap " + Menu + "/AnchorLL/ButtonLanguage");
@@ -132,9 +133,12 @@ public class MenuTests
         Assert.Equal("but_language_de", SpriteName(Menu + "/AnchorLL/ButtonLanguage"));
         Assert.Equal("uni_05 data", label.font.name);
         Assert.Equal(scale * 0.8f, label.scale);
+        Assert.Equal("[DE] Play", label.text);
 
+        // A hidden panel's fixed labels read the new table when it opens.
         TestGame.Do("tap " + Menu + "/AnchorLC/ButtonPlay", "wait 2");
         Assert.Equal("[DE] Episode 2 - [DE] Level 2", Text(Select + "/AnchorMC/LevelTitle"));
+        Assert.Equal("[DE] Play", Text(Select + "/AnchorLC/ButtonPlay/Text"));
     }
 
     [Fact]
