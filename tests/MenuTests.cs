@@ -3,9 +3,11 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Arrange;
 
 /// <summary>U2-U11: the menus and their navigation, driven through the boot scene as a player
-/// drives them (taps, Escape, drags), then the rules they rest on.</summary>
+/// drives them (taps, Escape, drags), then the rules they rest on, among them how a level's words
+/// follow the language.</summary>
 public class MenuTests
 {
     private const string Menu = "UI_Manager/Panels/MenuPanel";
@@ -362,6 +364,40 @@ public class MenuTests
         }
         Assert.Equal(new[] { LanguageCode.RU, LanguageCode.EN, LanguageCode.DE, LanguageCode.FR, LanguageCode.IT, LanguageCode.ES }, seen);
         Assert.Equal("but_language_es", SpriteName(Menu + "/AnchorLL/ButtonLanguage"));
+    }
+
+    [Fact]
+    public void LevelWordsFollowALanguageSwitchTheSpriteAtOnceTheOthersOnTheirNextEnable()
+    {
+        StartLevel(2, "LanguageCode\t1\n");
+        // A localized sprite's table value names its sprite.
+        tk2dSpriteCollectionData.Register("Level 2", "[DE] Level 2");
+        GameObject words = null;
+        Engine.Build(() =>
+        {
+            words = Node("Words", 5f, 5f);
+            Child<LocalizedTk2dSprite>(words.transform, "Sprite").keyValue = "LVL2_NAME";
+            Child<LocalizedTextMesh>(words.transform, "TextMesh").keyValue = "LVL2_NAME";
+            Child<LocalizedMessageTrigger>(words.transform, "MessageTrigger").keyValue = "LVL2_NAME";
+            Child<LocalizedMessageAction>(words.transform, "MessageAction").keyValue = "LVL2_NAME";
+            Child<LocalizedInventoryThing>(words.transform, "InventoryThing").keyValue = "LVL2_NAME";
+        });
+        System.Func<string[]> read = () => new[]
+        {
+            words.transform.GetComponentInChildren<tk2dSprite>().CurrentSprite.name,
+            words.transform.GetComponentInChildren<TextMesh>().text,
+            words.transform.GetComponentInChildren<MessageTrigger>().MessageString,
+            words.transform.GetComponentInChildren<MessageAction>().MessageString,
+            words.transform.GetComponentInChildren<InventoryThing>().pickupMessage
+        };
+        Assert.All(read(), w => Assert.Equal("Level 2", w));
+
+        // The menu's language button sets this; only the sprite is a LocalizedAsset.
+        PlayerData.instance.languageCode = (int)LanguageCode.DE;
+        Assert.Equal(new[] { "[DE] Level 2", "Level 2", "Level 2", "Level 2", "Level 2" }, read());
+        words.SetActive(false);
+        words.SetActive(true);
+        Assert.All(read(), w => Assert.Equal("[DE] Level 2", w));
     }
 
     [Fact]
