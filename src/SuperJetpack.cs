@@ -67,7 +67,7 @@ public class SuperJetpack : Jetpack
             return;
         }
 
-        buttonBClicked = UI_Manager.instance.uiHUD.ButtonBClicked();
+        buttonBClicked |= UI_Manager.instance.uiHUD.ButtonBClicked();
     }
 
     public override void process(PlayerControl player)

@@ -78,6 +78,115 @@ public class ItemTests
         Assert.True(p.position.x - x > swim + 0.15f);
     }
 
+    [Fact]
+    public void G4_ItemsArePickedUpByAOrOnTouchPlacedInTheirSlotsSelectedDroppedAndRemoved()
+    {
+        PlayerControl player = StartLevel(2);
+        InventoryThing[] inventory = player.Inventory;
+        InventoryThing jetpack = inventory[0], card = null, super = null, box = null;
+        Engine.Build(() =>
+        {
+            card = Thing(InventoryType.BlueCard, 0f);
+            super = Thing(InventoryType.SuperJetPack, 3f);
+            super.autoСollect = true;
+        });
+        TestGame.Run(0.1f);
+        // A picks up the card under the player; cards fill the inventory from the right.
+        TestGame.Do("tap " + A);
+        Assert.Same(card, player.Inventory[4]);
+        Assert.False(card.gameObject.activeSelf);
+        Assert.Equal("item_card_blue", HostGame.Find(Slot + "5/Icon").GetComponent<tk2dSprite>().CurrentSprite.name);
+        // The super jetpack is collected by walking into it and replaces the jetpack in slot 0.
+        TestGame.Do("hold " + Right + " 1");
+        Assert.Same(super, player.Inventory[0]);
+        Assert.Same(super, player.relatedItem);
+        Assert.False(jetpack.gameObject.activeSelf);
+        Assert.Null(player.Inventory[1]);
+        // Its slot takes it off the back and puts it on again.
+        Transform back = player.transform.Find("AnimatedSprite/jetpack");
+        TestGame.Do("tap " + Slot + "1");
+        Assert.Null(player.relatedItem);
+        Assert.False(back.gameObject.activeSelf);
+        TestGame.Do("tap " + Slot + "1");
+        Assert.Same(super, player.relatedItem);
+        Assert.True(back.gameObject.activeSelf);
+
+        // A box is picked up, dropped by its slot where the player stands, and picked up again.
+        float x = player.transform.position.x;
+        Engine.Build(() => box = Thing(InventoryType.FixedBox, x + 0.8f));
+        TestGame.Run(0.1f);
+        TestGame.Do("tap " + A);
+        Assert.Same(box, player.Inventory[1]);
+        Assert.False(box.gameObject.activeSelf);
+        TestGame.Do("tap " + Slot + "2");
+        TestGame.Run(0.5f);
+        Assert.Null(player.Inventory[1]);
+        Assert.True(box.gameObject.activeSelf);
+        Assert.Null(box.transform.parent);
+        Assert.Equal(x, box.transform.position.x, 1);
+        Assert.Equal(0.5f, box.transform.position.y, 1);
+        TestGame.Do("tap " + A);
+        Assert.Same(box, player.Inventory[1]);
+
+        // A RemoveInventoryThing action takes the super jetpack away for good; the box moves up to slot 0,
+        // the card stays at the right end.
+        Engine.Build(() =>
+        {
+            EventTrigger trigger = Trigger<EventTrigger>("Remove", x + 2f, 1f);
+            RemoveInventoryThing remove = Set(trigger.gameObject.AddComponent<RemoveInventoryThing>(), "_type", InventoryType.SuperJetPack);
+            Action(trigger, Arrange.Call(remove, "Do"));
+        });
+        TestGame.Do("hold " + Right + " 0.5");
+        Assert.Equal(new[] { box, null, null, null, card }, player.Inventory);
+        Assert.False(super.gameObject.activeSelf);
+        Assert.Null(player.relatedItem);
+        Assert.False(back.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void G5_TheJetpackSlowsTheFallWhileBIsHeld()
+    {
+        PlayerControl player = StartLevel(2);
+        // B jumps and, held on the way down, the jetpack brakes the fall to a hover.
+        TestGame.Do("hold " + B + " 0.9");
+        Assert.False(player.IsGrounded);
+        Assert.InRange(player.yVelocity, -2.5f, -0.2f);
+        Assert.True(player.Inventory[0].transform.Find("JetPackParticles").GetComponent<ParticleSystem>().enableEmission);
+        TestGame.Run(1f);
+        Assert.True(player.IsGrounded);
+    }
+
+    [Fact]
+    public void G6_TheSuperJetpackBoostsAirTapsAtEveryFramePhaseUpToMaxJumpCountUntilLanding()
+    {
+        PlayerControl player = StartLevel(5);
+        int max = Assert.IsType<SuperJetpack>(player.relatedItem).MaxJumpCount;
+        for (int phase = 0; phase < 6; phase++)
+        {
+            TestGame.Do("tap " + B);
+            TestGame.Run(0.1f + phase / 60f);
+            // The ground jump's count is reset while the feet still touch, so the first air tap
+            // counts 1 and each further one, up to MaxJumpCount, boosts.
+            for (int tap = 1; tap <= (phase == 0 ? max + 1 : 2); tap++)
+            {
+                float before = player.yVelocity;
+                TestGame.Do("tap " + B);
+                TestGame.Run(0.05f);
+                Assert.True((player.yVelocity > before + 5f) == (tap > 1 && tap <= max), "phase " + phase + ", tap " + tap);
+                TestGame.Run(0.25f);
+            }
+            // Landing starts the count again.
+            for (int i = 0; i < 100 && !player.IsGrounded; i++) TestGame.Run(0.1f);
+            TestGame.Run(0.1f);
+        }
+    }
+
+    /// <summary>An item of the host's InventoryFactory lying on the ground at x.</summary>
+    private static InventoryThing Thing(InventoryType type, float x)
+    {
+        return InventoryFactory.instance.InstantiateThing(type, new Vector3(x, 0.5f, 0f));
+    }
+
     /// <summary>The highest the transform gets over the next seconds.</summary>
     private static float Peak(float seconds, Transform t)
     {
