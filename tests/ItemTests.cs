@@ -181,6 +181,126 @@ public class ItemTests
         }
     }
 
+    [Fact]
+    public void G7_TheDrillBreaksADrillCrackAStepCrackCrumblesUnderfootABulletCrackFallsToTurretHits()
+    {
+        PlayerControl player = StartLevel(2);
+        Transform p = player.transform;
+        DrillCrack step = null, drill = null;
+        BulletCrack wall = null;
+        Engine.Build(() =>
+        {
+            Thing(InventoryType.Drill, 0f);
+            step = Crack<StepCrack>(3f);
+            drill = Crack<DrillCrack>(7f);
+        });
+        TestGame.Run(0.1f);
+        TestGame.Do("tap " + A);
+        Assert.IsType<Drill>(player.relatedItem);
+        tk2dSprite sprite = step.transform.Find("Sprite").GetComponent<tk2dSprite>();
+        Assert.Equal("block_beton_0", sprite.CurrentSprite.name);
+
+        // Onto the step crack: it crumbles under the player, who drops to the ground.
+        TestGame.Do("tap " + B, "hold " + Right + " 0.4");
+        TestGame.Run(1.5f);
+        Assert.False(sprite.renderer.enabled);
+        Assert.Equal(StandY, p.position.y, 1);
+
+        // Onto the drill crack: drilling breaks it and the player drops to the ground.
+        TestGame.Do("hold " + Right + " 0.5", "tap " + B, "hold " + Right + " 0.4");
+        TestGame.Run(0.3f);
+        Assert.Equal(1f + StandY, p.position.y, 1);
+        TestGame.Do("hold " + A + " 0.3");
+        TestGame.Run(0.5f);
+        Assert.False(drill.collider2D.enabled);
+        Assert.Equal(StandY, p.position.y, 1);
+
+        // Back in a turret: B fires at a bullet crack until its life of hits is spent and it falls.
+        Engine.Build(() => wall = Wall(Turret(p.position.x - 3f).transform.position.x + 8f));
+        TestGame.Do("hold " + Left + " 0.6", "tap " + A);
+        Assert.False(player.transform.Find("AnimatedSprite").renderer.enabled);
+        TestGame.Do("hold " + B + " 0.5");
+        Assert.True(wall.collider2D.enabled);
+        TestGame.Do("hold " + B + " 0.5");
+        TestGame.Run(1f);
+        Assert.False(wall.collider2D.enabled);
+        Assert.False(wall.transform.Find("Sprite").renderer.enabled);
+    }
+
+    /// <summary>A turret at x facing right, entered from its trigger with A and fired with B; its
+    /// bullets wait inactive under Turret/Bullets.</summary>
+    private static Turret Turret(float x)
+    {
+        GameObject go = Node("Turret", x, 1.5f);
+        go.AddComponent<AudioSource>();
+        Child(go.transform, "AnimatedSprite");
+        Transform body = Child(go.transform, "turret").transform;
+        body.localScale = new Vector3(-1f, 1f, 1f);
+        Child<tk2dSprite>(body, "TurretSprite");
+        Child<ParticleSystem>(body, "ShellParticles");
+        Child<tk2dSprite>(body, "DuloSprite");
+        Child(body, "BulletSpawnPoint", -1.5f, 0f);
+        Child<tk2dSprite>(body, "FireSprite").gameObject.AddComponent<tk2dSpriteAnimator>();
+        Turret turret = go.AddComponent<Turret>();
+        Box(go, 2f, 3f, true);
+        Tags(turret, "Player");
+        Transform bullets = Child(go.transform, "Bullets").transform;
+        turret.bulletsArray = new TurretBullet[3];
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject bullet = Child(bullets, "Bullet" + i);
+            bullet.AddComponent<Rigidbody2D>();
+            Box(bullet, 0.3f, 0.1f, false);
+            bullet.AddComponent<tk2dSprite>();
+            Child<tk2dSpriteAnimator>(bullet.transform, "HitAnimation").gameObject.SetActive(false);
+            turret.bulletsArray[i] = bullet.AddComponent<TurretBullet>();
+            bullet.SetActive(false);
+        }
+        return turret;
+    }
+
+    /// <summary>A bullet crack 1 wide and 3 high on the ground at x, with its life of 3 hits.</summary>
+    private static BulletCrack Wall(float x)
+    {
+        GameObject go = Node("BulletCrack", x, 1.5f);
+        go.tag = "BulletCrack";
+        go.layer = LayerMask.NameToLayer("Ground");
+        go.AddComponent<AudioSource>();
+        Child<tk2dSprite>(go.transform, "Sprite");
+        Box(go, 1f, 3f, false);
+        BulletCrack crack = go.AddComponent<BulletCrack>();
+        Set(crack, "crackClips", new[] { new AudioClip("crack", 0.5f) });
+        Set(crack, "crackParticlesPrefab", Engine.NewAsset("CrackParticles").AddComponent<ParticleSystem>());
+        return crack;
+    }
+
+    /// <summary>A crack block 2 wide and 1 high on the ground at x; a StepCrack's solid part is its
+    /// Collider child, the root a trigger over it that feels the player's step.</summary>
+    private static T Crack<T>(float x) where T : DrillCrack
+    {
+        GameObject go = Node(typeof(T).Name, x, 0.5f);
+        go.AddComponent<AudioSource>();
+        Child<tk2dSprite>(go.transform, "Sprite");
+        if (typeof(T) == typeof(StepCrack))
+        {
+            go.layer = LayerMask.NameToLayer("Ignore Raycast");
+            Box(go, 2f, 1.4f, true);
+            Box(Child(go.transform, "Collider"), 2f, 1f, false).gameObject.layer = LayerMask.NameToLayer("Ground");
+        }
+        else
+        {
+            go.tag = "DrillCrack";
+            go.layer = LayerMask.NameToLayer("Ground");
+            Box(go, 2f, 1f, false);
+        }
+        T crack = go.AddComponent<T>();
+        Set(crack, "crackClips", new[] { new AudioClip("crack", 0.5f) });
+        Set(crack, "crackParticlesUp", Child(go.transform, "Up"));
+        Set(crack, "crackParticlesDown", Child(go.transform, "Down"));
+        crack.transform.Find("Up").gameObject.SetActive(false);
+        return crack;
+    }
+
     /// <summary>An item of the host's InventoryFactory lying on the ground at x.</summary>
     private static InventoryThing Thing(InventoryType type, float x)
     {
