@@ -301,6 +301,100 @@ public class ItemTests
         return crack;
     }
 
+    [Fact]
+    public void G8_TheLampsLightFollowsThePlayerGoesOutAtDeathAndIsOnAgainAfterTheRevert()
+    {
+        PlayerControl player = StartLevel(2);
+        Transform p = player.transform;
+        InventoryThing lamp = null;
+        Engine.Build(() => lamp = Thing(InventoryType.Lamp, 0f));
+        TestGame.Run(0.1f);
+        TestGame.Do("tap " + A, "tap " + Slot + "2");
+        GameObject light = lamp.transform.Find("OnPlayer").gameObject;
+        Assert.True(light.activeInHierarchy);
+        // Its slot puts it out and lights it again.
+        TestGame.Do("tap " + Slot + "2");
+        Assert.False(light.activeInHierarchy);
+        TestGame.Do("tap " + Slot + "2");
+        Assert.True(light.activeInHierarchy);
+
+        Engine.Build(() => Checkpoint(4f));
+        TestGame.Do("hold " + Right + " 1");
+        Assert.Equal(p.position.x, light.transform.position.x, 0);
+        Engine.Build(() => Trigger<PlayerDeathTrigger>("Spikes", p.position.x + 2f, 1f));
+        TestGame.Do("hold " + Right + " 0.5");
+        Assert.Equal(PlayerControl.playerState.Death, player.state);
+        Assert.False(light.activeInHierarchy);
+        TestGame.Run(3.5f);
+        Assert.InRange(p.position.x, 3f, 5f);
+        Assert.True(light.activeInHierarchy);
+        Assert.Equal(p.position.x, light.transform.position.x, 0);
+    }
+
+    [Fact]
+    public void G9_APushedPhysicObjectAndATakenBoxAreBackInTheirCheckpointPlacesAfterADeath()
+    {
+        PlayerControl player = StartLevel(2);
+        InventoryThing box = null;
+        GameObject crate = null;
+        Engine.Build(() =>
+        {
+            Checkpoint(2f);
+            box = Thing(InventoryType.FixedBox, 4f);
+            crate = Node("Crate", 7f, 0.5f);
+            crate.AddComponent<Rigidbody2D>();
+            Box(crate, 1f, 1f, false);
+            crate.AddComponent<PhysicObject>();
+            Trigger<PlayerDeathTrigger>("Spikes", 13f, 1f);
+        });
+        TestGame.Do("hold " + Right + " 0.8", "tap " + A);
+        Assert.Same(box, player.Inventory[1]);
+        TestGame.Do("hold " + Right + " 2");
+        Assert.Equal(PlayerControl.playerState.Death, player.state);
+        Assert.True(crate.transform.position.x > 10f);
+
+        TestGame.Run(3.5f);
+        Assert.Null(player.Inventory[1]);
+        Assert.True(box.gameObject.activeSelf);
+        Assert.Null(box.transform.parent);
+        Assert.Equal(4f, box.transform.position.x, 1);
+        Assert.Equal(7f, crate.transform.position.x, 1);
+        // Both can be taken and pushed again.
+        TestGame.Do("hold " + Right + " 0.5", "tap " + A);
+        Assert.Same(box, player.Inventory[1]);
+    }
+
+    [Fact]
+    public void InventoryFillsLeftItemsFromTheFrontCardsFromTheBackPutsAJetpackFirstAndRefusesWhenFull()
+    {
+        PlayerControl player = StartLevel(2);
+        InventoryThing jetpack = player.Inventory[0];
+        InventoryThing[] things = null;
+        Engine.Build(() => things = new[]
+        {
+            Thing(InventoryType.BlueCard, 20f), Thing(InventoryType.Lamp, 20f), Thing(InventoryType.RedCard, 20f),
+            Thing(InventoryType.SuperJetPack, 20f), Thing(InventoryType.Drill, 20f), Thing(InventoryType.FixedBox, 20f)
+        });
+        InventoryThing blue = things[0], lamp = things[1], red = things[2], super = things[3], drill = things[4], box = things[5];
+        foreach (InventoryThing thing in new[] { blue, lamp, red }) Assert.True(player.AddThingToInventory(thing));
+        Assert.Equal(new[] { jetpack, lamp, null, red, blue }, player.Inventory);
+
+        // With no jetpack left in front, a new one takes the first free slot and is then swapped to the front.
+        player.HardRemoveThing(0);
+        Assert.Equal(new[] { lamp, null, null, red, blue }, player.Inventory);
+        Assert.True(player.AddThingToInventory(super));
+        Assert.True(player.AddThingToInventory(drill));
+        Assert.Equal(new[] { super, lamp, drill, red, blue }, player.Inventory);
+        Assert.False(player.AddThingToInventory(box));
+        Assert.True(box.canPickup);
+    }
+
+    /// <summary>A CheckPoint trigger at x with its animated light.</summary>
+    private static void Checkpoint(float x)
+    {
+        Child<tk2dSprite>(Trigger<CheckPoint>("CheckPoint", x, 1f).transform, "AnimatedSprite").gameObject.AddComponent<tk2dSpriteAnimator>();
+    }
+
     /// <summary>An item of the host's InventoryFactory lying on the ground at x.</summary>
     private static InventoryThing Thing(InventoryType type, float x)
     {
