@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using GameAction = global::Action;
@@ -9,15 +8,14 @@ using static Arrange;
 /// the super jetpack's jump count).</summary>
 public class ItemTests
 {
-    /// <summary>Water from x to x + width on the ground, as deep as height times level (0..1).</summary>
-    private static Water Pool(float x, float width, float height, float level)
+    /// <summary>A dry pool from x to x + width on the ground that floods to the given height.</summary>
+    private static Water Pool(float x, float width, float height)
     {
         GameObject go = Node("Water", x, 0f);
         go.layer = LayerMask.NameToLayer("Water");
         Child<AudioSource>(go.transform, "AudioSource");
         Water water = go.AddComponent<Water>();
-        BoxCollider2D box = Box(go, width, height * level, true);
-        box.center = box.size / 2f;
+        Box(go, width, 0f, true);
         Tags(water, "Player");
         Set(water, "_density", 2f);
         Set(water, "_resistance", 0.75f);
@@ -26,7 +24,7 @@ public class ItemTests
         Set(water, "_waterSplashClip", new AudioClip("splash", 0.5f));
         tk2dSprite mask = Child<tk2dSprite>(go.transform, "Mask");
         mask.scale = new Vector3(width, height, 1f);
-        mask.transform.localScale = new Vector3(1f, level, 1f);
+        mask.transform.localScale = new Vector3(1f, 0f, 1f);
         Child<tk2dClippedSprite>(go.transform, "Background").scale = new Vector3(width, height, 1f);
         Transform particles = Child(go.transform, "Particles").transform;
         Child(Child(particles, "Bubble").transform, "Bubble").SetActive(false);
@@ -44,7 +42,7 @@ public class ItemTests
         Water water = null;
         Engine.Build(() =>
         {
-            water = Pool(2f, 14f, 3f, 0f);
+            water = Pool(2f, 14f, 3f);
             Action(Trigger<EventTrigger>("Flood", 4f, 1f), Call(water, "StartFlood", "0"));
             Action(Trigger<EventTrigger>("Ooze", 10f, 1f), Call(water, "StartOoze", "0"));
         });
@@ -82,8 +80,7 @@ public class ItemTests
     public void G4_ItemsArePickedUpByAOrOnTouchPlacedInTheirSlotsSelectedDroppedAndRemoved()
     {
         PlayerControl player = StartLevel(2);
-        InventoryThing[] inventory = player.Inventory;
-        InventoryThing jetpack = inventory[0], card = null, super = null, box = null;
+        InventoryThing jetpack = player.Inventory[0], card = null, super = null, box = null;
         Engine.Build(() =>
         {
             card = Thing(InventoryType.BlueCard, 0f);
@@ -359,7 +356,7 @@ public class ItemTests
         Assert.Null(box.transform.parent);
         Assert.Equal(4f, box.transform.position.x, 1);
         Assert.Equal(7f, crate.transform.position.x, 1);
-        // Both can be taken and pushed again.
+        // The box can be taken again.
         TestGame.Do("hold " + Right + " 0.5", "tap " + A);
         Assert.Same(box, player.Inventory[1]);
     }
