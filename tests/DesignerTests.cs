@@ -204,7 +204,162 @@ public class DesignerTests
         Assert.True(rock.activeSelf);
     }
 
+    [Fact]
+    public void G29_CameraFollowsInsideTheLevelAndSetCameraActionsSwitchToStepAndYAxisFollowAndItShakes()
+    {
+        TestGame.Fresh(file => File.WriteAllText(file, "currentLevel\t2\n"));
+        Application.Scenes[2] = new KeyValuePair<string, System.Action>("lvl2", () => { LevelScene.Build(2); TwoChunks(); });
+        TestGame.Run(14f);
+        PlayerControl player = LevelLogic.instance.player;
+        GameCameraManager manager = GameCameraManager.instance;
+        Camera camera = Camera.main;
+        Transform cam = camera.transform, top = cam.Find("TopLetterBox"), bottom = cam.Find("BottomLetterBox");
+        manager.GetComponent<FollowPlayerYAxisCameraController>().speed2 = 0.1f;
+        Engine.Build(() =>
+        {
+            On(Type.Enter, 8f, 1f, SetCamera(manager, CameraTypeEnum.Step));
+            On(Type.Enter, 22f, 2f, Call(manager, "ShakeCamera"));
+            On(Type.Exit, 22f, 2f, Call(manager, "StopShakeCamera"));
+            On(Type.ButtonAClicked, 19f, 2f, SetCamera(manager, CameraTypeEnum.FollowPlayerYAxis));
+        });
+        Assert.Equal(new[] { false, true, false }, Controllers(manager));
+
+        WalkTo(player, 4f);
+        Assert.Equal(player.transform.position.x, cam.position.x, 1);
+        WalkTo(player, -4f);
+        Assert.Equal(-1f, cam.position.x, 2);
+        Assert.Equal(1f, cam.position.y, 2);
+
+        // Step: the camera stands on the chunk the player is in, with its colour and letterboxes.
+        WalkTo(player, 10f);
+        Assert.Equal(new[] { true, false, false }, Controllers(manager));
+        Assert.Equal(new Vector3(-1f, 1f, -10f), cam.position);
+        Assert.Equal(Color.black, camera.backgroundColor);
+        Assert.True(top.renderer.enabled && bottom.renderer.enabled);
+        WalkTo(player, 18f);
+        Assert.Equal(new Vector3(31f, 1f, -10f), cam.position);
+        Assert.Equal(Color.red, camera.backgroundColor);
+        Assert.False(top.renderer.enabled);
+        Assert.True(bottom.renderer.enabled);
+
+        WalkTo(player, 22f);
+        float swing = 0f;
+        for (int i = 0; i < 30; i++)
+        {
+            TestGame.Run(1f / 60f);
+            swing = Mathf.Max(swing, Mathf.Abs(cam.position.x - 31f));
+        }
+        Assert.True(swing > 0.1f);
+        WalkTo(player, 19f);
+        TestGame.Run(0.3f);
+        Assert.Equal(31f, cam.position.x, 3);
+
+        // Y-axis follow keeps the offset it found and eases after the player.
+        TestGame.Do("tap " + A);
+        Assert.Equal(new[] { false, false, true }, Controllers(manager));
+        WalkTo(player, 16f);
+        Assert.InRange(cam.position.x, 28f, 30.5f);
+        Assert.Equal(1f, cam.position.y, 2);
+    }
+
+    [Fact]
+    public void G30_LightsLightSpritesInTheirRadiusLaserWakesAndFlickersLightFollowsAndParticlesStayInTheirRect()
+    {
+        PlayerControl player = StartLevel(2);
+        Light2D lamp = null, laser = null;
+        tk2dSprite lit = null, unlit = null;
+        Transform follow = null;
+        ParticleSystem dust = null;
+        Engine.Build(() =>
+        {
+            lamp = Light("Lamp", 4f, 3f);
+            lamp.LightColor = new Color(1f, 0.5f, 0f, 0f);
+            lamp.gameObject.AddComponent<Light2DCollider>();
+            lit = Node("Lit", 4f, 5f).AddComponent<SpriteEvent_VLS>().GetComponent<tk2dSprite>();
+            unlit = Node("Unlit", 10f, 5f).AddComponent<SpriteEvent_VLS>().GetComponent<tk2dSprite>();
+            laser = Light("Laser", -6f, 2f);
+            laser.gameObject.AddComponent<LaserFlicker>().disabledLight = true;
+            On(Type.Enter, 4f, 1f, Call(laser.GetComponent<LaserFlicker>(), "AwakeLaser"));
+            follow = Child(player.transform, "PlayerLight", 0f, 2f).transform;
+            Set(follow.gameObject.AddComponent<PLayerLightFollow>(), "playerTransform", player.transform);
+            dust = Node("Dust", 3f, 6f).AddComponent<ParticleSystem>();
+            Set(dust.gameObject.AddComponent<DestroyParticlesWithoutRect>(), "_rect", Box(Node("Rect", 3f, 6f), 2f, 2f, true));
+        });
+        TestGame.Run(0.1f);
+        Assert.Same(lamp, Light2DCollider.GetLight2D(lamp.GetComponent<Collider2D>()));
+        // Two units from a light of radius 3: five ninths of its colour.
+        Assert.Equal(5f / 9f, lit.color.r, 2);
+        Assert.Equal(0f, unlit.color.r + unlit.color.g + unlit.color.b);
+        Assert.Equal(Color.black, laser.LightColor);
+
+        dust.Emit(3);
+        dust.transform.position = new Vector3(5f, 6f, 0f);
+        dust.Emit(2);
+        TestGame.Run(0.1f);
+        Assert.Equal(3, dust.GetParticles(new ParticleSystem.Particle[10]));
+
+        WalkTo(player, 6f);
+        Assert.Null(follow.parent);
+        Assert.Equal(player.transform.position, follow.position);
+        Assert.Equal(Vector3.one, follow.localScale);
+
+        // Woken, the laser fades back to its colour in two seconds, then flickers red to yellow.
+        TestGame.Run(2.2f);
+        Color before = laser.LightColor;
+        TestGame.Run(0.2f);
+        Assert.NotEqual(before, laser.LightColor);
+        Assert.True(laser.LightColor.r > 0.95f && laser.LightColor.b < 0.1f);
+        Assert.InRange(laser.LightRadius, 2.75f, 3.25f);
+    }
+
     #region Helpers
+
+    /// <summary>Splits the host's level (64 x 16) into two chunks as a designer would before it wakes:
+    /// the left one black, the right one red without the top letterbox.</summary>
+    private static void TwoChunks()
+    {
+        LevelLogic logic = Object.FindObjectOfType<LevelLogic>();
+        GameChunk left = logic.chunks[0], right = Node("Chunk_1_0", 31f, 1f).AddComponent<GameChunk>();
+        left.transform.position = new Vector3(-1f, 1f, 0f);
+        right.col = 1;
+        right.solidColor = Color.red;
+        right.ShowTopLetterBox = false;
+        logic.cols = 2;
+        logic.chunks = new[] { left, right };
+    }
+
+    private static bool[] Controllers(GameCameraManager manager)
+    {
+        return new BaseCameraController[] { manager.GetComponent<StepCameraController>(), manager.GetComponent<FocusCameraController>(),
+            manager.GetComponent<FollowPlayerYAxisCameraController>() }.Select(c => c.enabled).ToArray();
+    }
+
+    private static GameAction SetCamera(GameCameraManager manager, CameraTypeEnum type)
+    {
+        GameAction action = Call(manager, "SetCamera");
+        action.parameters.Add(new DelegateParameter
+        {
+            type = DelegateParameter.DelegateParameterTypeEnum.Integer,
+            serializedValue = DelegateParameter.SerializeIntValue((int)type)
+        });
+        return action;
+    }
+
+    /// <summary>Holds Left or Right until the player has passed x.</summary>
+    private static void WalkTo(PlayerControl player, float x)
+    {
+        float side = Mathf.Sign(x - player.transform.position.x);
+        while ((x - player.transform.position.x) * side > 0f) TestGame.Do("hold " + (side > 0f ? Right : Left) + " 0.1");
+    }
+
+    private static Light2D Light(string name, float x, float y)
+    {
+        GameObject go = Node(name, x, y);
+        go.layer = LayerMask.NameToLayer("2dvls");
+        Light2D light = go.AddComponent<Light2D>();
+        light.LightRadius = 3f;
+        return light;
+    }
 
     /// <summary>An EventTrigger at x, of the given type, running the actions.</summary>
     private static EventTrigger On(Type type, float x, float width, params GameAction[] actions)
