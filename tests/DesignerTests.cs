@@ -48,7 +48,7 @@ public class DesignerTests
     [Fact]
     public void MethodConditionJoinsAndTheItemAndLiftConditionsReadThePlayerAndTheLift()
     {
-        PlayerControl player = StartLevel(2);
+        StartLevel(2);
         Lift lift = null;
         Engine.Build(() => lift = Lift());
         GameObject go = new GameObject("Conditions");
