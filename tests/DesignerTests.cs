@@ -214,6 +214,8 @@ public class DesignerTests
         GameCameraManager manager = GameCameraManager.instance;
         Camera camera = Camera.main;
         Transform cam = camera.transform, top = cam.Find("TopLetterBox"), bottom = cam.Find("BottomLetterBox");
+        // The level's two chunks are set before LevelLogic wakes; the y-axis follow's ease time as a designer
+        // tunes it (at the default 5 each frame's ease from rest moves it about 2e-5 of the way).
         manager.GetComponent<FollowPlayerYAxisCameraController>().speed2 = 0.1f;
         Engine.Build(() =>
         {
@@ -292,6 +294,7 @@ public class DesignerTests
         Assert.Equal(0f, unlit.color.r + unlit.color.g + unlit.color.b);
         Assert.Equal(Color.black, laser.LightColor);
 
+        // Emitted inside the rect, then outside it: only the three inside stay.
         dust.Emit(3);
         dust.transform.position = new Vector3(5f, 6f, 0f);
         dust.Emit(2);
