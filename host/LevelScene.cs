@@ -277,7 +277,8 @@ public static class LevelScene
         logic.rows = 1;
         logic.cols = 1;
         logic.chunks = new[] { chunk };
-        logic.playerSpawnPoint = StartTeleporter(0f, 1f);
+        // The ship level has no start teleporter: the ship turns the player's collider off, so none could see it.
+        logic.playerSpawnPoint = sceneIndex == 9 ? Node("SpawnPoint", 0f, 1f, 0f).transform : StartTeleporter(0f, 1f);
 
         MainCamera(0f, 1f);
         Block("Ground", (LevelLeft + LevelRight) / 2, -0.5f, LevelRight - LevelLeft, 1f);
@@ -287,12 +288,12 @@ public static class LevelScene
 
         if (sceneIndex == 9)
         {
-            ShipLevel();
+            ShipControl ship = ShipLevel(logic);
             // Forward: the ship level's own end (the outro); back: the last scene's FinishLevel (the final scene).
-            EventTrigger finish = Trigger<EventTrigger>("FinishShipLevel", FinishX, 1.5f, 1f, 3f, "finish");
+            EventTrigger finish = Trigger<EventTrigger>("ShipOutro", FinishX, 1.5f, 1f, 3f, "finish");
             Set(finish, "_triggerType", EventTrigger.TriggerTypeEnum.Enter);
             Set(finish, "_once", true);
-            Set(finish, "_actions", new[] { Call(logic, "FinishShipLevel") });
+            Set(finish, "_actions", new[] { Call(ship, "PlayOutroAnimation") });
             Trigger<FinishLevelTrigger>("FinishLevelTrigger", -10f, 1.5f, 1f, 3f, "finish");
         }
         else
@@ -358,12 +359,15 @@ public static class LevelScene
         Set(go.AddComponent<EventStart>(), "_actions", new[] { Call(cutscene, "Play") });
     }
 
-    /// <summary>ShipLevelLogic with its black background and one phase: a mover scrolling two rocks
-    /// leftward for ten minutes (the ship itself, ShipControl, is not built: it would stun the player).</summary>
-    private static void ShipLevel()
+    /// <summary>The ship level: ShipLevelLogic with its black background and one phase (a mover
+    /// scrolling two rocks leftward for ten minutes), the generator with one sector, a rock pillar that
+    /// wrecks the ship at x 15, and the ship on the spawn point. The ship takes the player aboard; an
+    /// EventStart cutscene then starts the level and hands over control, half a second in.</summary>
+    private static ShipControl ShipLevel(LevelLogic logic)
     {
+        tk2dSpriteCollectionData.Register("ship", "ship_engine", "ship_part", "ship_explosion_0", "ship_explosion_1");
         GameObject go = Node("ShipLevelLogic", 0f, 0f, 0f);
-        ShipLevelLogic ship = go.AddComponent<ShipLevelLogic>();
+        ShipLevelLogic shipLogic = go.AddComponent<ShipLevelLogic>();
         tk2dSprite black = Sprite(Child(go.transform, "BackgroundSpriteBlack", (LevelLeft + LevelRight) / 2, 1f, 5f), "background_black");
         black.scale = new Vector3(LevelRight - LevelLeft, LevelTop - LevelBottom, 1f);
         black.color = new Color(0f, 0f, 0f, 0f);
@@ -384,7 +388,82 @@ public static class LevelScene
         mover.speed = mover.toSpeed = new Vector3(-5f, 0f, 0f);
         mover.speedChangeTime = 1f;
         moverObject.SetActive(false);
-        ship.movers = new[] { new MoverInfo { movers = new[] { mover }, timeForMover = 600f } };
+        shipLogic.movers = new[] { new MoverInfo { movers = new[] { mover }, timeForMover = 600f } };
+
+        Trigger<PlayerDeathTrigger>("RockPillar", 15f, 1f, 1f, 2f, "ship_level_rock");
+        ShipControl ship = Ship(black);
+        SectorMover sector = Node("Sector0", 0f, 0f, 0f).AddComponent<SectorMover>();
+        sector.speed = ship.speed;
+        SpaceShipLevelGenerator generator = Node("SpaceShipLevelGenerator", 0f, 0f, 0f).AddComponent<SpaceShipLevelGenerator>();
+        Set(generator, "spaceShip", ship);
+        generator.movers = new[] { sector };
+
+        GameObject start = Node("ShipLevelStart", 0f, 0f, 0f);
+        Cutscene cutscene = start.AddComponent<Cutscene>();
+        Set(cutscene, "_revertible", false);
+        DelegateParameter force = new DelegateParameter { type = DelegateParameter.DelegateParameterTypeEnum.Float, serializedValue = "10" };
+        GameAction accelerate = Call(ship, "EnableAcceleration");
+        accelerate.parameters.Add(force);
+        cutscene.actions = new[] { Call(logic, "StartLevel"), Call(ship, "EnableShipControl"), accelerate };
+        AnimationClip clip = new AnimationClip("ShipLevel_start", 0.5f);
+        for (int i = 0; i < cutscene.actions.Length; i++)
+            clip.events.Add(new AnimationClip.Event { time = 0.5f, functionName = "DoAction", parameter = i });
+        start.GetComponent<Animation>().AddClip(clip, true);
+        Set(start.AddComponent<EventStart>(), "_actions", new[] { Call(cutscene, "Play") });
+        return ship;
+    }
+
+    /// <summary>The ship, tagged Player, resting on the ground at the spawn point: a light body that
+    /// UpSpeed lifts, the engines, ground probe and sparks ShipControl looks up, its sprite, two parts
+    /// and two explosions for the crash, and the outro clip whose end calls FinishLastLevel.</summary>
+    private static ShipControl Ship(tk2dSprite black)
+    {
+        GameObject go = Node("Ship", 0f, 1f, 0f);
+        go.tag = "Player";
+        go.layer = LayerMask.NameToLayer("Player");
+        Rigidbody2D body = go.AddComponent<Rigidbody2D>();
+        body.gravityScale = 0.4f;
+        body.drag = 1f;
+        go.AddComponent<BoxCollider2D>().size = new Vector2(2.4f, 1.2f);
+        Loop(go.AddComponent<AudioSource>(), "ship_fly");
+        Transform t = go.transform;
+        Sprite(Child(t, "EngineLeft", -1f, -0.7f), "ship_engine").gameObject.SetActive(false);
+        Sprite(Child(t, "EngineRight", 1f, -0.7f), "ship_engine").gameObject.SetActive(false);
+        Sprite(Child(t, "EngineMain", -1.3f, 0f), "ship_engine");
+        Child(t, "groundCheckMiddle", 0f, -0.8f);
+        Particles(Child(t, "SparkParticles", 0f, -0.6f).transform, "Sparks", 0f, 0f);
+        ShipControl ship = go.AddComponent<ShipControl>();
+        ship.speed = 2f;
+        Set(ship, "_backgroundBlack", black);
+        Set(ship, "shipSprite", Sprite(Child(t, "Sprite", 0f, 0f), "ship"));
+
+        RandomExplodedParts[] parts = new RandomExplodedParts[2];
+        tk2dSpriteAnimator[] explosions = new tk2dSpriteAnimator[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject part = Child(t, "Part" + i, i - 0.5f, 0f);
+            Sprite(part, "ship_part").renderer.enabled = false;
+            part.AddComponent<Rigidbody2D>().isKinematic = true;
+            Particles(part.transform, "PartParticle", 0f, 0f).enableEmission = false;
+            parts[i] = part.AddComponent<RandomExplodedParts>();
+
+            GameObject explosion = Child(t, "Explosion" + i, 0.5f - i, 0f);
+            Sprite(explosion, "ship_explosion_0").renderer.enabled = false;
+            explosions[i] = explosion.AddComponent<tk2dSpriteAnimator>();
+            explosions[i].Library.clips.Add(new tk2dSpriteAnimationClip("Ship_explosion", 15f, tk2dSpriteAnimationClip.WrapMode.Once,
+                "ship_explosion_0", "ship_explosion_1"));
+        }
+        Set(ship, "partsObjects", parts);
+        Set(ship, "spriteAnimators", explosions);
+        Set(ship, "hyperJumpClip", new AudioClip("ship_hyper_jump", 2f));
+        Set(ship, "flyStartClip", new AudioClip("ship_fly_start", 0.3f));
+        Set(ship, "flyEndClip", new AudioClip("ship_fly_end", 0.3f));
+        ship.finishAnimationPoint = Node("FinishAnimationPoint", FinishX + 12f, LevelTop, 0f).transform;
+
+        AnimationClip outro = new AnimationClip("SpaceShipOutro", 2f);
+        outro.events.Add(new AnimationClip.Event { time = 2f, functionName = "FinishLastLevel" });
+        go.AddComponent<Animation>().AddClip(outro, true);
+        return ship;
     }
 
     /// <summary>A static box on the Ground layer, shown by a stretched sprite.</summary>

@@ -154,7 +154,7 @@ public class ShipControl : MonoBehaviour, IRevertible
             audio.PlayOneShot(flyStartClip,0.6f);
         }
 
-        if (UI_Manager.instance.uiHUD.ButtonB.isReleased)
+        if (UI_Manager.instance.uiHUD.ButtonB.isUped)
         {
             audio.Stop();
             audio.PlayOneShot(flyEndClip,0.6f);
