@@ -336,6 +336,8 @@ public class EndingTests
     public void LastSceneEndsWithCongratulationCompleteAndCreditsOnTheMenu()
     {
         Play(9, "stoneCount\t3\nTotalDeathCount\t2\n");
+        // The ship stops where it is, so it neither wrecks on the rock pillar nor reaches the outro meanwhile.
+        Object.FindObjectOfType<ShipControl>().EnableMoving(false);
         Place<FinishLevelTrigger>();
         TestGame.Run(10f);
         const string congratulation = Panels + "CongratulationPanel/";
@@ -361,6 +363,7 @@ public class EndingTests
     public void ShipLevelEndsWithTheShipFlyingThenTheCompletePanel()
     {
         Play(9);
+        ShipTests.FlyOverThePillar();
         TestGame.Do("hold UI_Manager/HUD/AnchorLL/ButtonRight 8");
         Assert.Contains("SpecialLevel_Ship_level_ completed", FlurryAnalytics.Events);
         Assert.Contains("expedition.achievment.id4", GameCenterManager.Achievements);
