@@ -19,7 +19,7 @@ public class ShipTests
         Assert.False(player.collider2D.enabled);
         Assert.True(UI_Manager.instance.uiHUD.Visible);
 
-        // B lifts the ship; its fly sounds start on the press and end once, on the release frame.
+        // B lifts the ship; its fly sound ends once, on the release frame, not on every frame B is up.
         float y0 = s.position.y;
         TestGame.Run(0.3f);
         TestGame.Do("hold " + B + " 1");
