@@ -1,0 +1,303 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using GameAction = global::Action;
+using static Arrange;
+
+/// <summary>G10-G18 played in the host's scene 2 through the HUD: key card readers, doors, buttons,
+/// computers, lifts, the trolley, teleporters, the turret and crumbling floors, each built as a
+/// designer would place it from the game's own components, and the rules they rest on.</summary>
+public class MechanismTests
+{
+    private static readonly int Ground = LayerMask.NameToLayer("Ground");
+    private static readonly int IgnoreRaycast = LayerMask.NameToLayer("Ignore Raycast");
+
+    private static PlayerControl Start()
+    {
+        PlayerControl player = StartLevel(2);
+        // Sprites the mechanisms switch to; the host's collection lacks them.
+        tk2dSpriteCollectionData.Register("item_button_on", "item_button_off", "icon_ok", "comp_on", "comp_off",
+            "turret_with_hero", "turret_no");
+        return player;
+    }
+
+    private static float X(PlayerControl player)
+    {
+        return player.transform.position.x;
+    }
+
+    private static AudioClip Clip(string name)
+    {
+        return new AudioClip(name, 0.3f);
+    }
+
+    /// <summary>A solid w x h child on Ground at local (0, y).</summary>
+    private static GameObject Solid(Transform parent, string name, float w, float h, float y = 0f)
+    {
+        GameObject go = Child(parent, name, 0f, y);
+        go.layer = Ground;
+        Box(go, w, h, false);
+        return go;
+    }
+
+    /// <summary>A Door at x: its Sprite a solid slab 1 x 4 standing on the ground, and its sound.</summary>
+    private static Door Door(float x)
+    {
+        GameObject go = Node("Door", x, 2f);
+        GameObject sprite = Solid(go.transform, "Sprite", 1f, 1f);
+        sprite.transform.localScale = new Vector3(1f, 4f, 1f);
+        sprite.AddComponent<tk2dStaticSpriteBatcher>();
+        Child<AudioSource>(go.transform, "AudioSource");
+        return go.AddComponent<Door>();
+    }
+
+    private static float DoorY(Component door, string child)
+    {
+        return door.transform.Find(child).localPosition.y;
+    }
+
+    /// <summary>An EventTrigger of that type on go, for the player, running the actions.</summary>
+    private static EventTrigger On(GameObject go, EventTrigger.TriggerTypeEnum type, params GameAction[] actions)
+    {
+        EventTrigger trigger = go.AddComponent<EventTrigger>();
+        Tags(trigger, "Player");
+        Set(trigger, "_triggerType", type);
+        return Set(trigger, "_actions", actions);
+    }
+
+    /// <summary>An inactive object and, on host, an ActivateObject that shows it; returns its Do.</summary>
+    private static GameAction Shows(GameObject host, out GameObject marker)
+    {
+        marker = new GameObject("Marker");
+        marker.SetActive(false);
+        ActivateObject activate = host.AddComponent<ActivateObject>();
+        Set(activate, "_gameObject", marker);
+        Set(activate, "_activate", true);
+        return Call(activate, "Do");
+    }
+
+    private static string SpriteName(Component go)
+    {
+        return go.GetComponent<tk2dSprite>().CurrentSprite.name;
+    }
+
+    // ----- G10 -----
+
+    private static CardIndicator Reader(float x, Door door, bool returnKey)
+    {
+        CardIndicator reader = Trigger<CardIndicator>("CardIndicator", x, 2f);
+        GameObject card = Child(reader.transform, "CardSprite");
+        card.AddComponent<tk2dSprite>();
+        card.AddComponent<tk2dSpriteAnimator>();
+        Child<AudioSource>(reader.transform, "AudioSource");
+        Set(reader, "door", door);
+        Set(reader, "key", InventoryType.BlueCard);
+        Set(reader, "returnKey", returnKey);
+        Set(reader, "keyMissedLanguageKey", "NO_BLUE_CARD");
+        Set(reader, "doorLockedClip", Clip("door_locked"));
+        return Set(reader, "doorOpenedClip", Clip("door_opened"));
+    }
+
+    [Fact]
+    public void G10_CardReaderOpensItsDoorOnlyForTheCardAndKeepsTheCardUnlessNotReturned()
+    {
+        PlayerControl player = Start();
+        Door door1 = null, door2 = null;
+        CardIndicator reader1 = null;
+        Engine.Build(() =>
+        {
+            door1 = Door(7f);
+            reader1 = Reader(4f, door1, true);
+            door2 = Door(13f);
+            Reader(10f, door2, false);
+        });
+
+        // No card: the door stays shut, and a second A within the cooldown shows no second message.
+        TestGame.Do("hold " + Right + " 0.8", "tap " + A, "tap " + A);
+        Assert.False(door1.DoorIsOpened());
+        Assert.Equal(1, Engine.Live<tk2dTextMesh>().Count(m => m.text == "NO_BLUE_CARD" && m.gameObject.activeSelf));
+        TestGame.Do("hold " + Right + " 1");
+        Assert.InRange(X(player), 5.5f, 6.2f);
+
+        // Picked up by the door, the card opens it at the reader and stays in the inventory.
+        Engine.Build(() => InventoryFactory.instance.InstantiateThing(InventoryType.BlueCard, player.transform.position));
+        TestGame.Run(0.05f);
+        TestGame.Do("tap " + A, "hold " + Left + " 0.4", "tap " + A);
+        Assert.True(door1.DoorIsOpened());
+        Assert.Equal("icon_ok", reader1.transform.Find("CardSprite").GetComponent<tk2dSprite>().CurrentSprite.name);
+        TestGame.Do("hold " + Right + " 1.5");
+        Assert.InRange(X(player), 11f, 12.2f);
+        Assert.True(player.HasThing(InventoryType.BlueCard));
+
+        // The second reader does not return the card.
+        TestGame.Do("hold " + Left + " 0.3", "tap " + A);
+        Assert.True(door2.DoorIsOpened());
+        Assert.False(player.HasThing(InventoryType.BlueCard));
+    }
+
+    // ----- G11 -----
+
+    [Fact]
+    public void G11_DoorOpenedAndShutByTriggerActionsIsShutAgainByARevert()
+    {
+        PlayerControl player = Start();
+        Door door = null;
+        Engine.Build(() =>
+        {
+            door = Door(6f);
+            GameObject zone = Node("DoorZone", 6f, 1.5f);
+            zone.layer = IgnoreRaycast;
+            Box(zone, 6f, 3f, true);
+            On(zone, EventTrigger.TriggerTypeEnum.FirstIn, Call(door, "OpenDoor"));
+            On(zone, EventTrigger.TriggerTypeEnum.LastOut, Call(door, "CloseDoor"));
+        });
+        TestGame.Run(0.1f);
+        LevelLogic.instance.SaveCheckpoint();
+
+        // Through the opened door and out of the zone: it shuts behind the player.
+        TestGame.Do("hold " + Right + " 2.2");
+        Assert.True(X(player) > 9.5f);
+        TestGame.Run(0.4f);
+        Assert.False(door.DoorIsOpened());
+        Assert.Equal(0f, DoorY(door, "Sprite"), 2);
+
+        TestGame.Do("hold " + Left + " 0.3");
+        TestGame.Run(0.4f);
+        Assert.True(door.DoorIsOpened());
+        Assert.Equal(3f, DoorY(door, "Sprite"), 2);
+
+        // Back to the checkpoint, saved while it was shut.
+        LevelLogic.instance.LoadCheckPointWithFade();
+        TestGame.Run(2.5f);
+        Assert.False(door.DoorIsOpened());
+        Assert.Equal(0f, DoorY(door, "Sprite"), 2);
+    }
+
+    /// <summary>A FloorButton plate at x on the ground, its collider on Ignore Raycast, outside its own mask.</summary>
+    private static FloorButton Plate(float x)
+    {
+        GameObject go = Node("FloorButton", x, 0.25f);
+        go.layer = IgnoreRaycast;
+        Box(go, 1.5f, 0.5f, true);
+        Child<tk2dSprite>(go.transform, "ButtonSprite");
+        return go.AddComponent<FloorButton>();
+    }
+
+    [Fact]
+    public void G11_DoorWithButtonOpensUnderThePlayerOrADroppedBoxAndDoorWithTriggerOnEntry()
+    {
+        PlayerControl player = Start();
+        DoorWithButton door = null;
+        DoorWithTrigger entry = null;
+        Engine.Build(() =>
+        {
+            GameObject go = Node("DoorWithButton", 8f, 2f);
+            go.AddComponent<AudioSource>();
+            Solid(go.transform, "Door", 1f, 4f);
+            door = go.AddComponent<DoorWithButton>();
+            door.myButton = Plate(4f);
+
+            entry = Trigger<DoorWithTrigger>("DoorWithTrigger", -5f, 4f);
+            entry.gameObject.AddComponent<AudioSource>();
+            Solid(entry.transform, "Door", 1f, 3f);
+        });
+        // The ground under the plate does not press it; the player on it does, until stepping off.
+        TestGame.Run(0.1f);
+        Assert.False(door.DoorIsOpened());
+        TestGame.Do("hold " + Right + " 0.8");
+        Assert.True(door.DoorIsOpened());
+        TestGame.Do("hold " + Right + " 0.4");
+        Assert.False(door.DoorIsOpened());
+        TestGame.Run(0.4f);
+        Assert.Equal(0f, DoorY(door, "Door"), 2);
+
+        // A box dropped on the plate keeps the door open alone, until picked up again.
+        Engine.Build(() => InventoryFactory.instance.InstantiateThing(InventoryType.FixedBox, player.transform.position));
+        TestGame.Run(0.05f);
+        TestGame.Do("tap " + A, "hold " + Left + " 0.4", "tap " + Slot + "2", "hold " + Right + " 0.4");
+        TestGame.Run(0.5f);
+        Assert.True(door.DoorIsOpened());
+        Assert.Equal(3f, DoorY(door, "Door"), 2);
+        TestGame.Do("hold " + Left + " 0.4", "tap " + A, "hold " + Left + " 0.6");
+        Assert.Equal(InventoryType.FixedBox, player.Inventory[1].itemType);
+        Assert.False(door.DoorIsOpened());
+
+        // Walking into the DoorWithTrigger's zone lifts its door out of the way.
+        TestGame.Do("hold " + Left + " 1.5");
+        Assert.True(entry.DoorIsOpened());
+        Assert.True(X(player) < -5.5f);
+    }
+
+    // ----- G12 -----
+
+    [Fact]
+    public void G12_ButtonRunsItsActionsAsThePlayerStepsOnAndOffAndAFloorButtonLightsUnderThePlayer()
+    {
+        PlayerControl player = Start();
+        Button button = null;
+        FloorButton plate = null;
+        GameObject clicked = null, down = null, up = null;
+        Engine.Build(() =>
+        {
+            button = Trigger<Button>("Button", 4f, 1f);
+            Child<tk2dSprite>(button.transform, "ButtonSprite");
+            Set(button, "_onClick", new[] { Shows(button.gameObject, out clicked) });
+            Set(button, "_onDown", new[] { Shows(button.gameObject, out down) });
+            Set(button, "_onUp", new[] { Shows(button.gameObject, out up) });
+            plate = Plate(8f);
+        });
+
+        TestGame.Do("hold " + Right + " 0.8");
+        Assert.True(clicked.activeSelf);
+        Assert.True(down.activeSelf);
+        Assert.False(up.activeSelf);
+        Assert.Equal("item_button_on", SpriteName(button.transform.Find("ButtonSprite")));
+        TestGame.Do("hold " + Right + " 0.8");
+        Assert.True(up.activeSelf);
+        Assert.Equal("item_button_off", SpriteName(button.transform.Find("ButtonSprite")));
+
+        Assert.InRange(X(player), 7.5f, 8.5f);
+        Assert.Equal("item_button_on", SpriteName(plate.transform.Find("ButtonSprite")));
+        TestGame.Do("hold " + Right + " 0.5");
+        Assert.Equal("item_button_off", SpriteName(plate.transform.Find("ButtonSprite")));
+    }
+
+    // ----- G13 -----
+
+    [Fact]
+    public void G13_ComputerRunsItsActionsOnAOnlyWhenItsConditionHoldsAndThenTurnsOff()
+    {
+        PlayerControl player = Start();
+        Computer computer = null;
+        GameObject done = null;
+        Engine.Build(() =>
+        {
+            computer = Trigger<Computer>("Computer", 4f, 2f);
+            Child<tk2dSprite>(computer.transform, "Sprite");
+            Child<AudioSource>(computer.transform, "AudioSource");
+            PlayerHasItemCondition hasLamp = computer.gameObject.AddComponent<PlayerHasItemCondition>();
+            hasLamp.thingType = InventoryType.Lamp;
+            Set(computer, "_condtions", new[] { new Condition { type = DelegateType.Method, target = hasLamp, method = "IsTrue" } });
+            Set(computer, "_actions", new[] { Shows(computer.gameObject, out done) });
+            InventoryFactory.instance.InstantiateThing(InventoryType.Lamp, new Vector3(7f, StandY, 0f));
+        });
+        UI_HighlightButton buttonA = UI_Manager.instance.uiHUD.ButtonA;
+
+        TestGame.Do("hold " + Right + " 0.8", "tap " + A);
+        Assert.False(buttonA.HighlightEnabled);
+        Assert.False(done.activeSelf);
+        Assert.True(computer.triggerEnabled);
+
+        // With the lamp picked up the condition holds: A lights, and A runs the actions once.
+        TestGame.Do("hold " + Right + " 0.6", "tap " + A, "hold " + Left + " 0.6");
+        Assert.Equal(InventoryType.Lamp, player.Inventory[1].itemType);
+        Assert.True(buttonA.HighlightEnabled);
+        TestGame.Do("tap " + A);
+        Assert.True(done.activeSelf);
+        Assert.False(computer.triggerEnabled);
+        Assert.Equal("comp_off", SpriteName(computer.transform.Find("Sprite")));
+        done.SetActive(false);
+        TestGame.Do("tap " + A);
+        Assert.False(done.activeSelf);
+    }
+}
