@@ -300,4 +300,293 @@ public class MechanismTests
         TestGame.Do("tap " + A);
         Assert.False(done.activeSelf);
     }
+
+    // ----- G14 -----
+
+    /// <summary>A lift at its level 0: a 2 wide platform whose top is the level's height, a rider
+    /// trigger 1 high above it (lower than a jump), particles and sounds.</summary>
+    private static T Lift<T>(float x, params (float y, LiftLevelType type)[] levels) where T : Lift
+    {
+        GameObject go = Node(typeof(T).Name, x, levels[0].y);
+        go.layer = IgnoreRaycast;
+        Box(go, 2f, 1f, true).center = new Vector2(0f, 0.5f);
+        Solid(go.transform, "Platform", 2f, 0.4f, -0.2f);
+        Child<ParticleSystem>(go.transform, "LiftParticles").gameObject.SetActive(false);
+        Child<ParticleSystem>(go.transform, "FallParticlesUp").gameObject.SetActive(false);
+        Child<AudioSource>(go.transform, "AudioSource");
+        Child<AudioSource>(go.transform, "AudioSourceFall");
+        T lift = go.AddComponent<T>();
+        Tags(lift, "Player");
+        Set(lift, "_speed", 4f);
+        return Set(lift, "_levels", levels.Select((l, i) => new Lift.LiftLevel
+        {
+            transform = Node("Level" + i, x, l.y).transform,
+            levelType = l.type
+        }).ToArray());
+    }
+
+    [Fact]
+    public void G14_LiftSkipsWaitsBrokenUntilJumpedOnFallsAndStopsForGoodAtABlockedLevel()
+    {
+        PlayerControl player = Start();
+        Lift lift = null;
+        CyclicLift cyclic = null;
+        Engine.Build(() =>
+        {
+            lift = Lift<Lift>(4f, (0f, LiftLevelType.Normal), (2f, LiftLevelType.Skip), (4f, LiftLevelType.Break),
+                (6f, LiftLevelType.Fall), (0f, LiftLevelType.Blocked));
+            cyclic = Lift<CyclicLift>(20f, (0f, LiftLevelType.Normal), (2f, LiftLevelType.Normal));
+            On(cyclic.gameObject, EventTrigger.TriggerTypeEnum.Start, Call(cyclic, "DoUpDown"));
+        });
+        Transform l = lift.transform;
+
+        // On the lift, A takes it up past the Skip level to the Break level, where A does nothing.
+        TestGame.Do("hold " + Right + " 0.8", "tap " + A);
+        TestGame.Run(1.5f);
+        Assert.Equal(2, lift.LevelIndex);
+        Assert.Equal(4f, l.position.y, 2);
+        Assert.Equal(4.8f, player.transform.position.y, 1);
+        TestGame.Do("tap " + A);
+        TestGame.Run(0.5f);
+        Assert.Equal(4f, l.position.y, 2);
+
+        // Three landings from above repair it and it goes on up.
+        TestGame.Do("tap " + B);
+        TestGame.Run(1.2f);
+        Assert.Equal(3.95f, l.position.y, 2);
+        TestGame.Do("tap " + B);
+        TestGame.Run(1.2f);
+        TestGame.Do("tap " + B);
+        TestGame.Run(1.5f);
+        Assert.Equal(3, lift.LevelIndex);
+        Assert.Equal(6f, l.position.y, 2);
+
+        // Leaving the Fall level it falls, to a Blocked level that drops the rider and turns it off.
+        TestGame.Do("tap " + A);
+        TestGame.Run(0.5f);
+        Assert.True(lift.LiftFalling);
+        Assert.Null(player.transform.parent);
+        TestGame.Run(2f);
+        Assert.Equal(0f, l.position.y, 2);
+        Assert.Equal(StandY, player.transform.position.y, 1);
+        Assert.False(lift.CanMove());
+        TestGame.Do("tap " + A);
+        TestGame.Run(0.5f);
+        Assert.Equal(0f, l.position.y, 2);
+
+        // The cyclic lift only goes up, jumping back to its level 0 at the top: a trip each 0.5 s.
+        int wraps = 0;
+        float last = cyclic.transform.position.y;
+        for (int i = 0; i < 90; i++)
+        {
+            TestGame.Run(1f / 60f);
+            float y = cyclic.transform.position.y;
+            Assert.InRange(y, 0f, 2f);
+            if (y < last - 1f) wraps++;
+            last = y;
+        }
+        Assert.Equal(3, wraps);
+    }
+
+    // ----- G15 -----
+
+    [Fact]
+    public void G15_TrolleyCarriesThePlayerAlongItsWaypointsReversesAndPutsThePlayerOffAtADeadEnd()
+    {
+        PlayerControl player = Start();
+        Trolley trolley = null;
+        Transform seat = null;
+        Engine.Build(() =>
+        {
+            Waypoint[] w = new[] { 4f, 10f, 16f }.Select(x => Node("Waypoint", x, StandY).AddComponent<Waypoint>()).ToArray();
+            w[0].links = new[] { new Waypoint.Link { waypoint = w[1] } };
+            w[1].links = new[] { new Waypoint.Link { waypoint = w[0] }, new Waypoint.Link { waypoint = w[2] } };
+            GameObject cart = Node("Trolley", 4f, StandY);
+            cart.layer = IgnoreRaycast;
+            Box(cart, 2f, 1.6f, true);
+            cart.AddComponent<Rigidbody2D>().isKinematic = true;
+            Child<AudioSource>(cart.transform, "AudioSource");
+            Child<ParticleSystem>(cart.transform, "StopParticlesLeft");
+            Child<ParticleSystem>(cart.transform, "StopParticlesRight");
+            seat = Child(cart.transform, "Seat").transform;
+            trolley = cart.AddComponent<Trolley>();
+            Tags(trolley, "Player");
+            Set(trolley, "_start", w[0]);
+            Set(trolley, "_current", w[0]);
+            Set(trolley, "_speed", 4f);
+            Set(trolley, "_enteredTransform", seat);
+            Set(trolley, "_stopClip", Clip("trolley_stop"));
+        });
+        Transform cartT = trolley.transform;
+
+        // Walking in seats the player; the HUD then drives the cart, and the player rides along.
+        TestGame.Do("hold " + Right + " 0.7");
+        Assert.Same(seat, player.transform.parent);
+        TestGame.Do("hold " + Right + " 0.5");
+        float x1 = cartT.position.x;
+        Assert.InRange(x1, 5.5f, 8f);
+        Assert.Equal(x1, X(player), 1);
+        TestGame.Do("hold " + Left + " 0.25");
+        Assert.Equal(x1 - 1f, cartT.position.x, 1);
+
+        // On past the middle waypoint to the end, where the player gets off and walks again.
+        TestGame.Do("hold " + Right + " 4");
+        Assert.Equal(16f, cartT.position.x, 2);
+        Assert.Null(player.transform.parent);
+        TestGame.Do("hold " + Right + " 0.4");
+        Assert.True(X(player) > 17f);
+        Assert.Equal(16f, cartT.position.x, 2);
+    }
+
+    // ----- G16 -----
+
+    private static Teleporter Teleporter(float x, bool finishLevel = false)
+    {
+        Teleporter teleporter = Trigger<Teleporter>("Teleporter", x, 2f);
+        AudioSource sound = teleporter.gameObject.AddComponent<AudioSource>();
+        sound.clip = new AudioClip("teleport", 1.5f);
+        Set(teleporter, "teleportClipSource", sound);
+        Set(teleporter, "finishLevel", finishLevel);
+        Child<ParticleSystem>(teleporter.transform, "TeleportParticles").gameObject.SetActive(false);
+        Child(teleporter.transform, "SpawnPoint", 0f, -0.5f);
+        return teleporter;
+    }
+
+    [Fact]
+    public void G16_TeleporterPairTakesThePlayerBothWaysAndTheFinishTeleporterFinishesTheLevel()
+    {
+        PlayerControl player = Start();
+        Engine.Build(() =>
+        {
+            Teleporter a = Teleporter(4f), b = Teleporter(14f);
+            a.link = b;
+            b.link = a;
+            Teleporter(-4f, true);
+        });
+
+        TestGame.Do("hold " + Right + " 0.7");
+        TestGame.Run(3.2f);
+        Assert.Equal(14f, X(player), 1);
+        // Received inside the far one, the player must walk out and in again to go back.
+        TestGame.Do("hold " + Right + " 0.5", "hold " + Left + " 0.5");
+        TestGame.Run(3.2f);
+        Assert.Equal(4f, X(player), 1);
+
+        TestGame.Do("hold " + Left + " 1.6");
+        TestGame.Run(2.5f);
+        Assert.Equal(3, PlayerData.instance.currentLevel);
+        Assert.False(HostGame.Find(Hud.TrimEnd('/')).gameObject.activeSelf);
+    }
+
+    // ----- G17 -----
+
+    [Fact]
+    public void G17_PlayerEntersTheTurretWithAAimsFiresWithBAndABulletBreaksACrack()
+    {
+        PlayerControl player = Start();
+        Transform body = null;
+        GameObject bullet = null, target = null;
+        Engine.Build(() =>
+        {
+            Turret turret = Trigger<Turret>("Turret", 4f, 2f);
+            turret.gameObject.AddComponent<AudioSource>();
+            Child<tk2dSprite>(turret.transform, "AnimatedSprite");
+            body = Child(turret.transform, "turret", 0f, -0.5f).transform;
+            Child<tk2dSprite>(body, "TurretSprite");
+            Child<ParticleSystem>(body, "ShellParticles");
+            Child<tk2dSprite>(body, "DuloSprite");
+            Child(body, "BulletSpawnPoint", -1f, 0f);
+            Child<tk2dSprite>(body, "FireSprite").gameObject.AddComponent<tk2dSpriteAnimator>();
+            bullet = Child(Child(turret.transform, "Bullets").transform, "Bullet0");
+            bullet.layer = 0;
+            bullet.AddComponent<Rigidbody2D>();
+            Box(bullet, 0.2f, 0.2f, false);
+            bullet.AddComponent<tk2dSprite>();
+            Child<tk2dSprite>(bullet.transform, "HitAnimation").gameObject.AddComponent<tk2dSpriteAnimator>().gameObject.SetActive(false);
+            turret.bulletsArray = new[] { bullet.AddComponent<TurretBullet>() };
+            bullet.SetActive(false);
+            Set(turret, "servoClip1", Clip("servo1"));
+            Set(turret, "servoClip2", Clip("servo2"));
+            Set(turret, "shootClip", Clip("shoot"));
+
+            target = Node("BulletCrack", -3f, 3f);
+            target.tag = "BulletCrack";
+            target.layer = Ground;
+            Box(target, 1f, 6f, false);
+            Child<tk2dSprite>(target.transform, "Sprite");
+            target.AddComponent<AudioSource>();
+            BulletCrack crack = target.AddComponent<BulletCrack>();
+            Set(crack, "_life", 1);
+            Set(crack, "crackClips", new[] { Clip("crack") });
+            Set(crack, "crackParticlesPrefab", Engine.NewAsset("CrackParticles").AddComponent<ParticleSystem>());
+        });
+        Renderer look = player.transform.Find("AnimatedSprite").GetComponent<MeshRenderer>();
+
+        TestGame.Do("hold " + Right + " 0.7", "tap " + A);
+        Assert.False(look.enabled);
+        Assert.Equal(4f, X(player), 2);
+        // Right turns the barrel (it faces left) up; the player stays put.
+        TestGame.Do("hold " + Right + " 0.2");
+        Assert.InRange(body.localRotation.eulerAngles.z, 335f, 345f);
+        Assert.Equal(4f, X(player), 2);
+
+        TestGame.Do("tap " + B);
+        Assert.True(bullet.activeSelf);
+        TestGame.Run(1f);
+        Assert.False(bullet.activeSelf);
+        Assert.False(target.GetComponent<BoxCollider2D>().enabled);
+        Assert.False(target.transform.Find("Sprite").GetComponent<MeshRenderer>().enabled);
+
+        TestGame.Do("tap " + A, "hold " + Right + " 0.5");
+        Assert.True(look.enabled);
+        Assert.True(X(player) > 5.5f);
+    }
+
+    // ----- G18 -----
+
+    [Fact]
+    public void G18_StepCrackCrumblesUnderThePlayerNotUnderABoxAndACrackTileCracksAsThePlayerPasses()
+    {
+        PlayerControl player = Start();
+        GameObject step = null, tileDust = null;
+        CrackTile tile = null;
+        InventoryThing box = null;
+        Engine.Build(() =>
+        {
+            step = Node("StepCrack", 3.5f, 1.5f);
+            step.layer = IgnoreRaycast;
+            Box(step, 3f, 1f, true);
+            step.AddComponent<AudioSource>();
+            Child<tk2dSprite>(step.transform, "Sprite");
+            Solid(step.transform, "Collider", 3f, 0.5f, -0.75f);
+            StepCrack crack = step.AddComponent<StepCrack>();
+            Set(crack, "crackClips", new[] { Clip("crack") });
+            Set(crack, "crackParticlesUp", Child(step.transform, "ParticlesUp"));
+            Set(crack, "crackParticlesDown", Child(step.transform, "ParticlesDown"));
+            box = InventoryFactory.instance.InstantiateThing(InventoryType.FixedBox, new Vector3(4.5f, 3f, 0f));
+
+            tile = Trigger<CrackTile>("CrackTile", 9f, 1f);
+            tileDust = Child(tile.transform, "CrackParticles");
+            tileDust.SetActive(false);
+            Set(tile, "crackParticles", tileDust);
+            Set(tile, "crackClips", new[] { Clip("crack") });
+        });
+        Collider2D floor = step.transform.Find("Collider").GetComponent<Collider2D>();
+
+        // A box resting on the step leaves it whole; the player jumping onto it brings it down.
+        TestGame.Run(1f);
+        Assert.Equal(1.5f, box.transform.position.y, 1);
+        Assert.True(floor.enabled);
+        TestGame.Do("tap " + B, "hold " + Right + " 0.6");
+        Assert.Equal(1.8f, player.transform.position.y, 1);
+        TestGame.Run(1f);
+        Assert.False(floor.enabled);
+        Assert.False(step.transform.Find("Sprite").GetComponent<MeshRenderer>().enabled);
+        Assert.Equal(StandY, player.transform.position.y, 1);
+        Assert.Equal(0.5f, box.transform.position.y, 1);
+
+        TestGame.Do("hold " + Right + " 1.5");
+        Assert.False(tile.GetComponent<MeshRenderer>().enabled);
+        Assert.True(tileDust.activeSelf);
+    }
 }
