@@ -56,13 +56,12 @@ public class MechanismTests
         return door.transform.Find(child).localPosition.y;
     }
 
-    /// <summary>An EventTrigger of that type on go, for the player, running the actions.</summary>
-    private static EventTrigger On(GameObject go, EventTrigger.TriggerTypeEnum type, params GameAction[] actions)
+    /// <summary>A trigger at x whose EventTrigger runs the action when the player enters.</summary>
+    private static void OnEnter(string name, float x, GameAction action)
     {
-        EventTrigger trigger = go.AddComponent<EventTrigger>();
-        Tags(trigger, "Player");
-        Set(trigger, "_triggerType", type);
-        return Set(trigger, "_actions", actions);
+        EventTrigger trigger = Trigger<EventTrigger>(name, x, 1f);
+        Set(trigger, "_triggerType", EventTrigger.TriggerTypeEnum.Enter);
+        Set(trigger, "_actions", new[] { action });
     }
 
     /// <summary>An inactive object and, on host, an ActivateObject that shows it; returns its Do.</summary>
@@ -145,30 +144,27 @@ public class MechanismTests
         Engine.Build(() =>
         {
             door = Door(6f);
-            GameObject zone = Node("DoorZone", 6f, 1.5f);
-            zone.layer = IgnoreRaycast;
-            Box(zone, 6f, 3f, true);
-            On(zone, EventTrigger.TriggerTypeEnum.FirstIn, Call(door, "OpenDoor"));
-            On(zone, EventTrigger.TriggerTypeEnum.LastOut, Call(door, "CloseDoor"));
+            OnEnter("Opener", 3f, Call(door, "OpenDoor"));
+            OnEnter("Closer", 9f, Call(door, "CloseDoor"));
         });
         TestGame.Run(0.1f);
         LevelLogic.instance.SaveCheckpoint();
 
-        // Through the opened door and out of the zone: it shuts behind the player.
-        TestGame.Do("hold " + Right + " 2.2");
-        Assert.True(X(player) > 9.5f);
-        TestGame.Run(0.4f);
-        Assert.False(door.DoorIsOpened());
-        Assert.Equal(0f, DoorY(door, "Sprite"), 2);
-
-        TestGame.Do("hold " + Left + " 0.3");
-        TestGame.Run(0.4f);
+        TestGame.Do("hold " + Right + " 1.5");
         Assert.True(door.DoorIsOpened());
         Assert.Equal(3f, DoorY(door, "Sprite"), 2);
+        Assert.InRange(X(player), 6.6f, 8f);
 
         // Back to the checkpoint, saved while it was shut.
         LevelLogic.instance.LoadCheckPointWithFade();
         TestGame.Run(2.5f);
+        Assert.False(door.DoorIsOpened());
+        Assert.Equal(0f, DoorY(door, "Sprite"), 2);
+
+        // Through it again and on to the closer: it shuts behind the player.
+        TestGame.Do("hold " + Right + " 2.2");
+        Assert.True(X(player) > 9f);
+        TestGame.Run(0.4f);
         Assert.False(door.DoorIsOpened());
         Assert.Equal(0f, DoorY(door, "Sprite"), 2);
     }
@@ -336,7 +332,7 @@ public class MechanismTests
             lift = Lift<Lift>(4f, (0f, LiftLevelType.Normal), (2f, LiftLevelType.Skip), (4f, LiftLevelType.Break),
                 (6f, LiftLevelType.Fall), (0f, LiftLevelType.Blocked));
             cyclic = Lift<CyclicLift>(20f, (0f, LiftLevelType.Normal), (2f, LiftLevelType.Normal));
-            On(cyclic.gameObject, EventTrigger.TriggerTypeEnum.Start, Call(cyclic, "DoUpDown"));
+            Set(cyclic.gameObject.AddComponent<EventStart>(), "_actions", new[] { Call(cyclic, "DoUpDown") });
         });
         Transform l = lift.transform;
 
