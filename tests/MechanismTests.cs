@@ -12,10 +12,11 @@ public class MechanismTests
     private static readonly int Ground = LayerMask.NameToLayer("Ground");
     private static readonly int IgnoreRaycast = LayerMask.NameToLayer("Ignore Raycast");
 
-    private static PlayerControl Start()
+    /// <summary>Scene 2 started through the host, with the sprites the mechanisms switch to, which the
+    /// host's collection lacks.</summary>
+    private static PlayerControl Play()
     {
         PlayerControl player = StartLevel(2);
-        // Sprites the mechanisms switch to; the host's collection lacks them.
         tk2dSpriteCollectionData.Register("item_button_on", "item_button_off", "icon_ok", "comp_on", "comp_off",
             "turret_with_hero", "turret_no");
         return player;
@@ -75,6 +76,14 @@ public class MechanismTests
         return Call(activate, "Do");
     }
 
+    /// <summary>An item from the host's InventoryFactory where the player stands, a physics step
+    /// before the player looks for it.</summary>
+    private static void ItemAt(PlayerControl player, InventoryType type)
+    {
+        Engine.Build(() => InventoryFactory.instance.InstantiateThing(type, player.transform.position));
+        TestGame.Run(0.05f);
+    }
+
     private static string SpriteName(Component go)
     {
         return go.GetComponent<tk2dSprite>().CurrentSprite.name;
@@ -100,7 +109,7 @@ public class MechanismTests
     [Fact]
     public void G10_CardReaderOpensItsDoorOnlyForTheCardAndKeepsTheCardUnlessNotReturned()
     {
-        PlayerControl player = Start();
+        PlayerControl player = Play();
         Door door1 = null, door2 = null;
         CardIndicator reader1 = null;
         Engine.Build(() =>
@@ -119,11 +128,10 @@ public class MechanismTests
         Assert.InRange(X(player), 5.5f, 6.2f);
 
         // Picked up by the door, the card opens it at the reader and stays in the inventory.
-        Engine.Build(() => InventoryFactory.instance.InstantiateThing(InventoryType.BlueCard, player.transform.position));
-        TestGame.Run(0.05f);
+        ItemAt(player, InventoryType.BlueCard);
         TestGame.Do("tap " + A, "hold " + Left + " 0.4", "tap " + A);
         Assert.True(door1.DoorIsOpened());
-        Assert.Equal("icon_ok", reader1.transform.Find("CardSprite").GetComponent<tk2dSprite>().CurrentSprite.name);
+        Assert.Equal("icon_ok", SpriteName(reader1.transform.Find("CardSprite")));
         TestGame.Do("hold " + Right + " 1.5");
         Assert.InRange(X(player), 11f, 12.2f);
         Assert.True(player.HasThing(InventoryType.BlueCard));
@@ -139,7 +147,7 @@ public class MechanismTests
     [Fact]
     public void G11_DoorOpenedAndShutByTriggerActionsIsShutAgainByARevert()
     {
-        PlayerControl player = Start();
+        PlayerControl player = Play();
         Door door = null;
         Engine.Build(() =>
         {
@@ -182,7 +190,7 @@ public class MechanismTests
     [Fact]
     public void G11_DoorWithButtonOpensUnderThePlayerOrADroppedBoxAndDoorWithTriggerOnEntry()
     {
-        PlayerControl player = Start();
+        PlayerControl player = Play();
         DoorWithButton door = null;
         DoorWithTrigger entry = null;
         Engine.Build(() =>
@@ -208,8 +216,7 @@ public class MechanismTests
         Assert.Equal(0f, DoorY(door, "Door"), 2);
 
         // A box dropped on the plate keeps the door open alone, until picked up again.
-        Engine.Build(() => InventoryFactory.instance.InstantiateThing(InventoryType.FixedBox, player.transform.position));
-        TestGame.Run(0.05f);
+        ItemAt(player, InventoryType.FixedBox);
         TestGame.Do("tap " + A, "hold " + Left + " 0.4", "tap " + Slot + "2", "hold " + Right + " 0.4");
         TestGame.Run(0.5f);
         Assert.True(door.DoorIsOpened());
@@ -229,7 +236,7 @@ public class MechanismTests
     [Fact]
     public void G12_ButtonRunsItsActionsAsThePlayerStepsOnAndOffAndAFloorButtonLightsUnderThePlayer()
     {
-        PlayerControl player = Start();
+        PlayerControl player = Play();
         Button button = null;
         FloorButton plate = null;
         GameObject clicked = null, down = null, up = null;
@@ -263,7 +270,7 @@ public class MechanismTests
     [Fact]
     public void G13_ComputerRunsItsActionsOnAOnlyWhenItsConditionHoldsAndThenTurnsOff()
     {
-        PlayerControl player = Start();
+        PlayerControl player = Play();
         Computer computer = null;
         GameObject done = null;
         Engine.Build(() =>
@@ -324,7 +331,7 @@ public class MechanismTests
     [Fact]
     public void G14_LiftSkipsWaitsBrokenUntilJumpedOnFallsAndStopsForGoodAtABlockedLevel()
     {
-        PlayerControl player = Start();
+        PlayerControl player = Play();
         Lift lift = null;
         CyclicLift cyclic = null;
         Engine.Build(() =>
@@ -389,7 +396,7 @@ public class MechanismTests
     [Fact]
     public void G15_TrolleyCarriesThePlayerAlongItsWaypointsReversesAndPutsThePlayerOffAtADeadEnd()
     {
-        PlayerControl player = Start();
+        PlayerControl player = Play();
         Trolley trolley = null;
         Transform seat = null;
         Engine.Build(() =>
@@ -451,7 +458,7 @@ public class MechanismTests
     [Fact]
     public void G16_TeleporterPairTakesThePlayerBothWaysAndTheFinishTeleporterFinishesTheLevel()
     {
-        PlayerControl player = Start();
+        PlayerControl player = Play();
         Engine.Build(() =>
         {
             Teleporter a = Teleporter(4f), b = Teleporter(14f);
@@ -479,7 +486,7 @@ public class MechanismTests
     [Fact]
     public void G17_PlayerEntersTheTurretWithAAimsFiresWithBAndABulletBreaksACrack()
     {
-        PlayerControl player = Start();
+        PlayerControl player = Play();
         Transform body = null;
         GameObject bullet = null, target = null;
         Engine.Build(() =>
@@ -543,7 +550,7 @@ public class MechanismTests
     [Fact]
     public void G18_StepCrackCrumblesUnderThePlayerNotUnderABoxAndACrackTileCracksAsThePlayerPasses()
     {
-        PlayerControl player = Start();
+        PlayerControl player = Play();
         GameObject step = null, tileDust = null;
         CrackTile tile = null;
         InventoryThing box = null;
