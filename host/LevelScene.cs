@@ -28,7 +28,8 @@ public static class LevelScene
         "item_jetpack", "item_jetpack_on", "item_super_jetpack", "item_super_jetpack_on", "super_jetpack_lights",
         "item_drill", "item_drill_on", "drill_explosion", "item_lamp", "item_lamp_on",
         "item_card_blue", "item_card_blue_glow", "item_card_red", "item_card_red_glow", "item_box",
-        "teleporter", "finish", "ground", "letterbox", "background_black", "ship_level_rock"
+        "teleporter", "finish", "ground", "letterbox", "background_black", "ship_level_rock",
+        "cocoon_0", "cocoon_1"
     };
 
     #region Prefabs

@@ -39,6 +39,39 @@ public class CreatureTests
         return animator;
     }
 
+    /// <summary>A turret on the ground at x firing rightwards, with one bullet two levels below it.</summary>
+    private static Turret Turret(float x)
+    {
+        Turret turret = Trigger<Turret>("Turret", x, 2f);
+        Transform t = turret.transform;
+        Set(turret, "shootClip", new AudioClip("shot", 0.2f));
+        turret.gameObject.AddComponent<AudioSource>();
+        Child(t, "AnimatedSprite");
+        Transform body = Child(t, "turret", 0f, -1f).transform;
+        body.localScale = new Vector3(-1f, 1f, 1f);
+        Child<tk2dSprite>(body, "TurretSprite");
+        Child<ParticleSystem>(body, "ShellParticles");
+        Child<tk2dSprite>(body, "DuloSprite");
+        Child(body, "BulletSpawnPoint", -1.5f, 0f);
+        Animator(Child(body, "FireSprite"), "Fire");
+        GameObject bullet = Child(Child(t, "Bullets").transform, "Bullet0");
+        bullet.layer = 0;
+        bullet.AddComponent<Rigidbody2D>();
+        Box(bullet, 0.3f, 0.1f, false);
+        bullet.AddComponent<tk2dSprite>();
+        turret.bulletsArray = new[] { bullet.AddComponent<TurretBullet>() };
+        Animator(Child(bullet.transform, "HitAnimation"), "Bullet_hit");
+        bullet.SetActive(false);
+        LevelLogic.instance.turrets = new[] { turret };
+        return turret;
+    }
+
+    /// <summary>A checkpoint at x, as the level's designer places them.</summary>
+    private static void CheckPoint(float x)
+    {
+        Animator(Child(Trigger<CheckPoint>("CheckPoint", x, 1f).transform, "AnimatedSprite"));
+    }
+
     private static Transform[] Points(params float[] xs)
     {
         return xs.Select(x => Node("Waypoint", x, 0.4f).transform).ToArray();
@@ -89,5 +122,79 @@ public class CreatureTests
         // The player walking into the spider dies.
         TestGame.Do("hold " + Right + " 1.5");
         Assert.Equal(PlayerControl.playerState.Death, player.state);
+    }
+
+    [Fact]
+    public void G19_DodgingSpiderJumpsABulletsLine()
+    {
+        StartLevel(2);
+        DodgingSpiderAI spider = null;
+        Engine.Build(() =>
+        {
+            Turret(3f);
+            spider = Set(Spider<DodgingSpiderAI>(12f), "_target", Points(40f));
+        });
+
+        // Into the turret with A; B fires along the ground at the running spider.
+        TestGame.Do("hold " + Right + " 0.6", "tap " + A, "hold " + B + " 0.1");
+        Assert.True(Max(() => spider.transform.position.y, 1f) > 2f);
+    }
+
+    [Fact]
+    public void G19_HuntingSpiderRoamsItsSpanAndBurnsWhenItsLaserWakes()
+    {
+        StartLevel(2);
+        HuntingSpiderAI spider = null;
+        Engine.Build(() =>
+        {
+            LaserFlicker laser = Node("Laser", 20f, 4f).AddComponent<LaserFlicker>();
+            laser.disabledLight = true;
+            spider = Spider<SpiderControl>(20f).gameObject.AddComponent<HuntingSpiderAI>();
+            Set(spider, "targetMin", Node("Min", 8f, 0f).transform);
+            Set(spider, "targetMax", Node("Max", 32f, 0f).transform);
+            Set(spider, "_laser", laser);
+            EventTrigger sw = Set(Trigger<EventTrigger>("Switch", 3f, 1f), "_actions", new[] { Call(laser, "AwakeLaser") });
+            Set(sw, "_triggerType", EventTrigger.TriggerTypeEnum.Enter);
+        });
+
+        float left = -Max(() => -spider.transform.position.x, 8f);
+        Assert.True(Max(() => spider.transform.position.x, 8f) - left > 8f);
+
+        // The switch wakes the laser; it burns the spider once its two-second fade is done.
+        TestGame.Do("hold " + Right + " 0.8", "wait 1.5");
+        Assert.NotEqual("Player_die", Clip(spider));
+        TestGame.Run(0.5f);
+        Assert.Equal("Player_die", Clip(spider));
+        TestGame.Run(2f);
+        Assert.True(spider == null);
+    }
+
+    [Fact]
+    public void G19_CocoonBurstsOnceAndIsWholeAgainAfterARevert()
+    {
+        PlayerControl player = StartLevel(2);
+        Cocoon cocoon = null;
+        Engine.Build(() =>
+        {
+            CheckPoint(2f);
+            cocoon = Trigger<Cocoon>("Cocoon", 5f, 1f);
+            Child<tk2dSprite>(cocoon.transform, "Sprite").SetSprite("cocoon_0");
+            Child<AudioSource>(cocoon.transform, "AudioSource").clip = new AudioClip("burst", 1f);
+            Set(cocoon, "_exploreParticlePrefab", Engine.NewAsset("Burst").AddComponent<ParticleSystem>());
+            Trigger<PlayerDeathTrigger>("Spikes", 9f, 1f);
+        });
+        tk2dSprite sprite = cocoon.transform.Find("Sprite").GetComponent<tk2dSprite>();
+
+        TestGame.Do("hold " + Right + " 1.2");
+        Assert.Equal("cocoon_1", sprite.CurrentSprite.name);
+        Assert.True(cocoon.transform.Find("AudioSource").audio.isPlaying);
+        Assert.Single(Engine.Live<ParticleSystem>(), p => p.name == "Burst(Clone)");
+        Assert.False(cocoon.triggerEnabled);
+
+        // Killed on the spikes, the player is back at the checkpoint and the cocoon whole again.
+        TestGame.Do("hold " + Right + " 1", "wait 3.5");
+        Assert.Equal("cocoon_0", sprite.CurrentSprite.name);
+        Assert.True(cocoon.triggerEnabled);
+        Assert.InRange(player.transform.position.x, 1f, 3f);
     }
 }
