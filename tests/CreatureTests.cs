@@ -197,4 +197,43 @@ public class CreatureTests
         Assert.True(cocoon.triggerEnabled);
         Assert.InRange(player.transform.position.x, 1f, 3f);
     }
+
+    /// <summary>A jetpack dropped at x: a falling body that burns in lava.</summary>
+    private static CollideWithLavaTrigger Jetpack(float x)
+    {
+        GameObject go = Node("Jetpack", x, 4f);
+        Animator(go, "Bullet_hit");
+        go.AddComponent<AudioSource>().clip = new AudioClip("burn", 0.5f);
+        go.AddComponent<Rigidbody2D>();
+        Box(go, 0.5f, 0.5f, false);
+        CollideWithLavaTrigger burn = go.AddComponent<CollideWithLavaTrigger>();
+        Tags(burn, "Lava", "Water");
+        return burn;
+    }
+
+    [Fact]
+    public void G21_FountainLiftsThePlayerAndLavaBurnsAJetpackWaterDoesNot()
+    {
+        PlayerControl player = StartLevel(2);
+        CollideWithLavaTrigger inLava = null, inWater = null;
+        Engine.Build(() =>
+        {
+            Set(Trigger<Fountain>("Fountain", 3f, 1f), "fountainPower", 60f);
+            foreach (string pool in new[] { "Lava", "Water" })
+                Box(Node(pool, pool == "Lava" ? 10f : 14f, 0.5f), 2f, 1f, true).tag = pool;
+            inLava = Jetpack(10f);
+            inWater = Jetpack(14f);
+        });
+
+        TestGame.Run(0.8f);
+        Assert.True(inLava.gameObject.activeSelf);
+        Assert.Equal("Bullet_hit", Clip(inLava));
+        Assert.Equal("burn", inLava.audio.oneShots.Single().name);
+
+        TestGame.Do("hold " + Right + " 0.6");
+        Assert.True(Max(() => player.transform.position.y, 1f) > StandY + 2f);
+        Assert.False(inLava.gameObject.activeSelf);
+        Assert.True(inWater.gameObject.activeSelf);
+        Assert.Null(inWater.GetComponent<tk2dSpriteAnimator>().CurrentClip);
+    }
 }
