@@ -236,4 +236,92 @@ public class CreatureTests
         Assert.True(inWater.gameObject.activeSelf);
         Assert.Null(inWater.GetComponent<tk2dSpriteAnimator>().CurrentClip);
     }
+
+    private static Stone Stone(float x, int id)
+    {
+        GameObject go = Node("Stone", x, 0.5f);
+        go.tag = "Stone";
+        Box(go, 0.5f, 0.5f, true);
+        go.AddComponent<AudioSource>().clip = new AudioClip("stone", 1f);
+        Stone stone = go.AddComponent<Stone>();
+        stone.StoneID = id;
+        Set(stone, "_pickUpParticlesPrefab", Engine.NewAsset("Sparkle").AddComponent<ParticleSystem>());
+        return stone;
+    }
+
+    private static StoneSlot Slot(float x, int index, SlotsController controller)
+    {
+        StoneSlot slot = Trigger<StoneSlot>("Slot" + index, x, 3f);
+        Transform t = slot.transform;
+        Child<tk2dSprite>(t, "Sprite").gameObject.SetActive(false);
+        Child<AudioSource>(t, "AudioSource").clip = new AudioClip("insert", 1f);
+        Child<ParticleSystem>(t, "SplashParticle").gameObject.SetActive(false);
+        Child(t, "Arrow");
+        Light2D light = Child<Light2D>(t, "Light");
+        light.gameObject.SetActive(false);
+        Set(slot, "light2D", light);
+        Set(slot, "_slotController", controller);
+        slot.index = index;
+        return slot;
+    }
+
+    [Fact]
+    public void G23_StonesAreCountedAndSavedAndASlotTakesASpareOneAndUnlocksItsStage()
+    {
+        PlayerControl player = StartLevel(2, "stoneCount\t3\ninsertedStoneCount\t3\n");
+        SlotsController slots = null;
+        StoneSlot first = null, second = null;
+        GameObject water = null;
+        Computer computer = null;
+        Animation anim = null;
+        Engine.Build(() =>
+        {
+            Stone(3f, 4);
+            slots = Node("Slots", 0f, 0f).AddComponent<SlotsController>();
+            GameObject lights = Node("Lights", 0f, 5f);
+            anim = lights.AddComponent<Animation>();
+            for (int i = 0; i <= 9; i++) anim.AddClip(new AnimationClip("slot" + i + "Anim", 1f), i == 0);
+            computer = Trigger<Computer>("Computer", -8f, 1f);
+            Child<tk2dSprite>(computer.transform, "Sprite");
+            Child<AudioSource>(computer.transform, "AudioSource");
+            water = Node("Water", 0f, -5f);
+            water.SetActive(false);
+            first = Slot(7f, 3, slots);
+            second = Slot(13f, 4, slots);
+            GameChunk room = LevelLogic.instance.chunks[0];
+            foreach (var f in new (string, object)[] { ("slots", new StoneSlot[9]), ("lightsRoot", lights), ("myComputer", computer),
+                ("water", water), ("fuel", new GameObject("Fuel")), ("room1Chunk", room), ("room2Chunk", room) })
+                Set(slots, f.Item1, f.Item2);
+        });
+        // Three stones in at the start: the computer is on.
+        TestGame.Run(0.1f);
+        Assert.True(computer.triggerEnabled);
+        Assert.True(anim["slot3Anim"].playing);
+        Assert.Equal("comp_on", computer.transform.Find("Sprite").GetComponent<tk2dSprite>().CurrentSprite.name);
+
+        TestGame.Do("hold " + Right + " 1.4");
+        Assert.Equal(4, PlayerData.instance.stoneCount);
+        Assert.Equal(4, PlayerPrefs.GetInt("stoneCount", 0));
+        Assert.Equal("False|False|False|False|True|False|False|False|False", PlayerPrefs.GetString("StoneFound"));
+        Assert.Empty(Engine.Live<Stone>());
+        // A found stone does not come back.
+        Stone again = null;
+        Engine.Build(() => again = Stone(3f, 4));
+        Assert.False(again.gameObject.activeSelf);
+
+        TestGame.Do("tap " + A);
+        Assert.Equal(4, PlayerData.instance.insertedStoneCount);
+        Assert.True(first.transform.Find("Sprite").gameObject.activeSelf);
+        Assert.False(first.triggerEnabled);
+        Assert.True(PlayerData.instance.stoneInstered[3]);
+        Assert.True(water.activeSelf);
+        Assert.True(anim["slot4Anim"].playing);
+
+        // No spare stone: A at the next slot inserts nothing.
+        TestGame.Do("hold " + Right + " 1.2", "tap " + A);
+        Assert.InRange(player.transform.position.x, 11.5f, 14.5f);
+        Assert.Equal(4, PlayerData.instance.insertedStoneCount);
+        Assert.False(second.transform.Find("Sprite").gameObject.activeSelf);
+        Assert.True(second.triggerEnabled);
+    }
 }
