@@ -324,4 +324,82 @@ public class CreatureTests
         Assert.False(second.transform.Find("Sprite").gameObject.activeSelf);
         Assert.True(second.triggerEnabled);
     }
+
+    /// <summary>A legacy clip of that length whose events call the named methods at 1 s, 2 s, 3 s...</summary>
+    private static Animation Clip(GameObject go, string name, float length, params string[] events)
+    {
+        AnimationClip clip = new AnimationClip(name, length);
+        for (int i = 0; i < events.Length; i++)
+            clip.events.Add(new AnimationClip.Event { time = i + 1f, functionName = events[i] });
+        Animation animation = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
+        animation.AddClip(clip, true);
+        return animation;
+    }
+
+    private static SpaceShipController Ship(float x)
+    {
+        GameObject go = Node("SpaceShip", x, 3f);
+        Animator(Child(go.transform, "AnimatedSpriteGate"), "Gate");
+        foreach (string engine in new[] { "EngineRight", "EngineLeft", "EngineMain" })
+            Child<ParticleSystem>(Child(go.transform, engine).transform, "Particle System");
+        SpaceShipController ship = go.AddComponent<SpaceShipController>();
+        foreach (string source in new[] { "gateClipSource", "engineClipSource", "hyperJumpClipSource" })
+        {
+            AudioSource audio = Child<AudioSource>(go.transform, source);
+            audio.clip = new AudioClip(source, 10f);
+            Set(ship, source, audio);
+        }
+        Clip(go, "SpaceShipStart", 6f, "OpenGate", "StartEngine", "SpaceShipFunc", "HyperJump", "CompleteLevel0");
+        return ship;
+    }
+
+    [Fact]
+    public void G24_FuelFromTheButtonBringsSpiderWavesThenTheShipLeavesForTheShipLevel()
+    {
+        PlayerControl player = StartLevel(8);
+        SpaceShipController ship = null;
+        Transform spiders = null;
+        Engine.Build(() =>
+        {
+            ship = Ship(20f);
+            GameObject go = Node("ButtonFuel", 4f, 0.5f);
+            go.layer = LayerMask.NameToLayer("Ignore Raycast");
+            Box(go, 2f, 1f, true);
+            ButtonFuel button = go.AddComponent<ButtonFuel>();
+            Transform t = go.transform;
+            Child<tk2dSprite>(t, "ButtonSprite");
+            Child<tk2dTextMesh>(t, "FuelText").gameObject.SetActive(false);
+            Child<tk2dSlicedSprite>(t, "FuelLine").dimensions = new Vector2(1f, 8f);
+            Transform prefabs = Child(t, "SpiderPrefabs").transform;
+            for (int i = 0; i < 2; i++) Spider<SimpleSpiderAI>(30f).transform.parent = prefabs;
+            prefabs.gameObject.SetActive(false);
+            spiders = Child(t, "Spiders").transform;
+            Clip(Child(t, "CameraPosition"), "CameraFinal", 10f);
+            Child(t, "FinalSpiderTarget", 36f, 0f);
+            Box(Child(t, "RestartTrigger"), 1f, 1f, true).gameObject.AddComponent<EventTrigger>();
+            Set(button, "_spaceShip", ship);
+            Set(button, "_fuelDelta", 0.25f);
+            Set(button, "battleClip", new AudioClip("battle", 60f));
+            Set(button, "endBattleClip", new AudioClip("end_battle", 60f));
+        });
+
+        TestGame.Do("hold " + Right + " 0.8", "wait 2.5");
+        string fuel = HostGame.Find("ButtonFuel/FuelText").GetComponent<tk2dTextMesh>().text;
+        Assert.InRange(int.Parse(fuel.TrimEnd('%')), 50, 90);
+        Assert.Equal("battle", SoundManager.instance.backgroundAudio.clip.name);
+        Assert.True(spiders.childCount >= 1);
+        Assert.False(ship.animation.isPlaying);
+
+        TestGame.Run(1.5f);
+        Assert.Equal("end_battle", SoundManager.instance.backgroundAudio.clip.name);
+        Assert.True(ship.animation.isPlaying);
+        Assert.All(spiders.GetComponentsInChildren<PlayerDeathTrigger>(), d => Assert.False(d.triggerEnabled));
+        TestGame.Run(3f);
+        Assert.True(ship.transform.Find("gateClipSource").audio.isPlaying);
+        Assert.True(ship.transform.Find("engineClipSource").audio.isPlaying);
+        Assert.False(player.GetComponentInChildren<tk2dSpriteAnimator>().renderer.enabled);
+        Assert.False(HostGame.Find(Hud.TrimEnd('/')).gameObject.activeSelf);
+        for (int i = 0; i < 600 && Application.loadedLevel != 9; i++) Engine.Frame();
+        Assert.Equal(9, Application.loadedLevel);
+    }
 }
