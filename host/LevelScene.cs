@@ -29,7 +29,7 @@ public static class LevelScene
         "item_drill", "item_drill_on", "drill_explosion", "item_lamp", "item_lamp_on",
         "item_card_blue", "item_card_blue_glow", "item_card_red", "item_card_red_glow", "item_box",
         "teleporter", "finish", "ground", "letterbox", "background_black", "ship_level_rock",
-        "cocoon_0", "cocoon_1"
+        "cocoon_0", "cocoon_1", "gidnora_tongue"
     };
 
     #region Prefabs

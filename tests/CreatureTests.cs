@@ -402,4 +402,74 @@ public class CreatureTests
         for (int i = 0; i < 600 && Application.loadedLevel != 9; i++) Engine.Frame();
         Assert.Equal(9, Application.loadedLevel);
     }
+
+    /// <summary>A once-clip of four frames at 10 fps, the second raising that event.</summary>
+    private static tk2dSpriteAnimationClip Once(string name, string frameEvent = "")
+    {
+        tk2dSpriteAnimationClip clip = new tk2dSpriteAnimationClip(name, 10f, tk2dSpriteAnimationClip.WrapMode.Once, "blank", "blank", "blank", "blank");
+        clip.frames[1].eventInfo = frameEvent;
+        return clip;
+    }
+
+    private static Rigidbody2D Crate(string tag, float x)
+    {
+        GameObject go = Node("Crate", x, 0.5f);
+        go.tag = tag;
+        Box(go, 1f, 1f, false).sharedMaterial = new PhysicsMaterial2D();
+        return go.AddComponent<Rigidbody2D>();
+    }
+
+    [Fact]
+    public void G20_GidnoraTonguesFoodUpSwallowsAndSpitsItAndEatsThePlayer()
+    {
+        PlayerControl player = StartLevel(2);
+        Rigidbody2D food = null, other = null;
+        Transform tongue = null;
+        Engine.Build(() =>
+        {
+            // The tongue hangs from the jaws at y 5 down to the ground; the mouth is the root's trigger above.
+            GameObject go = Node("Gidnora", 6f, 6f);
+            Box(go, 3f, 2f, true);
+            tongue = Child<tk2dSprite>(Child(go.transform, "Jaws", 0f, -1f).transform, "Sprite").transform;
+            tongue.GetComponent<tk2dSprite>().SetSprite("gidnora_tongue");
+            tk2dSpriteCollectionData.Get(tongue.GetComponent<tk2dSprite>().spriteId).untrimmedBoundsData[0] = new Vector3(0f, -0.5f, 0f);
+            tongue.GetComponent<tk2dSprite>().scale = new Vector3(1f, 5f, 1f);
+            Child(Child(tongue.parent, "JawsEnd", 0f, -5f).transform, "StickObjectsRoot");
+            Transform body = Child(go.transform, "Body").transform;
+            tk2dSpriteAnimator eat = Animator(Child(body, "Sprite"));
+            eat.Sprite.scale = new Vector3(2f, 2f, 1f);
+            eat.Library.clips.AddRange(new[] { Once("gidnora_eat", "Swallow"), Once("gidnora_spit", "Spit"), Once("gidnora_open") });
+            Child(body, "FoodObjectsRoot");
+            Child<ParticleSystem>(body, "DrollingParticle");
+            Child<AudioSource>(go.transform, "AudioSource2D");
+            Child<AudioSource>(go.transform, "AudioSource3D");
+            GidnoraControl gidnora = go.AddComponent<GidnoraControl>();
+            Tags(gidnora, "Player", "Food");
+            Set(gidnora, "_pushCurve", AnimationCurve.Linear(0f, 0f, 0.25f, 1f));
+            Set(gidnora, "_eatClips", new[] { new AudioClip("slurp", 1f) });
+            food = Crate("Food", 6f);
+            other = Crate("Untagged", 7f);
+        });
+
+        // The food crate under the tongue sticks to it and rides up; the untagged one is left.
+        TestGame.Run(1f);
+        Assert.True(food.isKinematic);
+        Assert.Equal("StickObjectsRoot", food.transform.parent.name);
+        Assert.True(food.transform.position.y > 2f);
+        TestGame.Run(1.25f);
+        Assert.Equal("FoodObjectsRoot", food.transform.parent.name);
+        TestGame.Run(0.5f);
+        Assert.Null(food.transform.parent);
+        Assert.False(food.isKinematic);
+        TestGame.Run(3.5f);
+        Assert.Equal(0.5f, food.transform.position.y, 1);
+        Assert.False(other.isKinematic);
+        Assert.Null(other.transform.parent);
+        Assert.True(tongue.localScale.y > 0.8f);
+
+        // The player under the tongue is swallowed and dies inside.
+        TestGame.Do("hold " + Right + " 1.2", "wait 2");
+        Assert.Equal(PlayerControl.playerState.Death, player.state);
+        Assert.Equal("FoodObjectsRoot", player.transform.parent.name);
+    }
 }
