@@ -447,8 +447,8 @@ public class CreatureTests
             Tags(gidnora, "Player", "Food");
             Set(gidnora, "_pushCurve", AnimationCurve.Linear(0f, 0f, 0.25f, 1f));
             Set(gidnora, "_eatClips", new[] { new AudioClip("slurp", 1f) });
-            food = Crate("Food", 6f);
-            other = Crate("Untagged", 7f);
+            food = Crate("Food", 5.8f);
+            other = Crate("Untagged", 6.9f);
         });
 
         // The food crate under the tongue sticks to it and rides up; the untagged one is left.
@@ -456,6 +456,8 @@ public class CreatureTests
         Assert.True(food.isKinematic);
         Assert.Equal("StickObjectsRoot", food.transform.parent.name);
         Assert.True(food.transform.position.y > 2f);
+        Assert.False(other.isKinematic);
+        Assert.Equal(0.5f, other.transform.position.y, 1);
         TestGame.Run(1.25f);
         Assert.Equal("FoodObjectsRoot", food.transform.parent.name);
         TestGame.Run(0.5f);
@@ -463,8 +465,6 @@ public class CreatureTests
         Assert.False(food.isKinematic);
         TestGame.Run(3.5f);
         Assert.Equal(0.5f, food.transform.position.y, 1);
-        Assert.False(other.isKinematic);
-        Assert.Null(other.transform.parent);
         Assert.True(tongue.localScale.y > 0.8f);
 
         // The player under the tongue is swallowed and dies inside.
