@@ -325,14 +325,15 @@ public class CreatureTests
         Assert.True(second.triggerEnabled);
     }
 
-    /// <summary>A legacy clip of that length whose events call the named methods at 1 s, 2 s, 3 s...</summary>
+    /// <summary>A legacy clip of that length whose events call the named methods evenly spread over it
+    /// (the first clip added is the default one).</summary>
     private static Animation Clip(GameObject go, string name, float length, params string[] events)
     {
         AnimationClip clip = new AnimationClip(name, length);
         for (int i = 0; i < events.Length; i++)
-            clip.events.Add(new AnimationClip.Event { time = i + 1f, functionName = events[i] });
+            clip.events.Add(new AnimationClip.Event { time = (i + 1) * length / (events.Length + 1), functionName = events[i] });
         Animation animation = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
-        animation.AddClip(clip, true);
+        animation.AddClip(clip, false);
         return animation;
     }
 
@@ -471,5 +472,70 @@ public class CreatureTests
         TestGame.Do("hold " + Right + " 1.2", "wait 2");
         Assert.Equal(PlayerControl.playerState.Death, player.state);
         Assert.Equal("FoodObjectsRoot", player.transform.parent.name);
+    }
+
+    [Fact]
+    public void G26_GiantWormStrikesScreamsQuakesShakesAndIdlesWhileItsSegmentsFollow()
+    {
+        PlayerControl player = StartLevel(2);
+        GiantWormController worm = null;
+        GiantWormFollower segment = null;
+        Transform head = null, leg = null;
+        Engine.Build(() =>
+        {
+            Node("Generator", 0f, 0f).AddComponent<SpaceShipLevelGenerator>().movers = new[] { Node("Sector", 0f, 0f).AddComponent<SectorMover>() };
+            GameObject go = Child(Camera.main.transform, "GiantWorm", -8f, 2f);
+            go.AddComponent<AudioSource>();
+            head = Child(go.transform, "WormTarget").transform;
+            foreach (string clip in new[] { "WormRoot_Idle", "WormRoot_Attack", "WormRoot_AttackUp", "WormRoot_AttackDown" }) Clip(head.gameObject, clip, 30f);
+            GameObject tooth = Child(Child(go.transform, "Head").transform, "Tooth");
+            foreach (string clip in new[] { "WormTooth_idle", "WormTooth_bite", "WormTooth_scream" }) Clip(tooth, clip, 30f);
+            segment = Node("Segment", -10f, 2f).AddComponent<GiantWormFollower>();
+            Set(segment, "followTarget", head);
+            leg = Child(segment.transform, "Leg").AddComponent<WormLeg>().transform;
+            worm = go.AddComponent<GiantWormController>();
+            Set(worm, "followers", new[] { segment });
+            Set(worm, "earthQuakeParticles", Child<ParticleSystem>(go.transform, "Quake"));
+            Set(worm, "wormAttackClips", new[] { new AudioClip("roar", 1f) });
+            Set(worm, "screamClip", new AudioClip("scream", 1f));
+            Clip(go, "WormAttacks", 28f, "Strike", "StrikeUp", "StrikeDown").playAutomatically = true;
+        });
+        Animation root = head.GetComponent<Animation>(), teeth = worm.transform.Find("Head/Tooth").animation;
+        ParticleSystem quake = worm.transform.Find("Quake").GetComponent<ParticleSystem>();
+        CameraShakeEffect shake = Camera.main.GetComponent<CameraShakeEffect>();
+
+        // The worm rides with the camera; its segment follows the head, its leg swings.
+        TestGame.Do("hold " + Right + " 1", "wait 1");
+        Assert.Equal(Camera.main.transform.position.x - 8f, worm.transform.position.x, 1);
+        Assert.True(segment.transform.position.x > -9f);
+        Assert.InRange(Max(() => leg.localRotation.eulerAngles.z, 0.5f), 2f, 11f);
+        Assert.True(root["WormRoot_Idle"].playing);
+
+        foreach (string attack in new[] { "WormRoot_Attack", "WormRoot_AttackUp", "WormRoot_AttackDown" })
+        {
+            Until(() => root[attack].playing, 8f);
+            Assert.Same(SpaceShipLevelGenerator.instance.transform, worm.transform.parent);
+            TestGame.Run(0.6f);
+            Assert.True(teeth["WormTooth_scream"].playing);
+            // The segment keeps up with the lunge at once.
+            Assert.Equal(-2f, segment.transform.position.x - head.position.x, 1);
+            TestGame.Run(1f);
+            Assert.True(quake.enableEmission);
+            Assert.True(shake.isPlaying);
+            TestGame.Run(2f);
+            Assert.False(quake.enableEmission);
+            Assert.False(shake.isPlaying);
+            Until(() => root["WormRoot_Idle"].playing, 3f);
+        }
+    }
+
+    /// <summary>Plays until the condition holds, failing after that much play.</summary>
+    private static void Until(System.Func<bool> done, float seconds)
+    {
+        for (int i = 0; !done(); i++)
+        {
+            Assert.True(i < seconds * 60);
+            Engine.Frame();
+        }
     }
 }
