@@ -11,9 +11,9 @@ public class CreatureTests
 {
     /// <summary>A spider on the ground at x with the clips, children and layers SpiderControl looks up,
     /// steered by an AI of type T (none when T is SpiderControl).</summary>
-    private static T Spider<T>(float x, float y = 0.4f) where T : Component
+    private static T Spider<T>(float x, float y = 0.4f, GameObject go = null) where T : Component
     {
-        GameObject go = Node("Spider", x, y);
+        go = go ?? Node("Spider", x, y);
         go.tag = "Spider";
         go.layer = LayerMask.NameToLayer("IgnorePlayerCollision");
         go.AddComponent<Rigidbody2D>();
@@ -326,12 +326,16 @@ public class CreatureTests
     }
 
     /// <summary>A legacy clip of that length whose events call the named methods evenly spread over it
-    /// (the first clip added is the default one).</summary>
+    /// (the first clip added is the default one); "Name=p" passes p, a number as an int.</summary>
     private static Animation Clip(GameObject go, string name, float length, params string[] events)
     {
         AnimationClip clip = new AnimationClip(name, length);
         for (int i = 0; i < events.Length; i++)
-            clip.events.Add(new AnimationClip.Event { time = (i + 1) * length / (events.Length + 1), functionName = events[i] });
+        {
+            string[] e = events[i].Split('=');
+            object p = e.Length < 2 ? null : int.TryParse(e[1], out int n) ? n : (object)e[1];
+            clip.events.Add(new AnimationClip.Event { time = (i + 1) * length / (events.Length + 1), functionName = e[0], parameter = p });
+        }
         Animation animation = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
         animation.AddClip(clip, false);
         return animation;
@@ -537,5 +541,77 @@ public class CreatureTests
             Assert.True(i < seconds * 60);
             Engine.Frame();
         }
+    }
+
+    private static bool Said(string key)
+    {
+        return Engine.Live<tk2dTextMesh>().Any(t => t.text == Language.Get(key));
+    }
+
+    private static bool HudShown()
+    {
+        return HostGame.Find(Hud.TrimEnd('/')).gameObject.activeSelf;
+    }
+
+    /// <summary>A trigger cutscene of type T at x whose clip's events call those methods a second apart.</summary>
+    private static T Scene<T>(float x, string clip, params string[] events) where T : BaseTrigger
+    {
+        T scene = Trigger<T>(typeof(T).Name, x, 1f);
+        Clip(scene.gameObject, clip, events.Length + 1f, events);
+        return scene;
+    }
+
+    [Fact]
+    public void G27_CutscenesStunThePlayerAndRunTheirClipsEvents()
+    {
+        PlayerControl player = StartLevel(2);
+        tk2dSpriteAnimator runner = null;
+        BigSpiderCutScene big = null;
+        GameObject crack = null;
+        tk2dTextMesh tips = null;
+        Engine.Build(() =>
+        {
+            runner = Animator(Node("Runner", 5f, 0.4f), "Spider_run");
+            Set(Scene<CutsceneSpider>(3f, "SpiderRun", "StunPlayer", "SpiderRun", "ShowMessage", "UnStunPlayer"), "spriteAnimator", runner);
+            big = Scene<BigSpiderCutScene>(8f, "BigSpiderCutSceneAnimation", "StunPlayer", "StartMusic", "EarthQuake", "AdoptPlayer",
+                "StartSpiderRun", "ChangeCamera=1", "FreePlayer", "PlayerSay=LVL_FNL_SPIDER_RUN", "UnStunPlayer");
+            Animator(Child(big.transform, "BigSpider"), "Spider_run");
+            Child(big.transform, "Player", 4f, -0.7f);
+            crack = Block("Crack", 12f, 3f, 1f, 1f);
+            crack.AddComponent<tk2dSprite>();
+            Set(big, "_earthQuakeShowCracks", new[] { crack });
+            Set(big, "_clip", new AudioClip("quake", 60f));
+            tips = Node("Tips", 0f, 4f).AddComponent<tk2dTextMesh>();
+            GameObject ship = Node("ShipTips", 0f, 0f);
+            Set(ship.AddComponent<FinalShipCutsceneStart>(), "textMesh", tips);
+            Clip(ship, "Tips", 2f, "HideTips").playAutomatically = true;
+        });
+
+        TestGame.Do("hold " + Right + " 0.6", "wait 1.2");
+        Assert.False(HudShown());
+        Assert.False(crack.renderer.enabled || crack.collider2D.enabled);
+        TestGame.Run(1f);
+        Assert.Equal("Spider_run", runner.CurrentClip.name);
+        TestGame.Run(1f);
+        Assert.True(Said("LVL2_SPIDER_RUN_MESSAGE"));
+        TestGame.Run(1f);
+        Assert.True(HudShown());
+        Assert.True(tips.color.a < 0.05f);
+
+        TestGame.Do("hold " + Right + " 1", "wait 2.2");
+        Assert.False(HudShown());
+        Assert.Equal("quake", SoundManager.instance.backgroundAudio.clip.name);
+        TestGame.Run(1f);
+        Assert.True(crack.renderer.enabled && crack.collider2D.enabled);
+        TestGame.Run(1f);
+        Assert.Equal("Player", player.transform.parent.name);
+        TestGame.Run(1f);
+        Assert.Equal("Spider_run", Clip(big.transform.Find("BigSpider")));
+        TestGame.Run(2f);
+        Assert.Null(player.transform.parent);
+        Assert.Equal(12f, player.transform.position.x, 0);
+        TestGame.Run(2f);
+        Assert.True(Said("LVL_FNL_SPIDER_RUN"));
+        Assert.True(HudShown());
     }
 }
