@@ -614,4 +614,47 @@ public class CreatureTests
         Assert.True(Said("LVL_FNL_SPIDER_RUN"));
         Assert.True(HudShown());
     }
+
+    [Fact]
+    public void G27_FinalLevelCutscenesCarryThePlayerPastADyingSpiderAndHoldADialog()
+    {
+        PlayerControl player = StartLevel(8);
+        FinalSpiderPlayerCutscene shot = null;
+        SpiderControl spider = null;
+        tk2dSprite man = null;
+        Engine.Build(() =>
+        {
+            shot = Scene<FinalSpiderPlayerCutscene>(3f, "FinalSpider", "SpiderRun", "BulletStart", "ShowMessage", "BulletHit=1", "SpiderDie");
+            Child(shot.transform, "AnimatedSprite1", 2f, -0.7f);
+            Set(shot, "spriteBulletAnimator", new[] { "BulletAnimatedSprite", "BulletAnimatedSprite2" }
+                .Select(b => Animator(Child(shot.transform, b), "Bullet_hit")).ToArray());
+            Set(shot, "spider", spider = Spider<SpiderControl>(9f));
+            spider.rigidbody2D.isKinematic = true;
+            FinalDialogCutscene dialog = Scene<FinalDialogCutscene>(10f, "Dialog", "ChangeManSprite=anon_run");
+            man = Child<tk2dSprite>(dialog.transform, "Man");
+            dialog.OpponentMessageTransform = man.transform;
+        });
+
+        TestGame.Do("hold " + Right + " 0.6", "wait 1");
+        Assert.Equal("AnimatedSprite1", player.transform.parent.name);
+        Assert.False(HudShown());
+        Assert.Equal("Spider_run", Clip(spider));
+        TestGame.Run(2f);
+        Assert.True(Said("LVL_FNL_SPIDER_RUN"));
+        TestGame.Run(1f);
+        Assert.Equal("Bullet_hit", Clip(shot.transform.Find("BulletAnimatedSprite2")));
+        Assert.Equal("Spider_die", Clip(spider));
+        TestGame.Run(1f);
+        Assert.Null(shot.transform.Find("BulletAnimatedSprite"));
+        Assert.Null(player.transform.parent);
+        Assert.True(HudShown());
+
+        // The dialog stuns the player through its nine lines, then its clip changes the man's sprite.
+        TestGame.Do("hold " + Right + " 1", "wait 1");
+        Assert.False(HudShown());
+        Assert.True(Said("LVL_FNL_DIALOG_1"));
+        TestGame.Run(24f);
+        Assert.True(HudShown());
+        Assert.Equal("anon_run", man.CurrentSprite.name);
+    }
 }
