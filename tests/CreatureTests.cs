@@ -657,4 +657,52 @@ public class CreatureTests
         Assert.True(HudShown());
         Assert.Equal("anon_run", man.CurrentSprite.name);
     }
+
+    [Fact]
+    public void G27_StartCutsceneJetpackFallAndLavaSpidersPlayTheirParts()
+    {
+        PlayerControl player = StartLevel(2);
+        JetpackFallCutscene fall = null;
+        LavaSpidersCutscene lava = null;
+        Engine.Build(() =>
+        {
+            GameObject go = Node("Intro", 0f, 0f);
+            Clip(go, "Intro", 4f, "StunPlayer", "ShowMessage=LVL_FNL_ON_FUEL_BUTTON", "UnStunPlayer");
+            Set(go.AddComponent<EventStart>(), "_actions", new[] { Call(go.AddComponent<Cutscene>(), "Play") });
+            fall = Trigger<JetpackFallCutscene>("JetpackFall", 3f, 1f);
+            Child<tk2dSprite>(fall.transform, "JetpackSprite").gameObject.SetActive(false);
+            lava = Trigger<LavaSpidersCutscene>("LavaSpiders", 8f, 2f);
+            Set(lava, "_spiderPrefab", Spider<SpiderControl>(0f, 0f, Engine.NewAsset("LavaSpider")));
+            Set(lava, "_area", Box(Node("Wall", 20f, 4f), 1f, 6f, true));
+            Set(lava, "_fallSpiderSpawnPoint", Node("Drop", 14f, 10f).transform);
+        });
+
+        // The cutscene started with the level stuns the player while it speaks.
+        TestGame.Run(1.5f);
+        SpiderControl[] climbers = lava.GetComponentsInChildren<SpiderControl>();
+        Assert.InRange(climbers.Length, 3, 4);
+        Assert.All(climbers, c => Assert.True(c.rigidbody2D.isKinematic && c.transform.position.x == 20f && Clip(c) == "Spider_run"));
+        Assert.All(climbers, c => Assert.InRange(c.transform.position.y, 1f, 7f));
+        Assert.False(HudShown());
+        Assert.True(player.rigidbody2D.isKinematic);
+        TestGame.Run(1f);
+        Assert.True(Said("LVL_FNL_ON_FUEL_BUTTON"));
+        TestGame.Run(1f);
+        Assert.True(HudShown());
+        Assert.False(player.rigidbody2D.isKinematic);
+
+        // The jetpack is lost: it leaves the inventory and falls out of sight.
+        TestGame.Do("hold " + Right + " 0.6");
+        Assert.Equal(-1, player.ItemTypeFirstIndex(InventoryType.JetPack));
+        Assert.True(Said("LVL4_JETPACK_LOST"));
+        Transform jetpack = fall.transform.Find("JetpackSprite");
+        Assert.Equal("item_jetpack_on", jetpack.GetComponent<tk2dSprite>().CurrentSprite.name);
+        TestGame.Run(1f);
+        Assert.Equal(StandY - 13f, jetpack.position.y, 1);
+
+        // In the lava room the spiders climb the wall and others drop from above.
+        TestGame.Do("hold " + Right + " 1", "wait 8");
+        Assert.All(climbers, c => Assert.True(c.transform.position.y > 10f));
+        Assert.Contains(lava.GetComponentsInChildren<SpiderControl>(), c => c.transform.position.x == 14f && c.transform.position.y < 10f);
+    }
 }
