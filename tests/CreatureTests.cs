@@ -6,7 +6,8 @@ using static Arrange;
 
 /// <summary>G19-G21, G23, G24, G26 and G27 played in the host's levels: spiders, Gidnora, hazards,
 /// stones and slots, the final level, the giant worm and the cutscenes, each built as a designer
-/// would have placed it and driven through the HUD, its triggers or its clips' events.</summary>
+/// would have placed it and driven through the HUD, its triggers or its clips' events; and the fuel
+/// button's revert when a wave kills the player.</summary>
 public class CreatureTests
 {
     /// <summary>A spider on the ground at x with the clips, children and layers SpiderControl looks up,
@@ -358,6 +359,32 @@ public class CreatureTests
         return ship;
     }
 
+    /// <summary>The final level's fuel button at x 4 with two spider prefabs at spiderX (walking to
+    /// those waypoints), filling fuelDelta of the fuel a second.</summary>
+    private static ButtonFuel FuelButton(SpaceShipController ship, float spiderX, float fuelDelta, params Transform[] waypoints)
+    {
+        GameObject go = Node("ButtonFuel", 4f, 0.5f);
+        go.layer = LayerMask.NameToLayer("Ignore Raycast");
+        Box(go, 2f, 1f, true);
+        ButtonFuel button = go.AddComponent<ButtonFuel>();
+        Transform t = go.transform;
+        Child<tk2dSprite>(t, "ButtonSprite");
+        Child<tk2dTextMesh>(t, "FuelText").gameObject.SetActive(false);
+        Child<tk2dSlicedSprite>(t, "FuelLine").dimensions = new Vector2(1f, 8f);
+        Transform prefabs = Child(t, "SpiderPrefabs").transform;
+        for (int i = 0; i < 2; i++) Set(Spider<SimpleSpiderAI>(spiderX), "_target", waypoints).transform.parent = prefabs;
+        prefabs.gameObject.SetActive(false);
+        Child(t, "Spiders");
+        Clip(Child(t, "CameraPosition"), "CameraFinal", 10f);
+        Child(t, "FinalSpiderTarget", 36f, 0f);
+        Box(Child(t, "RestartTrigger"), 1f, 1f, true).gameObject.AddComponent<EventTrigger>();
+        Set(button, "_spaceShip", ship);
+        Set(button, "_fuelDelta", fuelDelta);
+        Set(button, "battleClip", new AudioClip("battle", 60f));
+        Set(button, "endBattleClip", new AudioClip("end_battle", 60f));
+        return button;
+    }
+
     [Fact]
     public void G24_FuelFromTheButtonBringsSpiderWavesThenTheShipLeavesForTheShipLevel()
     {
@@ -367,25 +394,7 @@ public class CreatureTests
         Engine.Build(() =>
         {
             ship = Ship(20f);
-            GameObject go = Node("ButtonFuel", 4f, 0.5f);
-            go.layer = LayerMask.NameToLayer("Ignore Raycast");
-            Box(go, 2f, 1f, true);
-            ButtonFuel button = go.AddComponent<ButtonFuel>();
-            Transform t = go.transform;
-            Child<tk2dSprite>(t, "ButtonSprite");
-            Child<tk2dTextMesh>(t, "FuelText").gameObject.SetActive(false);
-            Child<tk2dSlicedSprite>(t, "FuelLine").dimensions = new Vector2(1f, 8f);
-            Transform prefabs = Child(t, "SpiderPrefabs").transform;
-            for (int i = 0; i < 2; i++) Spider<SimpleSpiderAI>(30f).transform.parent = prefabs;
-            prefabs.gameObject.SetActive(false);
-            spiders = Child(t, "Spiders").transform;
-            Clip(Child(t, "CameraPosition"), "CameraFinal", 10f);
-            Child(t, "FinalSpiderTarget", 36f, 0f);
-            Box(Child(t, "RestartTrigger"), 1f, 1f, true).gameObject.AddComponent<EventTrigger>();
-            Set(button, "_spaceShip", ship);
-            Set(button, "_fuelDelta", 0.25f);
-            Set(button, "battleClip", new AudioClip("battle", 60f));
-            Set(button, "endBattleClip", new AudioClip("end_battle", 60f));
+            spiders = FuelButton(ship, 30f, 0.25f).transform.Find("Spiders");
         });
 
         TestGame.Do("hold " + Right + " 0.8", "wait 2.5");
@@ -704,5 +713,25 @@ public class CreatureTests
         TestGame.Do("hold " + Right + " 1", "wait 8");
         Assert.All(climbers, c => Assert.True(c.transform.position.y > 10f));
         Assert.Contains(lava.GetComponentsInChildren<SpiderControl>(), c => c.transform.position.x == 14f && c.transform.position.y < 10f);
+    }
+
+    [Fact]
+    public void ButtonFuelRevertClearsTheWaveThatKilledThePlayerAndEmptiesTheFuel()
+    {
+        PlayerControl player = StartLevel(8);
+        ButtonFuel button = null;
+        Engine.Build(() => button = FuelButton(Ship(20f), 7f, 0.1f, Points(0f)));
+        Transform spiders = button.transform.Find("Spiders");
+
+        // A spider of the first wave reaches the player on the button.
+        TestGame.Do("hold " + Right + " 0.8");
+        Until(() => player.state == PlayerControl.playerState.Death, 8f);
+        Transform[] wave = spiders.Cast<Transform>().ToArray();
+        Assert.NotEmpty(wave);
+        // The revert behind the fade clears them and empties the fuel; the battle music goes on.
+        Until(() => wave.All(w => w == null), 4f);
+        Assert.Equal("0%", button.transform.Find("FuelText").GetComponent<tk2dTextMesh>().text);
+        Assert.Equal("battle", SoundManager.instance.backgroundAudio.clip.name);
+        Assert.NotEqual(PlayerControl.playerState.Death, player.state);
     }
 }
