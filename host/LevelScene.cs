@@ -29,7 +29,9 @@ public static class LevelScene
         "item_drill", "item_drill_on", "drill_explosion", "item_lamp", "item_lamp_on",
         "item_card_blue", "item_card_blue_glow", "item_card_red", "item_card_red_glow", "item_box",
         "teleporter", "finish", "ground", "letterbox", "background_black", "ship_level_rock",
-        "block_beton_0", "block_beton_1", "block_beton_2", "block_beton_3"
+        "block_beton_0", "block_beton_1", "block_beton_2", "block_beton_3",
+        "cocoon_0", "cocoon_1", "gidnora_tongue",
+        "item_button_on", "item_button_off", "icon_ok", "comp_on", "comp_off", "turret_with_hero", "turret_no"
     };
 
     #region Prefabs
@@ -37,6 +39,9 @@ public static class LevelScene
     public static void RegisterPrefabs()
     {
         tk2dSpriteCollectionData.Register(SpriteNames);
+        // Gidnora's tongue hangs from its top: its scale stretches it down from the jaws.
+        tk2dSpriteCollectionData.TryGetId("gidnora_tongue", out int tongue);
+        tk2dSpriteCollectionData.Get(tongue).untrimmedBoundsData[0] = new Vector3(0f, -0.5f, 0f);
         for (int i = 1; i <= 9; i++) tk2dSpriteCollectionData.Register("lvl" + i + "_background");
         PlayerPrefab = Player();
         ItemPrefabs = new InventoryThing[]

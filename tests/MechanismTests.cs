@@ -12,16 +12,6 @@ public class MechanismTests
     private static readonly int Ground = LayerMask.NameToLayer("Ground");
     private static readonly int IgnoreRaycast = LayerMask.NameToLayer("Ignore Raycast");
 
-    /// <summary>Scene 2 started through the host, with the sprites the mechanisms switch to, which the
-    /// host's collection lacks.</summary>
-    private static PlayerControl Play()
-    {
-        PlayerControl player = StartLevel(2);
-        tk2dSpriteCollectionData.Register("item_button_on", "item_button_off", "icon_ok", "comp_on", "comp_off",
-            "turret_with_hero", "turret_no");
-        return player;
-    }
-
     private static float X(PlayerControl player)
     {
         return player.transform.position.x;
@@ -109,7 +99,7 @@ public class MechanismTests
     [Fact]
     public void G10_CardReaderOpensItsDoorOnlyForTheCardAndKeepsTheCardUnlessNotReturned()
     {
-        PlayerControl player = Play();
+        PlayerControl player = StartLevel(2);
         Door door1 = null, door2 = null;
         CardIndicator reader1 = null;
         Engine.Build(() =>
@@ -147,7 +137,7 @@ public class MechanismTests
     [Fact]
     public void G11_DoorOpenedAndShutByTriggerActionsIsShutAgainByARevert()
     {
-        PlayerControl player = Play();
+        PlayerControl player = StartLevel(2);
         Door door = null;
         Engine.Build(() =>
         {
@@ -190,7 +180,7 @@ public class MechanismTests
     [Fact]
     public void G11_DoorWithButtonOpensUnderThePlayerOrADroppedBoxAndDoorWithTriggerOnEntry()
     {
-        PlayerControl player = Play();
+        PlayerControl player = StartLevel(2);
         DoorWithButton door = null;
         DoorWithTrigger entry = null;
         Engine.Build(() =>
@@ -236,7 +226,7 @@ public class MechanismTests
     [Fact]
     public void G12_ButtonRunsItsActionsAsThePlayerStepsOnAndOffAndAFloorButtonLightsUnderThePlayer()
     {
-        PlayerControl player = Play();
+        PlayerControl player = StartLevel(2);
         Button button = null;
         FloorButton plate = null;
         GameObject clicked = null, down = null, up = null;
@@ -270,7 +260,7 @@ public class MechanismTests
     [Fact]
     public void G13_ComputerRunsItsActionsOnAOnlyWhenItsConditionHoldsAndThenTurnsOff()
     {
-        PlayerControl player = Play();
+        PlayerControl player = StartLevel(2);
         Computer computer = null;
         GameObject done = null;
         Engine.Build(() =>
@@ -331,7 +321,7 @@ public class MechanismTests
     [Fact]
     public void G14_LiftSkipsWaitsBrokenUntilJumpedOnFallsAndStopsForGoodAtABlockedLevel()
     {
-        PlayerControl player = Play();
+        PlayerControl player = StartLevel(2);
         Lift lift = null;
         CyclicLift cyclic = null;
         Engine.Build(() =>
@@ -396,7 +386,7 @@ public class MechanismTests
     [Fact]
     public void G15_TrolleyCarriesThePlayerAlongItsWaypointsReversesAndPutsThePlayerOffAtADeadEnd()
     {
-        PlayerControl player = Play();
+        PlayerControl player = StartLevel(2);
         Trolley trolley = null;
         Transform seat = null;
         Engine.Build(() =>
@@ -458,7 +448,7 @@ public class MechanismTests
     [Fact]
     public void G16_TeleporterPairTakesThePlayerBothWaysAndTheFinishTeleporterFinishesTheLevel()
     {
-        PlayerControl player = Play();
+        PlayerControl player = StartLevel(2);
         Engine.Build(() =>
         {
             Teleporter a = Teleporter(4f), b = Teleporter(14f);
@@ -486,7 +476,7 @@ public class MechanismTests
     [Fact]
     public void G17_PlayerEntersTheTurretWithAAimsFiresWithBAndABulletBreaksACrack()
     {
-        PlayerControl player = Play();
+        PlayerControl player = StartLevel(2);
         Transform body = null;
         GameObject bullet = null, target = null;
         Engine.Build(() =>
@@ -550,7 +540,7 @@ public class MechanismTests
     [Fact]
     public void G18_StepCrackCrumblesUnderThePlayerNotUnderABoxAndACrackTileCracksAsThePlayerPasses()
     {
-        PlayerControl player = Play();
+        PlayerControl player = StartLevel(2);
         GameObject step = null, tileDust = null;
         CrackTile tile = null;
         InventoryThing box = null;
