@@ -84,6 +84,48 @@ public static class Arrange
         return go;
     }
 
+    /// <summary>A turret on the ground at x, its barrel facing right (entered with A, aimed with Left and
+    /// Right, fired with B), with its bullets inactive two levels below it (Turret/Bullets/Bullet{i});
+    /// the level's turrets are this one.</summary>
+    public static Turret Turret(float x, int bullets = 1)
+    {
+        Turret turret = Trigger<Turret>("Turret", x, 2f);
+        Transform t = turret.transform;
+        Set(turret, "shootClip", new AudioClip("shot", 0.2f));
+        turret.gameObject.AddComponent<AudioSource>();
+        Child(t, "AnimatedSprite");
+        Transform body = Child(t, "turret", 0f, -1f).transform;
+        body.localScale = new Vector3(-1f, 1f, 1f);
+        Child<tk2dSprite>(body, "TurretSprite");
+        Child<ParticleSystem>(body, "ShellParticles");
+        Child<tk2dSprite>(body, "DuloSprite");
+        Child(body, "BulletSpawnPoint", -1.5f, 0f);
+        Child<tk2dSprite>(body, "FireSprite").gameObject.AddComponent<tk2dSpriteAnimator>();
+        Transform pool = Child(t, "Bullets").transform;
+        turret.bulletsArray = new TurretBullet[bullets];
+        for (int i = 0; i < bullets; i++)
+        {
+            GameObject bullet = Child(pool, "Bullet" + i);
+            bullet.layer = 0;
+            bullet.AddComponent<Rigidbody2D>();
+            Box(bullet, 0.3f, 0.1f, false);
+            bullet.AddComponent<tk2dSprite>();
+            Child<tk2dSprite>(bullet.transform, "HitAnimation").gameObject.AddComponent<tk2dSpriteAnimator>().gameObject.SetActive(false);
+            turret.bulletsArray[i] = bullet.AddComponent<TurretBullet>();
+            bullet.SetActive(false);
+        }
+        LevelLogic.instance.turrets = new[] { turret };
+        return turret;
+    }
+
+    /// <summary>A CheckPoint at x with its animated light.</summary>
+    public static CheckPoint CheckPoint(float x)
+    {
+        CheckPoint checkPoint = Trigger<CheckPoint>("CheckPoint", x, 1f);
+        Child<tk2dSprite>(checkPoint.transform, "AnimatedSprite").gameObject.AddComponent<tk2dSpriteAnimator>();
+        return checkPoint;
+    }
+
     /// <summary>An action calling method on target, as the inspector's action list holds it.</summary>
     public static GameAction Call(MonoBehaviour target, string method)
     {

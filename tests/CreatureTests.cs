@@ -39,39 +39,6 @@ public class CreatureTests
         return animator;
     }
 
-    /// <summary>A turret on the ground at x firing rightwards, with one bullet two levels below it.</summary>
-    private static Turret Turret(float x)
-    {
-        Turret turret = Trigger<Turret>("Turret", x, 2f);
-        Transform t = turret.transform;
-        Set(turret, "shootClip", new AudioClip("shot", 0.2f));
-        turret.gameObject.AddComponent<AudioSource>();
-        Child(t, "AnimatedSprite");
-        Transform body = Child(t, "turret", 0f, -1f).transform;
-        body.localScale = new Vector3(-1f, 1f, 1f);
-        Child<tk2dSprite>(body, "TurretSprite");
-        Child<ParticleSystem>(body, "ShellParticles");
-        Child<tk2dSprite>(body, "DuloSprite");
-        Child(body, "BulletSpawnPoint", -1.5f, 0f);
-        Animator(Child(body, "FireSprite"), "Fire");
-        GameObject bullet = Child(Child(t, "Bullets").transform, "Bullet0");
-        bullet.layer = 0;
-        bullet.AddComponent<Rigidbody2D>();
-        Box(bullet, 0.3f, 0.1f, false);
-        bullet.AddComponent<tk2dSprite>();
-        turret.bulletsArray = new[] { bullet.AddComponent<TurretBullet>() };
-        Animator(Child(bullet.transform, "HitAnimation"), "Bullet_hit");
-        bullet.SetActive(false);
-        LevelLogic.instance.turrets = new[] { turret };
-        return turret;
-    }
-
-    /// <summary>A checkpoint at x, as the level's designer places them.</summary>
-    private static void CheckPoint(float x)
-    {
-        Animator(Child(Trigger<CheckPoint>("CheckPoint", x, 1f).transform, "AnimatedSprite"));
-    }
-
     private static Transform[] Points(params float[] xs)
     {
         return xs.Select(x => Node("Waypoint", x, 0.4f).transform).ToArray();

@@ -213,7 +213,7 @@ public class ItemTests
         Assert.Equal(StandY, p.position.y, 1);
 
         // Back in a turret: B fires at a bullet crack until its life of hits is spent and it falls.
-        Engine.Build(() => wall = Wall(Turret(p.position.x - 3f).transform.position.x + 8f));
+        Engine.Build(() => wall = Wall(Turret(p.position.x - 3f, 3).transform.position.x + 8f));
         TestGame.Do("hold " + Left + " 0.6", "tap " + A);
         Assert.False(player.transform.Find("AnimatedSprite").renderer.enabled);
         TestGame.Do("hold " + B + " 0.5");
@@ -222,38 +222,6 @@ public class ItemTests
         TestGame.Run(1f);
         Assert.False(wall.collider2D.enabled);
         Assert.False(wall.transform.Find("Sprite").renderer.enabled);
-    }
-
-    /// <summary>A turret at x facing right, entered from its trigger with A and fired with B; its
-    /// bullets wait inactive under Turret/Bullets.</summary>
-    private static Turret Turret(float x)
-    {
-        GameObject go = Node("Turret", x, 1.5f);
-        go.AddComponent<AudioSource>();
-        Child(go.transform, "AnimatedSprite");
-        Transform body = Child(go.transform, "turret").transform;
-        body.localScale = new Vector3(-1f, 1f, 1f);
-        Child<tk2dSprite>(body, "TurretSprite");
-        Child<ParticleSystem>(body, "ShellParticles");
-        Child<tk2dSprite>(body, "DuloSprite");
-        Child(body, "BulletSpawnPoint", -1.5f, 0f);
-        Child<tk2dSprite>(body, "FireSprite").gameObject.AddComponent<tk2dSpriteAnimator>();
-        Turret turret = go.AddComponent<Turret>();
-        Box(go, 2f, 3f, true);
-        Tags(turret, "Player");
-        Transform bullets = Child(go.transform, "Bullets").transform;
-        turret.bulletsArray = new TurretBullet[3];
-        for (int i = 0; i < 3; i++)
-        {
-            GameObject bullet = Child(bullets, "Bullet" + i);
-            bullet.AddComponent<Rigidbody2D>();
-            Box(bullet, 0.3f, 0.1f, false);
-            bullet.AddComponent<tk2dSprite>();
-            Child<tk2dSpriteAnimator>(bullet.transform, "HitAnimation").gameObject.SetActive(false);
-            turret.bulletsArray[i] = bullet.AddComponent<TurretBullet>();
-            bullet.SetActive(false);
-        }
-        return turret;
     }
 
     /// <summary>A bullet crack 1 wide and 3 high on the ground at x, with its life of 3 hits.</summary>
@@ -315,7 +283,7 @@ public class ItemTests
         TestGame.Do("tap " + Slot + "2");
         Assert.True(light.activeInHierarchy);
 
-        Engine.Build(() => Checkpoint(4f));
+        Engine.Build(() => CheckPoint(4f));
         TestGame.Do("hold " + Right + " 1");
         Assert.Equal(p.position.x, light.transform.position.x, 0);
         Engine.Build(() => Trigger<PlayerDeathTrigger>("Spikes", p.position.x + 2f, 1f));
@@ -336,7 +304,7 @@ public class ItemTests
         GameObject crate = null;
         Engine.Build(() =>
         {
-            Checkpoint(2f);
+            CheckPoint(2f);
             box = Thing(InventoryType.FixedBox, 4f);
             crate = Node("Crate", 7f, 0.5f);
             crate.AddComponent<Rigidbody2D>();
@@ -384,12 +352,6 @@ public class ItemTests
         Assert.Equal(new[] { super, lamp, drill, red, blue }, player.Inventory);
         Assert.False(player.AddThingToInventory(box));
         Assert.True(box.canPickup);
-    }
-
-    /// <summary>A CheckPoint trigger at x with its animated light.</summary>
-    private static void Checkpoint(float x)
-    {
-        Child<tk2dSprite>(Trigger<CheckPoint>("CheckPoint", x, 1f).transform, "AnimatedSprite").gameObject.AddComponent<tk2dSpriteAnimator>();
     }
 
     /// <summary>An item of the host's InventoryFactory lying on the ground at x.</summary>

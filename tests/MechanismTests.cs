@@ -481,28 +481,13 @@ public class MechanismTests
         GameObject bullet = null, target = null;
         Engine.Build(() =>
         {
-            Turret turret = Trigger<Turret>("Turret", 4f, 2f);
-            turret.gameObject.AddComponent<AudioSource>();
-            Child<tk2dSprite>(turret.transform, "AnimatedSprite");
-            body = Child(turret.transform, "turret", 0f, -0.5f).transform;
-            Child<tk2dSprite>(body, "TurretSprite");
-            Child<ParticleSystem>(body, "ShellParticles");
-            Child<tk2dSprite>(body, "DuloSprite");
-            Child(body, "BulletSpawnPoint", -1f, 0f);
-            Child<tk2dSprite>(body, "FireSprite").gameObject.AddComponent<tk2dSpriteAnimator>();
-            bullet = Child(Child(turret.transform, "Bullets").transform, "Bullet0");
-            bullet.layer = 0;
-            bullet.AddComponent<Rigidbody2D>();
-            Box(bullet, 0.2f, 0.2f, false);
-            bullet.AddComponent<tk2dSprite>();
-            Child<tk2dSprite>(bullet.transform, "HitAnimation").gameObject.AddComponent<tk2dSpriteAnimator>().gameObject.SetActive(false);
-            turret.bulletsArray = new[] { bullet.AddComponent<TurretBullet>() };
-            bullet.SetActive(false);
+            Turret turret = Turret(4f);
+            body = turret.transform.Find("turret");
+            bullet = turret.bulletsArray[0].gameObject;
             Set(turret, "servoClip1", Clip("servo1"));
             Set(turret, "servoClip2", Clip("servo2"));
-            Set(turret, "shootClip", Clip("shoot"));
 
-            target = Node("BulletCrack", -3f, 3f);
+            target = Node("BulletCrack", 11f, 3f);
             target.tag = "BulletCrack";
             target.layer = Ground;
             Box(target, 1f, 6f, false);
@@ -518,9 +503,9 @@ public class MechanismTests
         TestGame.Do("hold " + Right + " 0.7", "tap " + A);
         Assert.False(look.enabled);
         Assert.Equal(4f, X(player), 2);
-        // Right turns the barrel (it faces left) up; the player stays put.
-        TestGame.Do("hold " + Right + " 0.2");
-        Assert.InRange(body.localRotation.eulerAngles.z, 335f, 345f);
+        // Left turns the barrel (it faces right) up; the player stays put.
+        TestGame.Do("hold " + Left + " 0.2");
+        Assert.InRange(body.localRotation.eulerAngles.z, 15f, 25f);
         Assert.Equal(4f, X(player), 2);
 
         TestGame.Do("tap " + B);
