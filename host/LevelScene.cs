@@ -31,7 +31,8 @@ public static class LevelScene
         "teleporter", "finish", "ground", "letterbox", "background_black", "ship_level_rock",
         "block_beton_0", "block_beton_1", "block_beton_2", "block_beton_3",
         "cocoon_0", "cocoon_1", "gidnora_tongue",
-        "item_button_on", "item_button_off", "icon_ok", "comp_on", "comp_off", "turret_with_hero", "turret_no"
+        "item_button_on", "item_button_off", "icon_ok", "comp_on", "comp_off", "turret_with_hero", "turret_no",
+        "ship", "ship_engine", "ship_part", "ship_explosion_0", "ship_explosion_1"
     };
 
     #region Prefabs
@@ -371,7 +372,6 @@ public static class LevelScene
     /// EventStart cutscene then starts the level and hands over control, half a second in.</summary>
     private static ShipControl ShipLevel(LevelLogic logic)
     {
-        tk2dSpriteCollectionData.Register("ship", "ship_engine", "ship_part", "ship_explosion_0", "ship_explosion_1");
         GameObject go = Node("ShipLevelLogic", 0f, 0f, 0f);
         ShipLevelLogic shipLogic = go.AddComponent<ShipLevelLogic>();
         tk2dSprite black = Sprite(Child(go.transform, "BackgroundSpriteBlack", (LevelLeft + LevelRight) / 2, 1f, 5f), "background_black");
