@@ -99,11 +99,7 @@ public class GameplayTests
         PlayerControl player = StartLevel(2);
         Engine.Build(() =>
         {
-            CheckPoint checkPoint = Trigger<CheckPoint>("CheckPoint", 4f, 1f);
-            GameObject light = new GameObject("AnimatedSprite");
-            light.transform.parent = checkPoint.transform;
-            light.AddComponent<tk2dSprite>();
-            light.AddComponent<tk2dSpriteAnimator>();
+            CheckPoint(4f);
             Trigger<PlayerDeathTrigger>("Spikes", 9f, 2f);
         });
 
