@@ -296,12 +296,14 @@ public static class LevelScene
         if (sceneIndex == 9)
         {
             ShipControl ship = ShipLevel(logic);
-            // Forward: the ship level's own end (the outro); back: the last scene's FinishLevel (the final scene).
+            // Flown low: the ship level's own end (the outro). Held up under the ceiling: past the
+            // outro, the last scene's FinishLevel (the final scene); the ship then falls on to the right.
             EventTrigger finish = Trigger<EventTrigger>("ShipOutro", FinishX, 1.5f, 1f, 3f, "finish");
             Set(finish, "_triggerType", EventTrigger.TriggerTypeEnum.Enter);
             Set(finish, "_once", true);
             Set(finish, "_actions", new[] { Call(ship, "PlayOutroAnimation") });
-            Trigger<FinishLevelTrigger>("FinishLevelTrigger", -10f, 1.5f, 1f, 3f, "finish");
+            Block("Ceiling", (LevelLeft + LevelRight) / 2, LevelTop + 0.5f, LevelRight - LevelLeft, 1f);
+            Trigger<FinishLevelTrigger>("FinishLevelTrigger", FinishX + 6f, (7f + LevelTop) / 2, 1f, LevelTop - 7f, "finish");
         }
         else
         {

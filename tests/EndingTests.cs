@@ -336,10 +336,11 @@ public class EndingTests
     public void LastSceneEndsWithCongratulationCompleteAndCreditsOnTheMenu()
     {
         Play(9, "stoneCount\t3\nTotalDeathCount\t2\n");
-        // The ship stops where it is, so it neither wrecks on the rock pillar nor reaches the outro meanwhile.
-        Object.FindObjectOfType<ShipControl>().EnableMoving(false);
-        Place<FinishLevelTrigger>();
-        TestGame.Run(10f);
+        // Held up under the ceiling past the rock pillar, the ship flies over the outro into the finish.
+        ShipTests.FlyOverThePillar();
+        for (int i = 0; i < 40 && UI_Manager.instance.uiHUD.Visible; i++) TestGame.Do("hold UI_Manager/HUD/AnchorLR/ButtonB 0.5");
+        Assert.False(UI_Manager.instance.uiHUD.Visible);
+        TestGame.Run(9.5f);
         const string congratulation = Panels + "CongratulationPanel/";
         Assert.Equal("Ending message for 3 stones, part 1", Text(congratulation + "TextMesh"));
         Assert.Equal("anon_idle", Sprite(congratulation + "BoxManSprite"));
@@ -357,6 +358,7 @@ public class EndingTests
         TestGame.Run(25f);
         Assert.True(Shown(Panels + "MenuPanel"));
         Assert.False(Shown(Panels + "CreditsPanel"));
+        Assert.DoesNotContain("SpecialLevel_Ship_level_ completed", FlurryAnalytics.Events);
     }
 
     [Fact]
