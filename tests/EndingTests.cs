@@ -292,7 +292,7 @@ public class EndingTests
     public void FinishingALevelSavesAndGoesThroughTheEpisodePanelToTheNext()
     {
         Play(3);
-        TestGame.Do("hold UI_Manager/HUD/AnchorLL/ButtonRight 8");
+        TestGame.Do("hold " + Arrange.Right + " 8");
         string saved = File.ReadAllText(PlayerPrefs.FilePath);
         Assert.Contains("currentLevel\t4", saved);
         Assert.Contains("LevelCompleted\t4", saved);
@@ -338,7 +338,7 @@ public class EndingTests
         Play(9, "stoneCount\t3\nTotalDeathCount\t2\n");
         // Held up under the ceiling past the rock pillar, the ship flies over the outro into the finish.
         ShipTests.FlyOverThePillar();
-        for (int i = 0; i < 40 && UI_Manager.instance.uiHUD.Visible; i++) TestGame.Do("hold UI_Manager/HUD/AnchorLR/ButtonB 0.5");
+        for (int i = 0; i < 40 && UI_Manager.instance.uiHUD.Visible; i++) TestGame.Do("hold " + Arrange.B + " 0.5");
         Assert.False(UI_Manager.instance.uiHUD.Visible);
         TestGame.Run(9.5f);
         const string congratulation = Panels + "CongratulationPanel/";
@@ -366,7 +366,7 @@ public class EndingTests
     {
         Play(9);
         ShipTests.FlyOverThePillar();
-        TestGame.Do("hold UI_Manager/HUD/AnchorLL/ButtonRight 8");
+        TestGame.Do("hold " + Arrange.Right + " 8");
         Assert.Contains("SpecialLevel_Ship_level_ completed", FlurryAnalytics.Events);
         Assert.Contains("expedition.achievment.id4", GameCenterManager.Achievements);
         TestGame.Run(4f);
