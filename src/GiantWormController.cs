@@ -108,7 +108,7 @@ public class GiantWormController : MonoBehaviour, IRevertible {
 		// Stopping by name lets a repeated call restart the attack instead of running two
 		// sequences at once.
 		StopCoroutine("IEStrikeUp");
-		StartCoroutine(IEStrikeUp());
+		StartCoroutine("IEStrikeUp");
 	}
 
 	IEnumerator IEStrikeUp() {
@@ -148,7 +148,7 @@ public class GiantWormController : MonoBehaviour, IRevertible {
 		rootAnimation.Stop();
 		TakeStartPosition();
 		StopCoroutine("IEStrikeDown");
-		StartCoroutine(IEStrikeDown());
+		StartCoroutine("IEStrikeDown");
 	}
 
 	IEnumerator IEStrikeDown() {
@@ -182,7 +182,7 @@ public class GiantWormController : MonoBehaviour, IRevertible {
 		rootAnimation.Stop();
 		TakeStartPosition();
 		StopCoroutine("IEStrike");
-		StartCoroutine(IEStrike());
+		StartCoroutine("IEStrike");
 	}
 
 	IEnumerator IEStrike() {

@@ -51,7 +51,8 @@ public class GiantWormFollower : CacheBehaviour, IRevertible {
 
 	// Use this for initialization
 	void Start() {
-
+		if(LevelLogic.instance != null)
+			LevelLogic.instance.RegisterRevertibleObject(this);
 	}
 
 	// Update is called once per frame

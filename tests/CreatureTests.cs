@@ -505,6 +505,27 @@ public class CreatureTests
             Assert.False(shake.isPlaying);
             Until(() => root["WormRoot_Idle"].playing, 3f);
         }
+
+        // An attack called again before its impact starts over: the first one's quake does not end the second's.
+        foreach (System.Action attack in new System.Action[] { worm.Strike, worm.StrikeUp, worm.StrikeDown })
+        {
+            attack();
+            TestGame.Run(1f);
+            attack();
+            TestGame.Run(2.9f);
+            Assert.True(quake.enableEmission);
+            Until(() => root["WormRoot_Idle"].playing, 4f);
+        }
+
+        // A revert puts the segment back where the save found it, before the worm's later strike.
+        LevelLogic.instance.SaveCheckpoint();
+        float saved = segment.transform.position.x;
+        TestGame.Do("hold " + Right + " 1");
+        worm.Strike();
+        Until(() => root["WormRoot_Idle"].playing, 7f);
+        LevelLogic.instance.LoadCheckPointWithFade();
+        TestGame.Run(1.05f);
+        Assert.InRange(segment.transform.position.x, saved - 0.5f, saved + 0.5f);
     }
 
     /// <summary>Plays until the condition holds, failing after that much play.</summary>
