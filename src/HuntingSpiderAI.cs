@@ -49,7 +49,8 @@ public class HuntingSpiderAI : MonoBehaviour
 		do
 		{
 			newTargetX  = Random.Range(targetMin.position.x, targetMax.position.x);
-		} while (Mathf.Abs(newTargetX - transform.position.x) < 5);
+		} while (Mathf.Abs(newTargetX - transform.position.x) < 5
+			&& Mathf.Max(Mathf.Abs(targetMin.position.x - transform.position.x), Mathf.Abs(targetMax.position.x - transform.position.x)) > 5);
 		newTarget = new Vector3(newTargetX, transform.position.y, transform.position.z);
 	}
 	

@@ -112,9 +112,10 @@ public class CreatureTests
     {
         StartLevel(2);
         HuntingSpiderAI spider = null;
+        LaserFlicker laser = null;
         Engine.Build(() =>
         {
-            LaserFlicker laser = Node("Laser", 20f, 4f).AddComponent<LaserFlicker>();
+            laser = Node("Laser", 20f, 4f).AddComponent<LaserFlicker>();
             laser.disabledLight = true;
             spider = Spider<SpiderControl>(20f).gameObject.AddComponent<HuntingSpiderAI>();
             Set(spider, "targetMin", Node("Min", 8f, 0f).transform);
@@ -134,6 +135,10 @@ public class CreatureTests
         Assert.Equal("Player_die", Clip(spider));
         TestGame.Run(2f);
         Assert.True(spider == null);
+
+        // A span with no point 5 away from the spider still gives it a goal instead of hanging its Awake.
+        Assert.True(System.Threading.Tasks.Task.Run(() => Engine.Build(() => Set(Set(Set(Spider<HuntingSpiderAI>(20f),
+            "targetMin", Node("Min", 18f, 0f).transform), "targetMax", Node("Max", 22f, 0f).transform), "_laser", laser))).Wait(20000));
     }
 
     [Fact]
