@@ -351,7 +351,7 @@ public class GidnoraControl : BaseTrigger, IRevertible
                 Open();
         }
 
-        if (clip.name == SPIT_CLIP_NAME)
+        if (clip.name == SPIT_CLIP_NAME || clip.name == OPEN_CLIP_NAME)
         {
             if (_stickObjectsRoot.childCount > 0)
                 PushTorgue();

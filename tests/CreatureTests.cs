@@ -396,9 +396,9 @@ public class CreatureTests
         return clip;
     }
 
-    private static Rigidbody2D Crate(string tag, float x)
+    private static Rigidbody2D Crate(string tag, float x, float y = 0.5f)
     {
-        GameObject go = Node("Crate", x, 0.5f);
+        GameObject go = Node("Crate", x, y);
         go.tag = tag;
         Box(go, 1f, 1f, false).sharedMaterial = new PhysicsMaterial2D();
         return go.AddComponent<Rigidbody2D>();
@@ -447,6 +447,9 @@ public class CreatureTests
         TestGame.Run(0.5f);
         Assert.Null(food.transform.parent);
         Assert.False(food.isKinematic);
+        // A crate falling by the mouth's edge is bitten at and missed; the mouth opens and the tongue comes back out.
+        Engine.Build(() => Crate("Food", 7.9f, 7.6f));
+        TestGame.Run(1f);
         TestGame.Run(3.5f);
         Assert.Equal(0.5f, food.transform.position.y, 1);
         Assert.True(tongue.localScale.y > 0.8f);
