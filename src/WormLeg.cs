@@ -31,6 +31,11 @@ public class WormLeg : MonoBehaviour {
 		}
 	}
 
+	// Deactivation stops the swing coroutine, so the flag is cleared for the next swing to start.
+	void OnDisable() {
+		isMoving = false;
+	}
+
 	IEnumerator IELegMove() {
 		// In panic the legs swing twice as fast, across the full range from 0 to twice the maximum
 		// angle.
