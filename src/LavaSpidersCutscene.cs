@@ -18,7 +18,7 @@ public class LavaSpidersCutscene : BaseTrigger, IRevertible {
 
     void Start() {
         // Random.Range with integers excludes the maximum, so the defaults give 3 or 4 spiders.
-        for (int i = 0; i < Random.Range(MinSpidersCount, MaxSpidersCount); i++ ) {
+        for (int i = 0, count = Random.Range(MinSpidersCount, MaxSpidersCount); i < count; i++ ) {
             SpiderControl spider = SpawnRunSpider();
             _spawnedSpiders.Add(spider);
         }
@@ -61,7 +61,7 @@ public class LavaSpidersCutscene : BaseTrigger, IRevertible {
         }
         _spawnedSpiders.Clear();
 
-        for(int i = 0; i < Random.Range(MinSpidersCount, MaxSpidersCount); i++) {
+        for(int i = 0, count = Random.Range(MinSpidersCount, MaxSpidersCount); i < count; i++) {
             SpiderControl spider = SpawnRunSpider();
             _spawnedSpiders.Add(spider);
         }
@@ -99,6 +99,7 @@ public class LavaSpidersCutscene : BaseTrigger, IRevertible {
             yield return new WaitForSeconds(Random.Range(5f, 8f));
 
             SpiderControl spider = SpawnFallSpider();
+            _spawnedSpiders.Add(spider);
             HOTween.To(spider.transform, 3f, new TweenParms().
                 Prop("position", spider.transform.position - Vector3.up * 64).
                 Ease(EaseType.Linear));
