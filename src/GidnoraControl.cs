@@ -201,9 +201,9 @@ public class GidnoraControl : BaseTrigger, IRevertible
         _bodySpriteAnimator.Sprite.SetSprite((int) _data[3]);
         if ((bool) _data[6])
         {
-            // The frame is set before Play so playback resumes from the saved frame.
-            _bodySpriteAnimator.SetFrame((int) _data[4]);
+            // The frame is set after Play so playback resumes from the saved frame.
             _bodySpriteAnimator.Play((tk2dSpriteAnimationClip) _data[5]);
+            _bodySpriteAnimator.SetFrame((int) _data[4]);
         }
         if ((bool) _data[7])
             PushTorgue();
