@@ -112,9 +112,10 @@ public class CreatureTests
     {
         StartLevel(2);
         HuntingSpiderAI spider = null;
+        LaserFlicker laser = null;
         Engine.Build(() =>
         {
-            LaserFlicker laser = Node("Laser", 20f, 4f).AddComponent<LaserFlicker>();
+            laser = Node("Laser", 20f, 4f).AddComponent<LaserFlicker>();
             laser.disabledLight = true;
             spider = Spider<SpiderControl>(20f).gameObject.AddComponent<HuntingSpiderAI>();
             Set(spider, "targetMin", Node("Min", 8f, 0f).transform);
@@ -134,6 +135,10 @@ public class CreatureTests
         Assert.Equal("Player_die", Clip(spider));
         TestGame.Run(2f);
         Assert.True(spider == null);
+
+        // A span with no point 5 away from the spider still gives it a goal instead of hanging its Awake.
+        Assert.True(System.Threading.Tasks.Task.Run(() => Engine.Build(() => Set(Set(Set(Spider<HuntingSpiderAI>(20f),
+            "targetMin", Node("Min", 18f, 0f).transform), "targetMax", Node("Max", 22f, 0f).transform), "_laser", laser))).Wait(20000));
     }
 
     [Fact]
@@ -391,9 +396,9 @@ public class CreatureTests
         return clip;
     }
 
-    private static Rigidbody2D Crate(string tag, float x)
+    private static Rigidbody2D Crate(string tag, float x, float y = 0.5f)
     {
-        GameObject go = Node("Crate", x, 0.5f);
+        GameObject go = Node("Crate", x, y);
         go.tag = tag;
         Box(go, 1f, 1f, false).sharedMaterial = new PhysicsMaterial2D();
         return go.AddComponent<Rigidbody2D>();
@@ -442,6 +447,9 @@ public class CreatureTests
         TestGame.Run(0.5f);
         Assert.Null(food.transform.parent);
         Assert.False(food.isKinematic);
+        // A crate falling by the mouth's edge is bitten at and missed; the mouth opens and the tongue comes back out.
+        Engine.Build(() => Crate("Food", 7.9f, 7.6f));
+        TestGame.Run(1f);
         TestGame.Run(3.5f);
         Assert.Equal(0.5f, food.transform.position.y, 1);
         Assert.True(tongue.localScale.y > 0.8f);
@@ -505,6 +513,27 @@ public class CreatureTests
             Assert.False(shake.isPlaying);
             Until(() => root["WormRoot_Idle"].playing, 3f);
         }
+
+        // An attack called again before its impact starts over: the first one's quake does not end the second's.
+        foreach (System.Action attack in new System.Action[] { worm.Strike, worm.StrikeUp, worm.StrikeDown })
+        {
+            attack();
+            TestGame.Run(1f);
+            attack();
+            TestGame.Run(2.9f);
+            Assert.True(quake.enableEmission);
+            Until(() => root["WormRoot_Idle"].playing, 4f);
+        }
+
+        // A revert puts the segment back where the save found it, before the worm's later strike.
+        LevelLogic.instance.SaveCheckpoint();
+        float saved = segment.transform.position.x;
+        TestGame.Do("hold " + Right + " 1");
+        worm.Strike();
+        Until(() => root["WormRoot_Idle"].playing, 7f);
+        LevelLogic.instance.LoadCheckPointWithFade();
+        TestGame.Run(1.05f);
+        Assert.InRange(segment.transform.position.x, saved - 0.5f, saved + 0.5f);
     }
 
     /// <summary>Plays until the condition holds, failing after that much play.</summary>
