@@ -71,7 +71,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
 
 	public bool HasJetPack {
 		get {
-			return relatedItem != null && relatedItem.itemType == InventoryType.JetPack;
+			return relatedItem != null && (relatedItem.itemType == InventoryType.JetPack || relatedItem.itemType == InventoryType.SuperJetPack);
 		}
 	}
 
@@ -285,7 +285,6 @@ public class PlayerControl : MonoBehaviour, IRevertible
 		if (UI_Manager.instance.uiHUD.ButtonBClicked())
 		{
 			jump = true;
-			audio.PlayOneShot(jumpAudioClip);
 		}
 
 		this.runDirection = UI_Manager.instance.uiHUD.GetAxisX();
@@ -326,14 +325,16 @@ public class PlayerControl : MonoBehaviour, IRevertible
 			this.Flip ();
 		}
 
-        // Run() always sets Run first, so this chain only overrides it; grounded movement above
-        // 0.5 stays Run.
+        // One state per step, so the clip playing is not restarted; grounded movement above 0.5
+        // is Run.
         if (Mathf.Abs(this.yVelocity) <= 0.5 && Mathf.Abs(this.xVelocity) <= 0.5)
             this.state = playerState.Idle;
         else if (!this.grounded && (double)this.yVelocity > 0.0)
             this.state = playerState.Jump;
         else if (!this.grounded && (double)this.yVelocity < 0.0)
             this.state = playerState.Fall;
+        else
+            this.state = playerState.Run;
 
         if (this.jump)
         {
@@ -341,6 +342,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
             if (this.grounded || waterfoot)
             {                
                  DoJump();
+                 audio.PlayOneShot(jumpAudioClip);
 
                 // Restart so only one landing watcher exists per jump.
                 StopCoroutine("ChechkLanding");
@@ -377,9 +379,6 @@ public class PlayerControl : MonoBehaviour, IRevertible
         // Force is mass * velocity change / step, so the x velocity reaches the target within one
         // physics step.
         this.cachedRigidbody2d.AddForce((desireVel - cachedVelocity.x) * (Vector2)Vector2.right * this.cachedRigidbody2d.mass / Time.fixedDeltaTime);
-
-        //set the running animation
-        this.state = playerState.Run;
     }
 
     private void OnCollisionEnter2D(Collision2D coll)
@@ -768,7 +767,6 @@ public class PlayerControl : MonoBehaviour, IRevertible
 	{
 		_jetPackActive = _jetPackAP.gameObject.activeSelf;
 		_drillActive = _drillAP.gameObject.activeSelf;
-		savePlayerState();
 	}
 
 	private void loadPlayerState()

@@ -66,6 +66,11 @@ public class GameplayTests
         Assert.Equal(StandY, p.position.y, 1);
         Assert.Equal(PlayerControl.playerState.Idle, player.state);
         Assert.True(p.Find("LandingParticles").gameObject.activeSelf);
+        // Standing, the idle clip goes on through its frames.
+        tk2dSpriteAnimator animator = p.Find("AnimatedSprite").GetComponent<tk2dSpriteAnimator>();
+        int frame = animator.CurrentFrame;
+        TestGame.Run(0.2f);
+        Assert.NotEqual(frame, animator.CurrentFrame);
     }
 
     [Fact]
