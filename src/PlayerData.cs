@@ -133,11 +133,21 @@ public class PlayerData {
 	}
 	
 	/// <summary>
-	/// DeleteAll clears storage but not the cached fields, so only the completed level is reset
-	/// here before the UI is rebuilt.
+	/// DeleteAll clears storage, so the cached progress is set back to what empty storage reads
+	/// as, and the completed level is reset, before the UI is rebuilt.
 	/// </summary>
 	public void ClearData() {
 		PlayerPrefs.DeleteAll();
+		_currentLevel = 1;
+		_stoneCount = _insertedStoneCount = _totalDeathCount = 0;
+		InitialGameTime = 0;
+		_stoneFound = new bool[stoneMaxCount];
+		_stoneInserted = new bool[stoneMaxCount];
+		for (int i = 0; i < _inventory.Length; ++i) {
+			_inventory[i] = new int[inventoryLength];
+		}
+		_inventory[3][0] = _inventory[2][0] = _inventory[1][0] = 2;
+		_inventory[4][0] = 4;
 
 		ResetCompletedLevel();
 

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -31,6 +32,17 @@ public class ProgressTests
         Assert.True(again.EnableSound);
         Assert.Equal((int)LanguageCode.DE, again.languageCode);
         Assert.Equal(7, again.TotalDeathCount);
+    }
+
+    [Fact]
+    public void DeletedProgressIsGoneFromPlayerDataAsFromItsFile()
+    {
+        TestGame.Fresh(file => File.WriteAllText(file, "LevelCompleted\t3\ncurrentLevel\t3\nstoneCount\t2\nInventory5\t3|5|0|0|0\n"));
+        TestGame.Do("wait 13", "tap UI_Manager/Panels/MenuPanel/AnchorLL/ButtonDebugDeletePrefs");
+        PlayerData data = PlayerData.instance, again = new PlayerData();
+        Assert.Equal(again.currentLevel, data.currentLevel);
+        Assert.Equal(again.stoneCount, data.stoneCount);
+        Assert.Equal(again.GetInventory(5), data.GetInventory(5));
     }
 
     [Fact]
