@@ -162,8 +162,9 @@ public class SoundManager : CacheBehaviour
 	public void SetListener( Transform target )
 	{
 		// The previous listener is disabled before the new one is enabled so only one
-		// AudioListener is active at a time.
-		if ( audioListenerTarget == target )
+		// AudioListener is active at a time. No target (one saved before any was set) keeps the
+		// current listener.
+		if ( audioListenerTarget == target || target == null )
 			return;
 
 		if ( audioListenerTarget != null ) {

@@ -119,6 +119,17 @@ public class MenuTests
     }
 
     [Fact]
+    public void AListenerSavedBeforeAnyWasSetLeavesTheCurrentOneOnWhenLoaded()
+    {
+        TestGame.Fresh();
+        SoundManager sound = SoundManager.instance;
+        sound.SaveAudioListner();
+        TestGame.Do("wait 1");
+        sound.LoadAudioListner();
+        Assert.True(sound.AudioListenerTarget.GetComponent<AudioListener>().enabled);
+    }
+
+    [Fact]
     public void U4_LanguageButtonSwitchesSavesAndRelocalizes()
     {
         AtMenu();
