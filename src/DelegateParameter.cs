@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -72,14 +73,13 @@ public class DelegateParameter
 
     public static string SerializeFloatValue(float value)
     {
-        // Convert uses the current culture, so "1,5" and "1.5" can mean different things on
-        // different machines.
-        return Convert.ToString(value);
+        // Invariant culture, so "1.5" reads the same on every machine.
+        return Convert.ToString(value, CultureInfo.InvariantCulture);
     }
 
     public static float DeserializeFloatValue(string value)
     {
-        return string.IsNullOrEmpty(value) ? 0 : Convert.ToSingle(value);
+        return string.IsNullOrEmpty(value) ? 0 : Convert.ToSingle(value, CultureInfo.InvariantCulture);
     }
 
     /// <summary>

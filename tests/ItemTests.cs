@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 using GameAction = global::Action;
@@ -74,6 +75,15 @@ public class ItemTests
         x = p.position.x;
         TestGame.Do("hold " + Right + " 0.5");
         Assert.True(p.position.x - x > swim + 0.15f);
+
+        // A flood started 1.5 s into its 2, that time saved where the decimal mark is a comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        string elapsed = DelegateParameter.SerializeFloatValue(1.5f);
+        CultureInfo.CurrentCulture = culture;
+        Engine.Build(() => Action(Trigger<EventTrigger>("Flood", p.position.x, 1f), Call(water, "StartFlood", elapsed)));
+        TestGame.Run(0.1f);
+        Assert.InRange(water.transform.Find("Mask").localScale.y, 0.5f, 0.95f);
     }
 
     [Fact]
