@@ -16,7 +16,6 @@ public static class ArrayExtenstions
 
     public static void Shuffle<T>(this T[] array)
     {
-		rng = new System.Random();
 		int n = array.Length; 
 		while (n > 1) 
 		{ 

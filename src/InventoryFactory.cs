@@ -71,6 +71,8 @@ public class InventoryFactory : MonoBehaviour
             return null;
         }
         InventoryThing prefab = GetPrefabByType(itemType);
+        if (prefab == null)
+            return null;
         // position is a value copy. Only its z is taken from the prefab, so the item keeps the
         // prefab's depth while x and y come from the caller.
         position.Set(position.x, position.y, prefab.transform.position.z);
@@ -82,6 +84,8 @@ public class InventoryFactory : MonoBehaviour
     	if (itemType == InventoryType.Empty)
     		return string.Empty;
     	InventoryThing prefab = GetPrefabByType(itemType);
+    	if (prefab == null)
+    		return string.Empty;
     	return prefab.GetIconSpriteName();
     } 
 

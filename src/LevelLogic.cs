@@ -421,7 +421,7 @@ public class LevelLogic : MonoBehaviour
             inventory[i] = thing ? (int)thing.itemType : (int)InventoryType.None;
 
             // Records the slot of the equipped item so it can be reselected after loading.
-            if (thing == player.relatedItem)
+            if (thing && thing == player.relatedItem)
             {
                 itemOnPlayerIndex = i;
             }

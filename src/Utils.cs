@@ -64,11 +64,15 @@ public static class Utils
                         }
                         catch (FormatException)
                         {
-                            i++; //Skip mallformed entity
+                            //Malformed entity is kept as it is
+                        }
+                        catch (OverflowException)
+                        {
+                            //Malformed entity is kept as it is
                         }
                         catch (ArgumentException)
                         {
-                            i++; //Skip mallformed entity
+                            //Malformed entity is kept as it is
                         }
                     }
                 }
