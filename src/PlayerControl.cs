@@ -342,7 +342,6 @@ public class PlayerControl : MonoBehaviour, IRevertible
             if (this.grounded || waterfoot)
             {                
                  DoJump();
-                 audio.PlayOneShot(jumpAudioClip);
 
                 // Restart so only one landing watcher exists per jump.
                 StopCoroutine("ChechkLanding");
@@ -488,6 +487,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
 		cachedRigidbody2d.AddForce (new Vector2 (0f, velY));
 
 		JumpParticlesUp.gameObject.SetActive (true);
+		audio.PlayOneShot(jumpAudioClip);
 	}
 
 	/// <summary>
