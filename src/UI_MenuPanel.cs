@@ -117,6 +117,8 @@ public class UI_MenuPanel : BasePanel
 		_btnSound.OnUp -= SoundButtonUp;
 		_btnCredits.OnUp -= CreditsButtonUp;
 		_btnPlay.OnUp -= PlayButtonUp;
+		_btnSound.OnChange -= OnSoundEnableChange;
+		_btnMusic.OnChange -= OnMusicEnableChange;
 		_btnDebugClearAll.OnUp -= DebugClearAllButtonUp;
 		_btnDebugGetAll.OnUp -= DebugGetAllButtonUp;
 		_btnDebugHUD.OnUp -= DebugHUDButtonUp;
@@ -218,9 +220,6 @@ public class UI_MenuPanel : BasePanel
 	{
 		UI_ToggleButton s = sender as UI_ToggleButton;
 		if (s != null) {
-			// The sound toggle writes both the music and sound flags, while the music toggle below
-			// writes only music.
-			PlayerData.instance.EnableMusic = s.isEnabled;
 			PlayerData.instance.EnableSound = s.isEnabled;
 		}
 	}

@@ -109,13 +109,14 @@ public class MenuTests
         Assert.True(AudioListener.pause);
         Assert.Contains("SoundPreferencesKey\tFalse|False", Prefs());
 
-        // The sound toggle sets music too.
+        // The sound toggle leaves music as its own button has it.
         TestGame.Do("tap " + Menu + "/AnchorLL/ButtonSound");
         Assert.True(PlayerData.instance.EnableSound);
-        Assert.True(PlayerData.instance.EnableMusic);
-        Assert.True(music.isPlaying);
+        Assert.False(PlayerData.instance.EnableMusic);
+        Assert.False(At(Menu + "/AnchorLL/ButtonMusic").GetComponent<UI_ToggleButton>().isEnabled);
+        Assert.False(music.isPlaying);
         Assert.False(AudioListener.pause);
-        Assert.Contains("SoundPreferencesKey\tTrue|True", Prefs());
+        Assert.Contains("SoundPreferencesKey\tFalse|True", Prefs());
     }
 
     [Fact]
