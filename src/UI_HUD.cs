@@ -188,7 +188,7 @@ public class UI_HUD : MonoBehaviour
     {
         // Sums the per-frame rate; dividing by the frame count later gives the average. With
         // timeScale 0 paused frames add 0.
-        accum += Time.timeScale / Time.deltaTime;
+        accum += Time.deltaTime > 0f ? Time.timeScale / Time.deltaTime : 0f;
         ++frames;
     }
 
@@ -332,9 +332,7 @@ public class UI_HUD : MonoBehaviour
     {
         while (true)
         {
-            // With zero frames since the last reset this divides by zero and shows NaN or
-            // infinity.
-            float fps = accum / frames;
+            float fps = frames > 0 ? accum / frames : 0f;
             // Decimals are clamped to 0..10 for the format string, e.g. 1 gives "f1" and 58.34
             // shows as 58.3.
             _textMeshFPS.text = fps.ToString("f" + Mathf.Clamp(nbDecimal, 0, 10));
