@@ -43,9 +43,9 @@ public class UI_Animation : CacheBehaviour
                         }
                     }
                 }
-
-                lastTime = Time.realtimeSinceStartup;
             }
+
+            lastTime = Time.realtimeSinceStartup;
         }
     }
 

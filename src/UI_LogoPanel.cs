@@ -30,6 +30,8 @@ public class UI_LogoPanel : BasePanel
 	private void OnEnable()
 	{
 		_logoSprite.color = _logoSprite.color.ChangeTransparent(0f);
+		_headphonesSprite.color = _headphonesSprite.color.ChangeTransparent(0f);
+		_textMesh.color = _textMesh.color.ChangeTransparent(0f);
 	}
 
 	private void OnDisable()

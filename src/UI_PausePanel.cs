@@ -57,9 +57,7 @@ public class UI_PausePanel : BasePanel
         _textMeshTitle.text = UI_EpisodePanel.GetLevelTitle(currentLevel);
         SoundManager.instance.PauseSound();
 
-        // Called without StartCoroutine, so the returned iterator never runs and the background is
-        // not reset to zero here.
-        SetBackgroundAlpha(0f, 0f);
+        StartCoroutine(SetBackgroundAlpha(0f, 0f));
         StartCoroutine(IEShowControlGroup(0));
         StartCoroutine(SetBackgroundAlpha(_duration, 1f));
     }
