@@ -105,6 +105,7 @@ public class UI_ActivateHudButton : MonoBehaviour, IRevertible {
 				// calls behave as configured.
 				_activate = !_activate;
 				DoActivate();
+				if (_hudButtonType == HudButtonsTypeEnum.InventoryButtons)
 					// Also clears the first inventory button, which DoActivate's loop skips.
 					UI_Manager.instance.uiHUD.InventoryButtons[0].DisableHighlight();
 				_activate = !_activate;

@@ -725,7 +725,7 @@ public class UI_Manager : MonoBehaviour
     
     public void ShowPause()
     {
-        GamePaused = true;
+        GamePaused = !InLevelDialogShowing;
         if (!InLevelDialogShowing)
         {
             StartCoroutine(IEShowPause());
