@@ -98,14 +98,13 @@ public class UI_DialogPanel : BasePanel
         _buttonNext.gameObject.SetActive(false);
 		_anchorLR.gameObject.SetActive(false);
 		_anchorMC.gameObject.SetActive(false);
-        StartCoroutine(ShowBottomTextPrint(text));
+        StartCoroutine("ShowBottomTextPrint", text);
 	}
 
 	public void HideBottomText()
 	{
-		// Stopping by name only affects coroutines started by name; ShowBottomText starts it from
-		// an IEnumerator.
 		StopCoroutine("ShowBottomTextPrint");
+		_isShowing = false;
 		if(_bottomTextMesh!=null)
 		_bottomTextMesh.text = string.Empty;
 	}

@@ -30,6 +30,15 @@ public class EndingTests
         Assert.InRange(Alpha(caption), 0.01f, 0.99f);
         TestGame.Run(0.5f);
         Assert.False(Shown(Panels + "DialogPanel"));
+
+        // Left for the menu mid-caption, the caption stops: the next level types only its own.
+        UI_Manager.instance.ShowBottomTextMessage("Deep below the old mine");
+        TestGame.Do("key Escape", "wait 1.5", "tap " + Panels + "PausePanel/AnchorLL/ButtonExit", "wait 1.5",
+            "tap " + Panels + "PausePanel/AnchorLR/ButtonExit", "wait 2", "tap " + Panels + "MenuPanel/AnchorLC/ButtonPlay",
+            "wait 2", "tap " + Panels + "LevelSelectPanel/AnchorLC/ButtonPlay");
+        List<string> seen = Watch(caption, 8f);
+        Assert.All(seen, text => Assert.StartsWith(text, "Level 0"));
+        Assert.Equal("Level 0", seen.Last());
     }
 
     // ----- U13 in-level dialog -----
