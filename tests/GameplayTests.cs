@@ -91,6 +91,18 @@ public class GameplayTests
         TestGame.Do("tap " + Slot + "2");
         Assert.Null(player.relatedItem);
         Assert.False(player.Inventory[1].transform.Find("OnPlayer").gameObject.activeInHierarchy);
+
+        // A tutorial reveal set for the left button hides that one, not the right.
+        UI_ActivateHudButton hide = null;
+        Engine.Build(() =>
+        {
+            hide = Node("HideLeft", 0f, 0f).AddComponent<UI_ActivateHudButton>();
+            LevelScene.Set(hide, "_hudButtonType", UI_ActivateHudButton.HudButtonsTypeEnum.ButtonLeft);
+            LevelScene.Set(hide, "_activate", false);
+        });
+        hide.DoActivate();
+        Assert.False(HostGame.Find(Left).gameObject.activeSelf);
+        Assert.True(HostGame.Find(Right).gameObject.activeSelf);
     }
 
     [Fact]
