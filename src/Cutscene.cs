@@ -70,18 +70,17 @@ public class Cutscene : CacheBehaviour,IRevertible  {
 
     public void Revert()
     {
-        if (!_revertible)
+        if (!_revertible || _data == null)
         {
             return;
         }
 
         Stop();
-        // Samples the saved time, but Play restarts the clip; also throws if Revert runs before
-        // any Save.
+        // Samples the saved time and, if the clip was playing, plays on from it.
         gameObject.SampleAnimation(_animation.clip, (float)_data[0]);
         if ((bool)_data[1])
         {
-            Play();
+            PlayFromTime((float)_data[0]);
         }
     }
 

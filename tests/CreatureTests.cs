@@ -678,6 +678,17 @@ public class CreatureTests
         TestGame.Do("hold " + Right + " 1", "wait 8");
         Assert.All(climbers, c => Assert.True(c.transform.position.y > 10f));
         Assert.Contains(lava.GetComponentsInChildren<SpiderControl>(), c => c.transform.position.x == 14f && c.transform.position.y < 10f);
+
+        // A revert passes by the cutscene, built after the last save; replayed, saved halfway and reverted, it plays on from there.
+        LevelLogic.instance.LoadCheckPointWithFade();
+        TestGame.Run(2.5f);
+        Assert.False(HostGame.Find("UI_Manager/Effects/FadeInOut").gameObject.activeSelf);
+        Object.FindObjectOfType<Cutscene>().PlayFromTime(0f);
+        TestGame.Run(1.5f);
+        LevelLogic.instance.SaveCheckpoint();
+        LevelLogic.instance.LoadCheckPointWithFade();
+        TestGame.Run(2.8f);
+        Assert.True(HudShown());
     }
 
     [Fact]
