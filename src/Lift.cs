@@ -206,6 +206,13 @@ public class Lift : ButtonHighlightTrigger, IRevertible
             _crackDestroyerObject.gameObject.SetActive(false);
         }
 
+        // A fall that the revert stops below ends its camera shake and sound here.
+        if (LiftFalling)
+        {
+            GameCameraManager.instance.StopShakeCamera();
+            StopSound(_audioSourceFall);
+        }
+
         cachedTransform.position = (Vector3)_data[0];
         _levelIndex = (int)_data[1];
         _direction = (int)_data[2];

@@ -163,9 +163,11 @@ public class Trolley : BaseTrigger, IRevertible {
 		}
 		
 		// A cart saved with a rider is exited by setting _entered false and toggling, which
-		// reparents the player to the cart; a saved empty cart leaves _entered as it is.
+		// reparents the player to the cart; a saved empty cart puts off a rider it has now.
 		if ((bool)_data[0]) {
 			_entered = false;
+			DoEnterExit();
+		} else if (_entered) {
 			DoEnterExit();
 		}
 		

@@ -379,6 +379,18 @@ public class MechanismTests
             last = y;
         }
         Assert.Equal(3, wraps);
+
+        // A lift reverted while it falls stops the fall's quake and sound with it.
+        Lift high = null;
+        Engine.Build(() => high = Lift<Lift>(30f, (20f, LiftLevelType.Normal), (0f, LiftLevelType.Normal)));
+        TestGame.Run(0.1f);
+        LevelLogic.instance.SaveCheckpoint();
+        high.FallToNextLevel();
+        LevelLogic.instance.LoadCheckPointWithFade();
+        TestGame.Run(2.5f);
+        Assert.Equal(20f, high.transform.position.y, 2);
+        Assert.False(Camera.main.GetComponent<CameraShakeEffect>().isPlaying);
+        Assert.False(high.transform.Find("AudioSourceFall").audio.isPlaying);
     }
 
     // ----- G15 -----
@@ -411,6 +423,8 @@ public class MechanismTests
             Set(trolley, "_stopClip", Clip("trolley_stop"));
         });
         Transform cartT = trolley.transform;
+        TestGame.Run(0.1f);
+        LevelLogic.instance.SaveCheckpoint();
 
         // Walking in seats the player; the HUD then drives the cart, and the player rides along.
         TestGame.Do("hold " + Right + " 0.7");
@@ -421,6 +435,12 @@ public class MechanismTests
         Assert.Equal(x1, X(player), 1);
         TestGame.Do("hold " + Left + " 0.25");
         Assert.Equal(x1 - 1f, cartT.position.x, 1);
+
+        // Back to the checkpoint, saved with the cart empty: the player is put off and walks in again.
+        LevelLogic.instance.LoadCheckPointWithFade();
+        TestGame.Run(2.5f);
+        TestGame.Do("hold " + Right + " 0.7");
+        Assert.Same(seat, player.transform.parent);
 
         // On past the middle waypoint to the end, where the player gets off and walks again.
         TestGame.Do("hold " + Right + " 4");
