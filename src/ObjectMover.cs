@@ -44,6 +44,7 @@ public class ObjectMover : CacheBehaviour
     public virtual void createNewElement()
     {
         int i = nextObject();
+        lObjects.Remove(objects[i]);
         objects[i].localPosition = spawnPoint;
         addObjectToList(objects[i]);
     }

@@ -85,6 +85,6 @@ public class ShipLevelLogic : MonoBehaviour, IRevertible
 		// current when saved.
 		_backgroundBlack.color = Utils.ChangeTransparent(_backgroundBlack.color, 1f);
         StopAllCoroutines();
-		StartCoroutine(IEChangePhase(_currentPhase));
+		StartCoroutine(IEChangePhase(data == null ? _currentPhase : (int)data[0]));
 	}
 }

@@ -63,6 +63,8 @@ public class ShipTests
     {
         StartLevel(2);
         Assert.Equal(7, Scroll(Mover<ObjectMover>(3), 2.5f));
+        // Two objects for three places: the one taken again while still shown comes back once.
+        Assert.Equal(7, Scroll(Mover<ObjectMover>(2), 2.5f));
         Assert.Equal(7, Scroll(Mover<RandomizedObjectMover>(4), 2.5f));
         Assert.Equal(7, Scroll(Mover<FadingObjectMover>(3, m => m.fadeDistance = 2f), 2.5f));
         tk2dSprite sprite = null;
@@ -138,10 +140,18 @@ public class ShipTests
         TestGame.Run(0.5f);
         Assert.True(first.gameObject.activeSelf);
         Assert.False(second.gameObject.activeSelf);
+        LevelLogic.instance.SaveCheckpoint();
         TestGame.Run(1f);
         Assert.False(first.gameObject.activeSelf);
         Assert.True(second.gameObject.activeSelf);
         TestGame.Run(2f);
+        Assert.False(second.gameObject.activeSelf);
+        // Back to the checkpoint, saved in the first phase, the first phase runs again (the level's own
+        // phase is stopped first, or its restart saves over the checkpoint).
+        HostGame.Find("ShipLevelLogic/Rocks").gameObject.SetActive(false);
+        LevelLogic.instance.LoadCheckPointWithFade();
+        TestGame.Run(1.5f);
+        Assert.True(first.gameObject.activeSelf);
         Assert.False(second.gameObject.activeSelf);
 
         // The next sector takes over at the last one's speed, then the ship takes the new sector's own speed.
@@ -198,7 +208,7 @@ public class ShipTests
             {
                 float? x = objects[i].gameObject.activeSelf ? objects[i].localPosition.x : (float?)null;
                 if (x == null && last[i] != null) Assert.True(last[i] - 10f / 60f < 0f);
-                else if (x != null && last[i] == null) { shown++; Assert.InRange(x.Value, 9.8f, 10f); }
+                else if (x != null && (last[i] == null || x > last[i])) { shown++; Assert.InRange(x.Value, 9.8f, 10f); }
                 else if (x != null) Assert.Equal(-10f / 60f, x.Value - last[i].Value, 3);
                 if (x != null && mover is FadingObjectMover fading)
                     Assert.Equal(Mathf.Min(1f, Mathf.Min(x.Value, 10f - x.Value) / fading.fadeDistance), objects[i].GetComponent<tk2dSprite>().color.a, 3);
