@@ -103,9 +103,9 @@ public class MoveObjectTrigger : BaseTrigger, IRevertible {
 		_data[0] = activeTrigger;
 		_data[1] = target.gameObject.activeSelf;
 		_data[2] = target.transform.position;
-		// Index 3 holds whether the move was still running; index 4 holds the tweener delay.
-		_data[3] = moveTweener == null ? false : !moveTweener.isComplete;
-		_data[4] = moveTweener == null ? 0 : moveTweener.delay;
+		// Index 3 holds whether the move was still running; index 4 holds its elapsed time.
+		_data[3] = moveTweener == null ? false : !moveTweener.isComplete && !moveTweener.isPaused;
+		_data[4] = moveTweener == null ? 0 : moveTweener.elapsed;
 	}
 
 	public void Revert ()
@@ -118,14 +118,15 @@ public class MoveObjectTrigger : BaseTrigger, IRevertible {
 		target.gameObject.SetActive((bool)_data[1]);
 		target.transform.position = (Vector3)_data[2];
 		bool isPlaying = (bool)_data[3];
-		float delay = (float)_data[4];
+		float elapsed = (float)_data[4];
 		
 		if (isPlaying) {
-			// Resumes at the saved delay time.
-			moveTweener.GoToAndPlay(delay);
+			// Resumes at the saved time.
+			moveTweener.GoToAndPlay(elapsed);
 		} else {
 			if (moveTweener != null) {
 				moveTweener.GoTo(0);
+				moveTweener.Pause();
 			}
 			// Dropping the tweener makes the next entry aim at the new collider.
 			if (moveAction == MoveAction.RelativeMoveToCollider) {

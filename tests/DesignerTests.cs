@@ -198,10 +198,22 @@ public class DesignerTests
 
         // The revert hides the rock again and re-arms the move.
         LevelLogic.instance.LoadCheckPointWithFade();
-        TestGame.Run(2f);
+        TestGame.Run(2.5f);
         Assert.False(rock.activeSelf);
-        TestGame.Do("hold " + Right + " 1");
+        // Rewound, the move waits for the trigger, through a save and a second revert too.
+        Assert.Equal(new Vector3(4f, 5f, 0f), rock.transform.position);
+        LevelLogic.instance.SaveCheckpoint();
+        LevelLogic.instance.LoadCheckPointWithFade();
+        TestGame.Run(2f);
+        Assert.Equal(new Vector3(4f, 5f, 0f), rock.transform.position);
+        TestGame.Do("hold " + Right + " 0.4");
         Assert.True(rock.activeSelf);
+        // Saved halfway, the move goes on from there after a revert.
+        float y = rock.transform.position.y;
+        LevelLogic.instance.SaveCheckpoint();
+        LevelLogic.instance.LoadCheckPointWithFade();
+        for (int i = 0; i < 150; i++, Engine.Frame()) Assert.True(rock.transform.position.y > y - 0.001f);
+        Assert.Equal(8f, rock.transform.position.y);
     }
 
     [Fact]
