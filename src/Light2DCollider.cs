@@ -20,11 +20,19 @@ public class Light2DCollider : MonoBehaviour
             _collider2D = gameObject.AddComponent<CircleCollider2D>();
             _collider2D.isTrigger = true;
             ((CircleCollider2D)_collider2D).radius = _light2D.LightRadius;
-        }
 
-        // The map is static and shared across lights, and Add throws if the same collider key is
-        // added twice.
-        cachedLight2D.Add(_collider2D, _light2D);
+            // The map is static and shared across lights, and Add throws if the same collider key is
+            // added twice.
+            cachedLight2D.Add(_collider2D, _light2D);
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (_collider2D != null)
+        {
+            cachedLight2D.Remove(_collider2D);
+        }
     }
 
     public static Light2D GetLight2D(Collider2D c)
