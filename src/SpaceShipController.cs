@@ -40,7 +40,7 @@ public class SpaceShipController : BaseTrigger
         _engineLeft = cachedTransform.FindChild("EngineLeft");
         _engineLeftParticle = _engineLeft.FindChild("Particle System").GetComponent<ParticleSystem>();
         _engineMain = cachedTransform.FindChild("EngineMain");
-        _engineMainParticle = _engineRight.FindChild("Particle System").GetComponent<ParticleSystem>();
+        _engineMainParticle = _engineMain.FindChild("Particle System").GetComponent<ParticleSystem>();
     }
 
     public void SpaceShipFunc()

@@ -133,11 +133,10 @@ public class StoneSlot : ButtonHighlightTrigger, IRevertible
 	{
 		while(true)
 		{
-			// Offset in [-20, 19], cast to byte; negatives wrap, e.g. -3 becomes 253, and adding
-			// 253 to a channel then casting back to byte subtracts 3.
-			byte randomSeed = (byte) Random.Range(-LightRandomFactor, LightRandomFactor);
-			// Channels wrap rather than clamp, so a channel of 10 with offset -20 becomes 246.
-			light2D.LightColor = new Color32((byte) (startColor.r+randomSeed),(byte)(startColor.g+randomSeed),(byte)(startColor.b+randomSeed),startColor.a);
+			// Offset in [-20, 19]; each channel is clamped to 0..255, so a channel of 10 with offset
+			// -20 becomes 0.
+			int randomSeed = Random.Range(-LightRandomFactor, LightRandomFactor);
+			light2D.LightColor = new Color32((byte) Mathf.Clamp(startColor.r+randomSeed, 0, 255),(byte) Mathf.Clamp(startColor.g+randomSeed, 0, 255),(byte) Mathf.Clamp(startColor.b+randomSeed, 0, 255),startColor.a);
 			yield return new WaitForSeconds(Random.Range(0.05f, 0.1f));
 		}
 	}

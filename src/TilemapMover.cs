@@ -21,7 +21,7 @@ public class TilemapMover : RandomizedObjectMover
 		if (lObjects.Count == 1)
 			lObjects [0].position = spawnPoint;
 		else
-			lObjects.Last().position = lObjects [lObjects.Count - 1].position + delta;
+			lObjects.Last().position = lObjects [lObjects.Count - 2].position + delta;
 		
 		lObjects[0].gameObject.SetActive(true);
 	}

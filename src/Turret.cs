@@ -64,9 +64,10 @@ public class Turret : BaseTrigger, IRevertible {
 	}
 	
 	void Start(){
-		// The angle is kept as a float, so values above 180 from eulerAngles are clamped straight
-		// to 35.
+		// eulerAngles gives 0..360, so values above 180 are taken as negative before the clamp.
 		turretAngle = turretBody.localRotation.eulerAngles.z;
+		if (turretAngle > 180)
+			turretAngle -= 360;
 		if (LevelLogic.instance != null) {
 			LevelLogic.instance.RegisterRevertibleObject(this);
 		}

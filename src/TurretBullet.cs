@@ -79,7 +79,8 @@ public class TurretBullet : MonoBehaviour
 		if (other.collider.CompareTag("SpaceShip"))
 			other.collider.GetComponent<SpaceShipController>().DoBullet(collider2D);
 
-		StopCoroutine("AutoDisable");
+		if (other.gameObject.tag != "Bullet")
+			StopCoroutine("AutoDisable");
 	}
 
 
