@@ -60,9 +60,8 @@ public class RandomExplodedParts : MonoBehaviour, IRevertible {
 		rigidbody2D.isKinematic = true;
 		Transform parent = (Transform)data[2];
 		transform.parent = parent;
-		// The part is placed at the saved parent's origin, not at the saved position; Save must
-		// run before Revert.
-		transform.position = parent.position;
+		// Save must run before Revert.
+		transform.position = (Vector3)data[0];
 		gameObject.SetActive((bool)data[1]);
 		cachedSprite.renderer.enabled = (bool)data[3];
 	}
