@@ -9,17 +9,17 @@ public class RemoveInventoryThing : CacheBehaviour {
 
 	public void Do() {		
 		// A negative index means the player has no item of this type, so nothing is removed.
-		int indexes = LevelLogic.instance.player.ItemTypeFirstIndex(_type);
+		int index = LevelLogic.instance.player.ItemTypeFirstIndex(_type);
 		
-		if (indexes < 0) {		
+		if (index < 0) {		
 			return;
 		}
 		
 		if (hardRemove) {
-			LevelLogic.instance.player.HardRemoveThing(indexes);
+			LevelLogic.instance.player.HardRemoveThing(index);
 		} else {
 			// Soft removal goes through the same path as the player clicking the inventory slot.
-			LevelLogic.instance.player.OnUIInventoryItemClick(indexes);
+			LevelLogic.instance.player.OnUIInventoryItemClick(index);
 		}
 	}	
 }

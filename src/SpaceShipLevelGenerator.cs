@@ -41,18 +41,18 @@ public class SpaceShipLevelGenerator : MonoBehaviour {
 	/// </summary>
 	private IEnumerator IESetActiveMover(int number)
 	{
-		var curM = movers [number - 1];
+		var previousMover = movers [number - 1];
 		currentMover = movers [number];
 		currentMover.gameObject.SetActive (true);
 
 		// The new mover starts at the previous speed, then the ship eases to the new mover's own
 		// speed over 3 seconds.
-		int tmp = (int)currentMover.speed;
-		currentMover.speed = curM.speed;
+		int newSpeed = (int)currentMover.speed;
+		currentMover.speed = previousMover.speed;
 
-		spaceShip.SetMoveSpeed ((int)curM.speed, 0.1f);
+		spaceShip.SetMoveSpeed ((int)previousMover.speed, 0.1f);
 		yield return null;
-		spaceShip.SetMoveSpeed (tmp, 3f);
+		spaceShip.SetMoveSpeed (newSpeed, 3f);
 
 	}
 

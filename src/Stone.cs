@@ -22,11 +22,11 @@ public class Stone : CacheBehaviour
         SoundManager.instance.backgroundAudio.PlayOneShot(_audioSource.clip);
 
         // The array is assigned back so the stoneFound setter sees the change.
-        bool[] getStones = PlayerData.instance.stoneFound;
+        bool[] foundStones = PlayerData.instance.stoneFound;
 
-        getStones[StoneID] = true;
+        foundStones[StoneID] = true;
 
-        PlayerData.instance.stoneFound = getStones;
+        PlayerData.instance.stoneFound = foundStones;
 
         var position = new Vector3(cachedTransform.position.x,
             cachedTransform.position.y,

@@ -135,8 +135,8 @@ public class StoneSlot : ButtonHighlightTrigger, IRevertible
 		{
 			// Offset in [-20, 19]; each channel is clamped to 0..255, so a channel of 10 with offset
 			// -20 becomes 0.
-			int randomSeed = Random.Range(-LightRandomFactor, LightRandomFactor);
-			light2D.LightColor = new Color32((byte) Mathf.Clamp(startColor.r+randomSeed, 0, 255),(byte) Mathf.Clamp(startColor.g+randomSeed, 0, 255),(byte) Mathf.Clamp(startColor.b+randomSeed, 0, 255),startColor.a);
+			int offset = Random.Range(-LightRandomFactor, LightRandomFactor);
+			light2D.LightColor = new Color32((byte) Mathf.Clamp(startColor.r+offset, 0, 255),(byte) Mathf.Clamp(startColor.g+offset, 0, 255),(byte) Mathf.Clamp(startColor.b+offset, 0, 255),startColor.a);
 			yield return new WaitForSeconds(Random.Range(0.05f, 0.1f));
 		}
 	}

@@ -47,26 +47,26 @@ public class TilemapMover : RandomizedObjectMover
 	
 	void OnEnable ()
 	{
-		int num = initialScreen.Length;
-		foreach (InitialScreenInfo tsi in initialScreen) {
-			if (tsi.screen == null)
+		int keptCount = initialScreen.Length;
+		foreach (InitialScreenInfo screenInfo in initialScreen) {
+			if (screenInfo.screen == null)
 				continue;
 			// enable checkpointes
-			foreach (CheckPoint ch in tsi.screen.GetComponentsInChildren<CheckPoint>())
+			foreach (CheckPoint ch in screenInfo.screen.GetComponentsInChildren<CheckPoint>())
 				ch.EnableCheckpoint();
 			
-			if (tsi.removeAfterStart)
+			if (screenInfo.removeAfterStart)
 			// quick replacement for Linq Count method
-				--num;
+				--keptCount;
 		}
 
 		base.Start ();
 
-		InitialScreenInfo[] newInitialScreen = new InitialScreenInfo[num];
+		InitialScreenInfo[] newInitialScreen = new InitialScreenInfo[keptCount];
 		int i = 0;
-		foreach (InitialScreenInfo tsi in initialScreen) {
-			if (!tsi.removeAfterStart)
-				newInitialScreen [i++] = tsi;
+		foreach (InitialScreenInfo screenInfo in initialScreen) {
+			if (!screenInfo.removeAfterStart)
+				newInitialScreen [i++] = screenInfo;
 		}
 		initialScreen = newInitialScreen;
 	}

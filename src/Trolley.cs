@@ -86,28 +86,28 @@ public class Trolley : BaseTrigger, IRevertible {
 			return;
 		}
 		
-		Waypoint.Link p= null;
+		Waypoint.Link nextLink= null;
 		
 		if (cachedTransform.position == _link.waypoint.cachedTransform.position) {
 			// At a waypoint, picks the first outgoing link within 90 degrees of the input; array
 			// order breaks ties.
-			p = Array.Find(_link.waypoint.links, x=>Vector2.Dot(x.direction, direction) > 0);
+			nextLink = Array.Find(_link.waypoint.links, x=>Vector2.Dot(x.direction, direction) > 0);
 		} else {
 			float dot = Vector2.Dot(direction, _link.direction);
 			if (dot > 0) {
-				p = _link;
+				nextLink = _link;
 			} else if (dot < 0) {
 				// Input against the current link reverses it by taking the link back towards
 				// _link.parent.
-				p = Array.Find(_link.waypoint.links, x=>x.waypoint == _link.parent);
+				nextLink = Array.Find(_link.waypoint.links, x=>x.waypoint == _link.parent);
 			}
 		}
 		
-		if (p == null){
+		if (nextLink == null){
 			return;
 		}
 		
-		_link = p;
+		_link = nextLink;
 		
 		if (cachedTransform.position == _link.waypoint.cachedTransform.position) {
 			return;

@@ -11,9 +11,9 @@ public class UI_CreditLine : MonoBehaviour
     
     void Awake()
     {
-        Transform parent = transform;
-        _cutscene = parent.GetComponent<Cutscene>();
-        _textMesh = parent.FindChild("Text").GetComponent<tk2dTextMesh>();
+        Transform myTransform = transform;
+        _cutscene = myTransform.GetComponent<Cutscene>();
+        _textMesh = myTransform.FindChild("Text").GetComponent<tk2dTextMesh>();
     }
 
     /// <summary>
