@@ -24,8 +24,6 @@ public class UI_ActivateHudButton : MonoBehaviour, IRevertible {
 
 	#region Methods
 
-	#region Methods
-
 	public void DoActivate() {	
 		switch (_hudButtonType) {
 		case HudButtonsTypeEnum.ButtonA:
@@ -87,7 +85,6 @@ public class UI_ActivateHudButton : MonoBehaviour, IRevertible {
 			LevelLogic.instance.UnregisterRevertibleObject(this);
 		}
 	}
-	#endregion
 
 	public void Save() {
 		// Stores only whether DoActivate has run, not the HUD state itself.
@@ -96,10 +93,10 @@ public class UI_ActivateHudButton : MonoBehaviour, IRevertible {
 	
 	public void Revert() {
 		if (_data != null) {
-			Boolean newHandel = (Boolean)_data[0];
+			Boolean savedHandled = (Boolean)_data[0];
 			// Only acts when the handled state differs from the saved one, so repeated reverts do
 			// nothing.
-			if (newHandel != _handeled) {
+			if (savedHandled != _handeled) {
 				_handeled = false;
 				// Flips _activate to run the opposite show or hide, then flips it back so later
 				// calls behave as configured.
@@ -109,7 +106,7 @@ public class UI_ActivateHudButton : MonoBehaviour, IRevertible {
 					// Also clears the first inventory button, which DoActivate's loop skips.
 					UI_Manager.instance.uiHUD.InventoryButtons[0].DisableHighlight();
 				_activate = !_activate;
-				_handeled = newHandel;
+				_handeled = savedHandled;
 			}
 		}
 		
