@@ -285,7 +285,7 @@ public class ShipControl : MonoBehaviour, IRevertible
         // The ship waits 1 s in place before speed, control and physics come back.
         yield return new WaitForSeconds(1f);
 
-        HOTween.To(this, 3f, new TweenParms().Prop("speed", (float)_newSpeed));
+        HOTween.To(this, 3f, new TweenParms().Prop("speed", _newSpeed));
 
         allowContol = true;
         EnableMoving(true);

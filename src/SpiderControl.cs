@@ -145,7 +145,7 @@ public class SpiderControl : CacheBehaviour {
     /// </summary>
     public void Accelerate(int x, int y)
     {
-        _accelerationX = (int)Mathf.Clamp(x, -1, 1);
+        _accelerationX = Mathf.Clamp(x, -1, 1);
         _accelerationY = (int)Mathf.Clamp01(y);
     }
 
