@@ -12,7 +12,7 @@ public static class PlayerPrefsX {
 	/// <summary>
 	/// Used as a plain split character, not as a pattern.
 	/// </summary>
-	private const string REGEX = "|";
+	private const string VALUE_SEPARATOR = "|";
 	private const string STRING_SEPARATOR = "\n";
 
 	#region Vector3
@@ -43,7 +43,7 @@ public static class PlayerPrefsX {
 		// The last element is appended after the loop, so no trailing separator is written: {true,
 		// false} becomes "True|False".
 		for (int i = 0; i < boolArray.Length - 1; ++i) {
-			arrString.Append(boolArray[i]).Append(REGEX);
+			arrString.Append(boolArray[i]).Append(VALUE_SEPARATOR);
 		}
 		
 		arrString.Append( boolArray[boolArray.Length - 1] );
@@ -61,7 +61,7 @@ public static class PlayerPrefsX {
 		if ( PlayerPrefs.HasKey(key) ) {
 			// Convert.ToBoolean reads "True" and "False" as bool.ToString writes them; any other
 			// part throws.
-			string[] arrString = PlayerPrefs.GetString(key).Split(REGEX[0]);
+			string[] arrString = PlayerPrefs.GetString(key).Split(VALUE_SEPARATOR[0]);
 			bool[] arr = new bool[arrString.Length];
 			for (int i = 0; i < arrString.Length; ++i) {
 				arr[i] = System.Convert.ToBoolean(arrString[i]);
@@ -98,7 +98,7 @@ public static class PlayerPrefsX {
 		
 		StringBuilder arrString = new StringBuilder();
 		for (int i = 0; i < intArray.Length - 1; ++i) {
-			arrString.Append(intArray[i]).Append(REGEX);
+			arrString.Append(intArray[i]).Append(VALUE_SEPARATOR);
 		}
 		
 		arrString.Append( intArray[intArray.Length - 1] );
@@ -114,7 +114,7 @@ public static class PlayerPrefsX {
 	
     public static int[] GetIntArray(string key)  {
 		if ( PlayerPrefs.HasKey(key) ) {
-			string[] arrString = PlayerPrefs.GetString(key).Split(REGEX[0]);
+			string[] arrString = PlayerPrefs.GetString(key).Split(VALUE_SEPARATOR[0]);
 			int[] arr = new int[arrString.Length];
 			for (int i = 0; i < arrString.Length; ++i) {
 				// Any part that is not an integer makes Convert.ToInt32 throw.
@@ -150,7 +150,7 @@ public static class PlayerPrefsX {
 		StringBuilder arrString = new StringBuilder();
 		for (int i = 0; i < floatArray.Length - 1; ++i) {
 			// Floats are formatted here and parsed in GetFloatArray with the current culture.
-			arrString.Append(floatArray[i]).Append(REGEX);
+			arrString.Append(floatArray[i]).Append(VALUE_SEPARATOR);
 		}
 		
 		arrString.Append( floatArray[floatArray.Length - 1] );
@@ -166,7 +166,7 @@ public static class PlayerPrefsX {
 	
     public static float[] GetFloatArray(string key)  {
 		if ( PlayerPrefs.HasKey(key) ) {
-			string[] arrString = PlayerPrefs.GetString(key).Split(REGEX[0]);
+			string[] arrString = PlayerPrefs.GetString(key).Split(VALUE_SEPARATOR[0]);
 			float[] arr = new float[arrString.Length];
 			for (int i = 0; i < arrString.Length; ++i) {
 				arr[i] = System.Convert.ToSingle(arrString[i]);
