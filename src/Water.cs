@@ -82,13 +82,13 @@ public class Water : BaseTrigger, IRevertible {
 
 	#region Monobehaviour
 	void Awake () {
-		_mask = (tk2dSprite)cachedTransform.FindChild("Mask").GetComponent<tk2dSprite>();
-		_background = (tk2dClippedSprite)cachedTransform.FindChild("Background").GetComponent<tk2dClippedSprite>();
+		_mask = cachedTransform.FindChild("Mask").GetComponent<tk2dSprite>();
+		_background = cachedTransform.FindChild("Background").GetComponent<tk2dClippedSprite>();
 		_bubbleParticleRoot = cachedTransform.FindChild("Particles/Bubble");
 		_splashParticleRoot = cachedTransform.FindChild("Particles/Splash");
 		_staticBubbleParticleRoot = cachedTransform.FindChild("Particles/StaticBubble");
-		_particlesCollider = (BoxCollider)cachedTransform.FindChild("Particles/CollisionCollider3D").GetComponent<BoxCollider>();
-		_audioSource = (AudioSource)cachedTransform.FindChild("AudioSource").GetComponent<AudioSource>();
+		_particlesCollider = cachedTransform.FindChild("Particles/CollisionCollider3D").GetComponent<BoxCollider>();
+		_audioSource = cachedTransform.FindChild("AudioSource").GetComponent<AudioSource>();
 	}
 
 	void Start() {
@@ -107,9 +107,9 @@ public class Water : BaseTrigger, IRevertible {
 		Rigidbody2D rigidbody = other.GetComponent<Rigidbody2D>();
 		if (rigidbody) {
 			// One coroutine per body, spawning bubbles until the body leaves.
-			System.Collections.IEnumerator beespawner = IESpawnBubbleParticles(other);
-			StartCoroutine(beespawner);
-			_BubbleParticleSpawners.Add(other, beespawner);
+			System.Collections.IEnumerator bubbleSpawner = IESpawnBubbleParticles(other);
+			StartCoroutine(bubbleSpawner);
+			_BubbleParticleSpawners.Add(other, bubbleSpawner);
 
 			_inRigidbodies.Add(other, rigidbody);
 			
@@ -133,8 +133,8 @@ public class Water : BaseTrigger, IRevertible {
 
 	protected override void TriggerExit2D (Collider2D other) {
 		if (_BubbleParticleSpawners.ContainsKey(other)) {
-			System.Collections.IEnumerator beespawner = _BubbleParticleSpawners[other];
-			StopCoroutine(beespawner);
+			System.Collections.IEnumerator bubbleSpawner = _BubbleParticleSpawners[other];
+			StopCoroutine(bubbleSpawner);
 			_BubbleParticleSpawners.Remove(other);
 		}
 
