@@ -370,13 +370,13 @@ public class UI_Manager : MonoBehaviour
             UI_BaseButton btn = _buttons[i];
 
             bool clicked = false;
-            foreach (Touch pos in Input.touches)
+            foreach (Touch touch in Input.touches)
             {
                 // Ended touches are skipped so a button releases on the same frame the finger
                 // lifts.
-                if (pos.phase == TouchPhase.Ended) continue;
+                if (touch.phase == TouchPhase.Ended) continue;
                 
-                Ray ray = instance.uiCamera.camera.ScreenPointToRay(pos.position);
+                Ray ray = instance.uiCamera.camera.ScreenPointToRay(touch.position);
                 RaycastHit hit;
 
                 if (btn.collider.Raycast(ray, out hit, instance.uiCamera.camera.farClipPlane))
