@@ -113,7 +113,7 @@ public class UI_HUD : MonoBehaviour
 	/// Awake replaces this with the found children; Awake needs at least five of them or the
 	/// dictionary fill throws.
 	/// </summary>
-	private UI_InventoryButton[] _inventoryBtns = new UI_InventoryButton[5];
+	private UI_InventoryButton[] _inventoryBtns = new UI_InventoryButton[PlayerData.inventoryLength];
     private Dictionary<HUDButtonTypeEnum, UI_HighlightButton> _buttonsTypeDnry = new Dictionary<HUDButtonTypeEnum, UI_HighlightButton>();
 
     private float accum;
@@ -287,21 +287,21 @@ public class UI_HUD : MonoBehaviour
         {
             // Holds whether the slot was visible before this refresh; a slot that just appeared
             // has its highlight cleared.
-            bool btnVisibleChanged = _inventoryBtns[i].gameObject.activeSelf;
+            bool btnWasVisible = _inventoryBtns[i].gameObject.activeSelf;
             _inventoryBtns[i].gameObject.SetActive(inventoryItems[i] != null);
 
             string iconSpriteName = inventoryItems[i] ? inventoryItems[i].GetIconSpriteName() : string.Empty;
             _inventoryBtns[i].SetIconSprite(iconSpriteName);
-            if (!btnVisibleChanged && inventoryItems[i] != null) 
+            if (!btnWasVisible && inventoryItems[i] != null) 
                 _inventoryBtns[i].DisableHighlight();
         }
     }
 
     public UI_HighlightButton GetHUDButton(HUDButtonTypeEnum buttonType) 
     {
-        UI_HighlightButton _hudButton = null;
-        _buttonsTypeDnry.TryGetValue(buttonType, out _hudButton);
-        return _hudButton;
+        UI_HighlightButton hudButton = null;
+        _buttonsTypeDnry.TryGetValue(buttonType, out hudButton);
+        return hudButton;
     }
 
 
