@@ -134,7 +134,7 @@ public class UI_DialogPanel : BasePanel
 			_centerTextMesh.text = message;
 			_centerTextMesh.color = new Color(1, 1, 1, 0);
 			Tweener tweener =
-				HOTween.To(_centerTextMesh, 1, new TweenParms().Prop("color", new Color(1, 1, 1, 1)).Id(messageAlphaTweenID));
+				HOTween.To(_centerTextMesh, extinctionMessageDuration, new TweenParms().Prop("color", new Color(1, 1, 1, 1)).Id(messageAlphaTweenID));
 			while(!tweener.isEmpty && !tweener.isComplete) yield return 0;
 			
 			float showTime = showMessageDuration;
@@ -145,7 +145,7 @@ public class UI_DialogPanel : BasePanel
 			}
 
 			tweener =
-				HOTween.To(_centerTextMesh, 1, new TweenParms().Prop("color", new Color(1, 1, 1, 0)).Id(messageAlphaTweenID));
+				HOTween.To(_centerTextMesh, extinctionMessageDuration, new TweenParms().Prop("color", new Color(1, 1, 1, 0)).Id(messageAlphaTweenID));
 			while(!tweener.isEmpty && !tweener.isComplete) yield return 0;
 		}
 		_isShowing = false;
