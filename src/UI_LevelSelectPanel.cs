@@ -222,11 +222,11 @@ public class UI_LevelSelectPanel : BasePanel
 		// Existing fades are killed first, including the title's "textLevel" tween, so that a hide
 		// and a show started close together do not fight over alpha.
 		KillAllTweeners();
-		AnimationUtils.animateAlpha(levelTitle, 0.5f, alpha, UpdateType.TimeScaleIndependentUpdate, tweenersIds[3]);
-		_btnLeft.Fade(0.5f, alpha);
-		_btnRight.Fade(0.5f, alpha);
-		_btnPlay.Fade(0.5f, alpha);
-		_btnExit.Fade(0.5f, alpha);
+		AnimationUtils.animateAlpha(levelTitle, FADE_DURATION, alpha, UpdateType.TimeScaleIndependentUpdate, tweenersIds[3]);
+		_btnLeft.Fade(FADE_DURATION, alpha);
+		_btnRight.Fade(FADE_DURATION, alpha);
+		_btnPlay.Fade(FADE_DURATION, alpha);
+		_btnExit.Fade(FADE_DURATION, alpha);
 	}
 
 	public void On_TouchStart(Gesture gesture)
