@@ -83,7 +83,7 @@ public class UI_MessageSystem : MonoBehaviour
         HOTween.Kill(stoneMessageTweenID);
         StopCoroutine("IEShowStoneCountMessage");
         // The total shown here is the fixed 9, unlike the per-level count elsewhere.
-        SetStoneMessage(PlayerData.instance.stoneCount + " / " + 9);
+        SetStoneMessage(PlayerData.instance.stoneCount + " / " + PlayerData.stoneMaxCount);
         StartCoroutine("IEShowStoneCountMessage");
     }
     
