@@ -23,7 +23,7 @@ public class GameCameraManager : MonoBehaviour
 	/// The map is static, so each manager's Awake rebuilds it, and SetCamera needs Awake to have
 	/// run first.
 	/// </summary>
-	private static Dictionary<CameraTypeEnum, BaseCameraController> dictionary;
+	private static Dictionary<CameraTypeEnum, BaseCameraController> _controllers;
 	[SerializeField]
 	private CameraTypeEnum step;
 
@@ -63,7 +63,7 @@ public class GameCameraManager : MonoBehaviour
 
 		_cameraShakeEffect = GetComponent<CameraShakeEffect>();
 
-		dictionary = new Dictionary<CameraTypeEnum, BaseCameraController>{
+		_controllers = new Dictionary<CameraTypeEnum, BaseCameraController>{
 			{ CameraTypeEnum.Step, GetComponent<StepCameraController>() },
 			{ CameraTypeEnum.FocusPlayer, GetComponent<FocusCameraController>() },
 			{ CameraTypeEnum.FollowPlayerYAxis, GetComponent<FollowPlayerYAxisCameraController>() }
@@ -83,7 +83,7 @@ public class GameCameraManager : MonoBehaviour
 
 		// The old controller is disabled first, and Init runs before the new one is enabled. Every
 		// type passed in must have its controller component on this object.
-		_currentController = dictionary[cameraType];
+		_currentController = _controllers[cameraType];
 		_currentController.Init();
 		_currentController.enabled = true;
 	}
