@@ -114,8 +114,8 @@ public class EventTrigger : BaseTrigger, IRevertible {
 	public bool ConditionsIsTrue() {
 		// A null or empty list counts as true.
 		if (_conditions != null) {
-			foreach (BaseCondition conditions in _conditions) {
-				if (!conditions.IsTrue()) {
+			foreach (BaseCondition condition in _conditions) {
+				if (!condition.IsTrue()) {
 					return false;
 				}
 			}

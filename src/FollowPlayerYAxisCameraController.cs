@@ -40,12 +40,12 @@ public class FollowPlayerYAxisCameraController : BaseCameraController
 		// and carries no momentum between frames.
 		Vector3 velocity = Vector3.zero;
 
-		Vector3 vectorXY = Vector3.zero;
+		Vector3 velocityX = Vector3.zero;
 		
 		Vector3 posXY = new Vector3(cachedTransform.position.x, targetPosition.y, cachedTransform.position.z);
 
 		// Update camera position
-		cachedTransform.position = Vector3.SmoothDamp(cachedTransform.position, new Vector3(targetPosition.x - _delta.x, cachedTransform.position.y, cachedTransform.position.z), ref vectorXY, speed2);
+		cachedTransform.position = Vector3.SmoothDamp(cachedTransform.position, new Vector3(targetPosition.x - _delta.x, cachedTransform.position.y, cachedTransform.position.z), ref velocityX, speed2);
 
 		// For example, with border 5 and the target at y 10, the camera stays still anywhere
 		// between y 5 and 15.
