@@ -72,8 +72,6 @@ public static class AnimationUtils
 
 		parms = parms.UpdateType(updateType);
 
-		Tweener tweener = HOTween.To(obj, duration, parms);
-		
-		return tweener;
+		return HOTween.To(obj, duration, parms);
 	}
 }
