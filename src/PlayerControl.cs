@@ -97,7 +97,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
     {
         get
         {
-            return (bool)Physics2D.Linecast((Vector2)this.transform.position, (Vector2)((Component)leftDownCollCheck).transform.position, (int)(1 << UnityEngine.LayerMask.NameToLayer("Ground"))) || (bool)Physics2D.Linecast((Vector2)this.transform.position, (Vector2)((Component)leftUpCollCheck).transform.position, (int)(1 << UnityEngine.LayerMask.NameToLayer("Ground")));
+            return Physics2D.Linecast(this.transform.position, leftDownCollCheck.transform.position, 1 << LayerMask.NameToLayer("Ground")) || Physics2D.Linecast(this.transform.position, leftUpCollCheck.transform.position, 1 << LayerMask.NameToLayer("Ground"));
         }
     }
 
@@ -105,7 +105,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
     {
         get
         {
-            return (bool)Physics2D.Linecast((Vector2)this.transform.position, (Vector2)((Component)rightDownCollCheck).transform.position, (int)(1 << UnityEngine.LayerMask.NameToLayer("Ground"))) || (bool)Physics2D.Linecast((Vector2)this.transform.position, (Vector2)((Component)rightUpCollCheck).transform.position, (int)(1 << UnityEngine.LayerMask.NameToLayer("Ground")));
+            return Physics2D.Linecast(this.transform.position, rightDownCollCheck.transform.position, 1 << LayerMask.NameToLayer("Ground")) || Physics2D.Linecast(this.transform.position, rightUpCollCheck.transform.position, 1 << LayerMask.NameToLayer("Ground"));
         }
     }
 
@@ -200,16 +200,16 @@ public class PlayerControl : MonoBehaviour, IRevertible
         this.groundCheckLeft = this.transform.FindChild("groundCheckLeft");
         this.groundCheckRight = this.transform.FindChild("groundCheckRight");
         this.groundCheckMiddle = this.transform.FindChild("groundCheckMiddle");
-        this.leftUpCollCheck = ((Component)this).transform.Find("WallCheckLeftUp");
-        this.rightUpCollCheck = ((Component)this).transform.Find("WallCheckRightUp");
-        this.leftDownCollCheck = ((Component)this).transform.Find("WallCheckLeftDown");
-        this.rightDownCollCheck = ((Component)this).transform.Find("WallCheckRightDown");
+        this.leftUpCollCheck = this.transform.Find("WallCheckLeftUp");
+        this.rightUpCollCheck = this.transform.Find("WallCheckRightUp");
+        this.leftDownCollCheck = this.transform.Find("WallCheckLeftDown");
+        this.rightDownCollCheck = this.transform.Find("WallCheckRightDown");
 
         this.spriteAnimator = this.transform.FindChild("AnimatedSprite").GetComponent<tk2dSpriteAnimator>();
         this.cachedRigidbody2d = this.GetComponent<Rigidbody2D>();
         this.cachedTransform = this.transform;
 
-        this.spriteAnimator.AnimationEventTriggered = new Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip, int>(this.HandleAnimationEvent);
+        this.spriteAnimator.AnimationEventTriggered = this.HandleAnimationEvent;
 		this.messageTargetTransform = this.cachedTransform.FindChild("MessageTargetTransform");
 
 		// attach points
@@ -307,10 +307,10 @@ public class PlayerControl : MonoBehaviour, IRevertible
 		// Ground is any hit on the Ground or Default layer from either side probe; the middle
 		// probe is not used here.
 		this.grounded =
-            (bool)Physics2D.Linecast((Vector2)this.transform.position, (Vector2)((Component)this.groundCheckLeft).transform.position, (int)(1 << UnityEngine.LayerMask.NameToLayer("Ground"))) ||
-            (bool)Physics2D.Linecast((Vector2)this.transform.position, (Vector2)((Component)this.groundCheckRight).transform.position, (int)(1 << UnityEngine.LayerMask.NameToLayer("Ground"))) ||
-		    (bool)Physics2D.Linecast((Vector2)this.transform.position, (Vector2)((Component)this.groundCheckLeft).transform.position, (int)(1 << UnityEngine.LayerMask.NameToLayer("Default"))) ||
-		    (bool)Physics2D.Linecast((Vector2)this.transform.position, (Vector2)((Component)this.groundCheckRight).transform.position, (int)(1 << UnityEngine.LayerMask.NameToLayer("Default")));
+            Physics2D.Linecast(this.transform.position, this.groundCheckLeft.transform.position, 1 << LayerMask.NameToLayer("Ground")) ||
+            Physics2D.Linecast(this.transform.position, this.groundCheckRight.transform.position, 1 << LayerMask.NameToLayer("Ground")) ||
+		    Physics2D.Linecast(this.transform.position, this.groundCheckLeft.transform.position, 1 << LayerMask.NameToLayer("Default")) ||
+		    Physics2D.Linecast(this.transform.position, this.groundCheckRight.transform.position, 1 << LayerMask.NameToLayer("Default"));
 			
 		bool waterfoot  = Physics2D.OverlapPoint(cachedTransform.position, 1 << LayerMask.NameToLayer("Water")) != null;
 
@@ -329,9 +329,9 @@ public class PlayerControl : MonoBehaviour, IRevertible
         // is Run.
         if (Mathf.Abs(this.yVelocity) <= 0.5 && Mathf.Abs(this.xVelocity) <= 0.5)
             this.state = playerState.Idle;
-        else if (!this.grounded && (double)this.yVelocity > 0.0)
+        else if (!this.grounded && this.yVelocity > 0.0)
             this.state = playerState.Jump;
-        else if (!this.grounded && (double)this.yVelocity < 0.0)
+        else if (!this.grounded && this.yVelocity < 0.0)
             this.state = playerState.Fall;
         else
             this.state = playerState.Run;
@@ -377,7 +377,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
 		float desireVel = this.runDirection * (this.maxSpeed + this.maxSpeed * this.cachedRigidbody2d.drag * Time.fixedDeltaTime);
         // Force is mass * velocity change / step, so the x velocity reaches the target within one
         // physics step.
-        this.cachedRigidbody2d.AddForce((desireVel - cachedVelocity.x) * (Vector2)Vector2.right * this.cachedRigidbody2d.mass / Time.fixedDeltaTime);
+        this.cachedRigidbody2d.AddForce((desireVel - cachedVelocity.x) * Vector2.right * this.cachedRigidbody2d.mass / Time.fixedDeltaTime);
     }
 
     private void OnCollisionEnter2D(Collision2D coll)
@@ -420,7 +420,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
         this._data[2] = this.facingRight;
         this._data[3] = this.state;
         this._data[4] = this.cachedRigidbody2d.isKinematic;
-        this._data[5] = ((Behaviour)this.collider2D).enabled;
+        this._data[5] = this.collider2D.enabled;
         this._data[6] = this.Inventory.ToArray();
         this._data[7] = this.relatedItem;
     }
@@ -437,7 +437,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
             this.Flip();
         this.state = (playerState)this._data[3];
         this.cachedRigidbody2d.isKinematic = (bool)this._data[4];
-        ((Behaviour)this.collider2D).enabled = (bool)this._data[5];
+        this.collider2D.enabled = (bool)this._data[5];
         // Copied again so the saved snapshot survives further reverts.
         this.Inventory = (this._data[6] as InventoryThing[]).ToArray();
         this.relatedItem = (InventoryRelatedThing)this._data[7];
@@ -462,7 +462,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
 
         this.state = playerState.Death;
         this.cachedRigidbody2d.isKinematic = true;
-        ((Behaviour)this.collider2D).enabled = false;
+        this.collider2D.enabled = false;
         this.runDirection = 0.0f;
         this.jump = false;
 		this._jetPackAP.gameObject.SetActive (false);
@@ -473,7 +473,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
 
         AudioSource.PlayClipAtPoint(dieAudioClip, this.transform.position);
 		UI_Manager.instance.uiMessageSystem.ClearAllMessages();
-        yield return (object)new WaitForSeconds(1f);
+        yield return new WaitForSeconds(1f);
 
 		LevelLogic.instance.LoadCheckPointWithFade();
     }
@@ -498,10 +498,10 @@ public class PlayerControl : MonoBehaviour, IRevertible
         // Waits to leave the ground first, otherwise the check would fire at once on the jump
         // frame.
         while (this.grounded)
-            yield return (object)null;
+            yield return null;
 
         while (!this.grounded)
-            yield return (object)null;
+            yield return null;
 
         playerLanded();
     }
@@ -520,7 +520,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
         this.cachedRigidbody2d.velocity = Vector2.zero;
         this.runDirection = 0.0f;
         this.state = playerState.Idle;
-        if ((UnityEngine.Object)this.relatedItem != (UnityEngine.Object)null)
+        if (this.relatedItem != null)
             this.relatedItem.DisableThing();
     }
 
@@ -673,7 +673,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
     private void RemoveThing(int index)
     {
         InventoryThing thing = this.Inventory[index];
-        if ((UnityEngine.Object)thing == (UnityEngine.Object)null)
+        if (thing == null)
             return;
 
         switch (thing.itemType)
@@ -685,8 +685,8 @@ public class PlayerControl : MonoBehaviour, IRevertible
                 thing.gameObject.SetActive(true);
                 thing.gameObject.layer = UnityEngine.LayerMask.NameToLayer("IgnorePlayerCollision");
                 thing.transform.localPosition = Vector3.Scale(Vector3.forward, thing.transform.localPosition);
-                thing.transform.parent = (Transform)null;
-                this.Inventory[index] = (InventoryThing)null;
+                thing.transform.parent = null;
+                this.Inventory[index] = null;
                 thing.canPickup = true;
                 break;
             case InventoryType.Drill:
@@ -695,7 +695,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
             case InventoryType.SuperJetPack:
                 // Clicking the active item turns it off; clicking another related item makes it
                 // active.
-                this.relatedItem = this.relatedItem != thing ? (InventoryRelatedThing)thing : (InventoryRelatedThing)null;
+                this.relatedItem = this.relatedItem != thing ? (InventoryRelatedThing)thing : null;
                 if (this.relatedItem == null)
                 {
                     (thing as InventoryRelatedThing).DisableThing();
@@ -715,7 +715,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
     public void HardRemoveThing(int index)
     {
         InventoryThing thing = this.Inventory[index];
-        if ((UnityEngine.Object)thing != (UnityEngine.Object)null)
+        if (thing != null)
         {
             switch (thing.itemType)
             {
@@ -725,20 +725,20 @@ public class PlayerControl : MonoBehaviour, IRevertible
                     thing.gameObject.SetActive(false);
                     if (thing == this.relatedItem)
                     {
-                        this.relatedItem = (InventoryRelatedThing)null;
+                        this.relatedItem = null;
                     }
                     break;
             }
         }
-        this.Inventory[index] = (InventoryThing)null;
+        this.Inventory[index] = null;
         // Shifts later items left into the gap, stopping at the first right-side item so that
         // block stays packed at the end.
         for (int index1 = index; index1 < this.Inventory.Length - 1; ++index1)
         {
-            if ((UnityEngine.Object)this.Inventory[index1 + 1] != (UnityEngine.Object)null && this.Inventory[index1 + 1].attachPosition == InventoryAttachPosition.RightSide)
+            if (this.Inventory[index1 + 1] != null && this.Inventory[index1 + 1].attachPosition == InventoryAttachPosition.RightSide)
                 break;
             this.Inventory[index1] = this.Inventory[index1 + 1];
-            this.Inventory[index1 + 1] = (InventoryThing)null;
+            this.Inventory[index1 + 1] = null;
         }
 
 		UI_Manager.instance.uiHUD.RefreshInventory ();
@@ -756,7 +756,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
     {
         this.spriteAnimator.enabled = false;
         this.spriteAnimator.renderer.enabled = false;
-		this._jetPackAP.gameObject.SetActive(false); ;
+		this._jetPackAP.gameObject.SetActive(false);
 		this._drillAP.gameObject.SetActive (false);
     }
 
