@@ -550,11 +550,11 @@ public class PlayerControl : MonoBehaviour, IRevertible
 		var things =
 			Physics2D.OverlapAreaAll(this.collider2D.bounds.min,
 			                         this.collider2D.bounds.max);
-		var res = things.Where(x => x.CompareTag("Thing"));
-		this._nearThings = res.Select(x => x.GetComponent<InventoryThing>()).ToArray();
+		var thingColliders = things.Where(x => x.CompareTag("Thing"));
+		this._nearThings = thingColliders.Select(x => x.GetComponent<InventoryThing>()).ToArray();
 
-		var res2 = things.Where(x => x.CompareTag("Stone"));
-		this._nearStones = res2.Select(x => x.gameObject).ToArray();
+		var stoneColliders = things.Where(x => x.CompareTag("Stone"));
+		this._nearStones = stoneColliders.Select(x => x.gameObject).ToArray();
 
 	}
 
@@ -579,10 +579,10 @@ public class PlayerControl : MonoBehaviour, IRevertible
 		// Left-side items fill the array from index 0 upward, right-side items from the last index
 		// downward; the loop bound keeps i inside the array for either direction. With 5 slots a
 		// right-side item tries 4, 3, 2, 1, 0.
-		int overfl = Inventory.Length - 1;
+		int lastIndex = Inventory.Length - 1;
 		int step = 1;
 		if(thing.attachPosition == InventoryAttachPosition.RightSide){
-			Utils.Swap(ref i, ref overfl);
+			Utils.Swap(ref i, ref lastIndex);
 			step = -1;
 		}
 		
@@ -733,12 +733,12 @@ public class PlayerControl : MonoBehaviour, IRevertible
         this.Inventory[index] = null;
         // Shifts later items left into the gap, stopping at the first right-side item so that
         // block stays packed at the end.
-        for (int index1 = index; index1 < this.Inventory.Length - 1; ++index1)
+        for (int i = index; i < this.Inventory.Length - 1; ++i)
         {
-            if (this.Inventory[index1 + 1] != null && this.Inventory[index1 + 1].attachPosition == InventoryAttachPosition.RightSide)
+            if (this.Inventory[i + 1] != null && this.Inventory[i + 1].attachPosition == InventoryAttachPosition.RightSide)
                 break;
-            this.Inventory[index1] = this.Inventory[index1 + 1];
-            this.Inventory[index1 + 1] = null;
+            this.Inventory[i] = this.Inventory[i + 1];
+            this.Inventory[i + 1] = null;
         }
 
 		UI_Manager.instance.uiHUD.RefreshInventory ();
