@@ -414,7 +414,7 @@ public class LevelLogic : MonoBehaviour
 
         // Only the first five inventory slots are saved. They are written under the next level's
         // number, which is where LoadPlayerData reads them.
-        int[] inventory = new int[5];
+        int[] inventory = new int[PlayerData.inventoryLength];
         for (int i = 0; i < inventory.Length; i++)
         {
             InventoryThing thing = player.Inventory[i];

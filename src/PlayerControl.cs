@@ -48,7 +48,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
 	/// <summary>
 	/// инвентарь жетских предметов, рюкзак то-есть.
 	/// </summary>
-	[HideInInspector] public InventoryThing[] Inventory = new InventoryThing[5];
+	[HideInInspector] public InventoryThing[] Inventory = new InventoryThing[PlayerData.inventoryLength];
 
 	/// <summary>
 	/// текущий активный внешний предмет

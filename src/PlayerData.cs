@@ -102,8 +102,8 @@ public class PlayerData {
 		}
 
 		// add default items
-		_inventory[3][0] = _inventory[2][0] = _inventory[1][0] = 2;
-		_inventory[4][0] = 4;
+		_inventory[3][0] = _inventory[2][0] = _inventory[1][0] = (int)InventoryType.JetPack;
+		_inventory[4][0] = (int)InventoryType.SuperJetPack;
 
 
 	}
@@ -123,7 +123,7 @@ public class PlayerData {
 		insertedStoneCount 	= 0;
 		stoneInstered 			= new bool[]{ false, false, false, false, false, false, false, false, false };
 		stoneFound 				= new bool[]{ true,  true,  true,  true,  true,  true,  true,  true,  true  };
-		stoneCount 		  		= 9;
+		stoneCount 		  		= stoneMaxCount;
 		currentLevel 			= 1;
 		levelCompleted 			= Application.levelCount - 3;
 
@@ -146,8 +146,8 @@ public class PlayerData {
 		for (int i = 0; i < _inventory.Length; ++i) {
 			_inventory[i] = new int[inventoryLength];
 		}
-		_inventory[3][0] = _inventory[2][0] = _inventory[1][0] = 2;
-		_inventory[4][0] = 4;
+		_inventory[3][0] = _inventory[2][0] = _inventory[1][0] = (int)InventoryType.JetPack;
+		_inventory[4][0] = (int)InventoryType.SuperJetPack;
 
 		ResetCompletedLevel();
 
