@@ -435,12 +435,11 @@ public class LevelLogic : MonoBehaviour
     {
         foreach (var thing in player.Inventory)
         {
-            var item = thing;
             // When the player already holds a unique item, other copies of that type placed in the
             // level are hidden.
-            if (item && item.unique)
+            if (thing && thing.unique)
             {
-                var thingsOnLevel = _inventoryThingOnLevel.Where(x => x.itemType == item.itemType && x != item).ToArray();
+                var thingsOnLevel = _inventoryThingOnLevel.Where(x => x.itemType == thing.itemType && x != thing).ToArray();
 
                 foreach (var thingOnLevel in thingsOnLevel)
                 {
