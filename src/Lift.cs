@@ -99,8 +99,8 @@ public class Lift : ButtonHighlightTrigger, IRevertible
     private void Awake()
     {
         _liftParticles = cachedTransform.FindChild("LiftParticles").gameObject;
-        var tmp = cachedTransform.FindChild("FallParticles");
-        _fallParticles = tmp == null ? null : tmp.gameObject;
+        var fallParticles = cachedTransform.FindChild("FallParticles");
+        _fallParticles = fallParticles == null ? null : fallParticles.gameObject;
         _fallParticlesUp = cachedTransform.FindChild("FallParticlesUp").gameObject;
         _audioSource = cachedTransform.FindChild("AudioSource").GetComponent<AudioSource>();
         _audioSourceFall = cachedTransform.FindChild("AudioSourceFall").GetComponent<AudioSource>();
