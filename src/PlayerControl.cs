@@ -683,7 +683,7 @@ public class PlayerControl : MonoBehaviour, IRevertible
                 break;
             case InventoryType.FixedBox:
                 thing.gameObject.SetActive(true);
-                thing.gameObject.layer = UnityEngine.LayerMask.NameToLayer("IgnorePlayerCollision");
+                thing.gameObject.layer = LayerMask.NameToLayer("IgnorePlayerCollision");
                 thing.transform.localPosition = Vector3.Scale(Vector3.forward, thing.transform.localPosition);
                 thing.transform.parent = null;
                 this.Inventory[index] = null;
