@@ -82,7 +82,7 @@ public class UI_MessageSystem : MonoBehaviour
         // for StopCoroutine by name to work.
         HOTween.Kill(stoneMessageTweenID);
         StopCoroutine("IEShowStoneCountMessage");
-        // The total shown here is the fixed 9, unlike the per-level count elsewhere.
+        // The total shown here is the fixed stoneMaxCount, unlike the per-level count elsewhere.
         SetStoneMessage(PlayerData.instance.stoneCount + " / " + PlayerData.stoneMaxCount);
         StartCoroutine("IEShowStoneCountMessage");
     }
